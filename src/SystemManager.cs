@@ -274,7 +274,7 @@ public class SystemManager : SingletonMonoBehaviour<SystemManager>
     }
     
     // 縮小→元通りに戻る
-    public void PopBoundAnimationMin(GameObject _obj, float _startScale)
+    public void PopBoundAnimationMin(GameObject _obj, float _startScale = 0.8f)
     {
         _obj.transform.localScale = Vector3.one * _startScale;
 
@@ -285,7 +285,7 @@ public class SystemManager : SingletonMonoBehaviour<SystemManager>
     }
 
     // 拡大→元通りに戻る
-    public void PopBoundAnimationMax(GameObject _obj, float _maxScale, float _time)
+    public void PopBoundAnimationMax(GameObject _obj, float _maxScale = 1.3f, float _time = 0.2f)
     {
         _obj.transform.localScale = Vector3.one;
 

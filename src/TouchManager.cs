@@ -236,7 +236,7 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
                             }
 
                             // チャレンジチェック
-                            SingletonMonoBehaviour<ChallengeManager>.Instance.AddAndCheckChallengeValue((int)DataManager.ChallengeType.Food);
+                            SingletonMonoBehaviour<ChallengeManager>.Instance.AddAndCheckChallengeValue(ChallengeNumber.GetFood);
 
                             // 餌の説明
                             if (!PlayerPrefsEx.GetBool("IS_FINISHED_FOOD_EXPLAIN"))

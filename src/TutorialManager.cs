@@ -298,7 +298,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
     void FirstMessage()
     {
         MessageManager.Instance.DisplayMessageNumber(1);
-        PockleManager.Instance.SetGodAction(nameof(GodScript.UpHand));//左手あげ
+        PockleManager.Instance.SetGodAction(GodActionName.UpHand);//左手あげ
 
     }
 
@@ -327,7 +327,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
         SoundManager.Instance.StopBGM();//BGM一旦停止
         PockleManager.Instance.god.GetComponent<GodScript>().wandParticle.SetActive(true);//杖光る
         StartCoroutine(MagicManager.Instance.ShineGod());//光る
-        PockleManager.Instance.SetGodAction(nameof(GodScript.Magic));//手を上にのばす
+        PockleManager.Instance.SetGodAction(GodActionName.Magic);//手を上にのばす
         StartCoroutine(SoundManager.Instance.DelayPlayStoppableSE(SoundManager.Instance.SE_magic, true, 0.4f));//アニメーションたってからキラキラ音
 
 
@@ -365,7 +365,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
         PockleManager.Instance.god.GetComponent<GodScript>().godLookPos = godLookPos;
         SoundManager.Instance.PlayBGM(SoundManager.Instance.BGM_god);
         PockleManager.Instance.god.GetComponent<GodScript>().wandParticle.SetActive(false);
-        PockleManager.Instance.SetGodAction(nameof(GodScript.UpHand));//左手あげ
+        PockleManager.Instance.SetGodAction(GodActionName.UpHand);//左手あげ
 
         MessageManager.Instance.DisplayMessageNumber(11);
     }
@@ -449,7 +449,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
             MoveManager.Instance.CamParentTrans.eulerAngles = new Vector3(10, 0, 0);//原点に向かっている
             spotLightWall.SetActive(false);
             MessageManager.Instance.DisplayMessageNumber(20);
-            PockleManager.Instance.SetGodAction(nameof(GodScript.UpBothHands));//指照らす挙動
+            PockleManager.Instance.SetGodAction(GodActionName.UpBothHands);//指照らす挙動
             DecorationManager.Instance.editView.SetActive(false);
         }
     }
@@ -465,7 +465,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
             // depend on it.
             tutorialNum = 4;
             MessageManager.Instance.DisplayMessageNumber(23);
-            PockleManager.Instance.SetGodAction(nameof(GodScript.Point));//神ぽ指挙動
+            PockleManager.Instance.SetGodAction(GodActionName.Point);//神ぽ指挙動
             GameManager.Instance.canvasUI.SetActive(false);
             PlayerPrefs.SetInt("REST_POCKLE_VALUE", 0);//回復時が早いとキレる）
         }
@@ -488,7 +488,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
         {
             MessageManager.Instance.CloseNarration();
             MessageManager.Instance.DisplayMessageNumber(28);
-            PockleManager.Instance.SetGodAction(nameof(GodScript.UpBothHands));//指照らす挙動
+            PockleManager.Instance.SetGodAction(GodActionName.UpBothHands);//指照らす挙動
             Vector3 _targetAngle = Vector3.zero;
             // Targets the pockle's heading plus 180, so the camera ends up facing it head-on.
             _targetAngle.y = _pockle.transform.eulerAngles.y + 180;
@@ -518,7 +518,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
             MessageManager.Instance.CloseNarration();
             tutorialNum = 5;
             MessageManager.Instance.DisplayMessageNumber(31);
-            PockleManager.Instance.SetGodAction(nameof(GodScript.UpHand));//神ぽ上向く
+            PockleManager.Instance.SetGodAction(GodActionName.UpHand);//神ぽ上向く
             GameManager.Instance.canvasUI.SetActive(true);
 
         }
@@ -541,7 +541,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
             GameManager.Instance.UpdatePockleValue();
             tutorialNum = 6;
             MessageManager.Instance.DisplayMessageNumber(35);
-            PockleManager.Instance.SetGodAction(nameof(GodScript.UpHand));//神ぽ上向く
+            PockleManager.Instance.SetGodAction(GodActionName.UpHand);//神ぽ上向く
             GameManager.Instance.canvasUI.SetActive(false);
         }
     }
@@ -770,7 +770,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
         SoundManager.Instance.StopBGM();//BGM一旦停止
         PockleManager.Instance.god.GetComponent<GodScript>().wandParticle.SetActive(true);//杖光る
         StartCoroutine(MagicManager.Instance.ShineGod());//光る
-        PockleManager.Instance.SetGodAction(nameof(GodScript.Magic));//手を上にのばす
+        PockleManager.Instance.SetGodAction(GodActionName.Magic);//手を上にのばす
         StartCoroutine(SoundManager.Instance.DelayPlayStoppableSE(SoundManager.Instance.SE_magic, true, 0.4f));//アニメーションたってからキラキラ音
 
         // Hidden before the camera move so the old statue is gone when the camera arrives.
@@ -799,7 +799,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
         PockleManager.Instance.god.GetComponent<GodScript>().godLookPos = godLookPos;
         SoundManager.Instance.PlayBGM(SoundManager.Instance.BGM_god);
         PockleManager.Instance.god.GetComponent<GodScript>().wandParticle.SetActive(false);
-        PockleManager.Instance.SetGodAction(nameof(GodScript.UpHand));//左手あげ
+        PockleManager.Instance.SetGodAction(GodActionName.UpHand);//左手あげ
 
         MessageManager.Instance.DisplayMessageNumber(78);
     }
@@ -821,17 +821,17 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
 
     public void UpHand()
     {
-        PockleManager.Instance.SetGodAction(nameof(GodScript.UpHand));
+        PockleManager.Instance.SetGodAction(GodActionName.UpHand);
     }
 
     public void Point()
     {
-        PockleManager.Instance.SetGodAction(nameof(GodScript.Point));
+        PockleManager.Instance.SetGodAction(GodActionName.Point);
     }
 
     public void UpBothHands()
     {
-        PockleManager.Instance.SetGodAction(nameof(GodScript.UpBothHands));
+        PockleManager.Instance.SetGodAction(GodActionName.UpBothHands);
     }
 
     public void DisplayEditView()

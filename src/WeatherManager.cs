@@ -4,7 +4,6 @@ using UnityEngine;
 using DG.Tweening;
 using TMPro;
 using Sirenix.OdinInspector;
-using Mivanix.System;
 using System;
 
 /// <summary>
@@ -569,7 +568,7 @@ public class WeatherManager : SingletonMonoBehaviour<WeatherManager>
 		// 魔法終了　1
 		GameManager.Instance.nextTimeText.text = string.Empty;
 		SingletonSerializedMonoBehaviour<PockleManager>.Instance.god.GetComponent<Animator>().SetBool("MagicDance", false);
-		if(SingletonSerializedMonoBehaviour<PockleManager>.Instance.god.GetComponent<GodScript>().godMode == DataManager.GodMode.Inside)
+		if(SingletonSerializedMonoBehaviour<PockleManager>.Instance.god.GetComponent<GodScript>().godMode == DataManager.GodMode.Camera)
 		{
 			SingletonSerializedMonoBehaviour<PockleManager>.Instance.SetGodMode(DataManager.GodMode.Return);
 		}

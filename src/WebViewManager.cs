@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using UnityEngine.SceneManagement;
-using Mivanix.System;
 
 public class WebViewManager : SingletonMonoBehaviour<WebViewManager>
 {

@@ -37,7 +37,7 @@ public class ZukanPockleScript : MonoBehaviour {
     /// </summary>
     public void SelectTexture(GameObject _pockle, string _pockleName)
     {
-        bool isFound = SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictFoundCount.GetValueEx(_pockleName) >= 1;
+        bool isFound = SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictFoundCount.GetValueEx(_pockleName, 0) >= 1;
 
         // Every asset is looked up as Prefab/Pockle/<name>/<name> plus a suffix such as Mat or
         // Head.

@@ -325,6 +325,7 @@ namespace UnityEngine
         public LightType type = LightType.Directional;
         public LightShadows shadows;
         public int cullingMask = -1;
+        public Texture cookie;
     }
 
     public class Projector : Behaviour
@@ -466,6 +467,8 @@ namespace UnityEngine
         public Avatar avatar;
         public AnimatorCullingMode cullingMode;
         public readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+        /// <summary>Sub-state machines by the trigger that enters them, with their behaviours (the controller's shape).</summary>
+        public readonly Dictionary<string, List<StateMachineBehaviour>> stateMachines = new Dictionary<string, List<StateMachineBehaviour>>();
 
         public void SetFloat(string n, float v) => parameters[n] = v;
         public void SetFloat(string n, float v, float dampTime, float deltaTime)
@@ -478,7 +481,13 @@ namespace UnityEngine
         public bool GetBool(string n) => parameters.TryGetValue(n, out var v) && v is bool b && b;
         public void SetInteger(string n, int v) => parameters[n] = v;
         public int GetInteger(string n) => parameters.TryGetValue(n, out var v) && v is int i ? i : 0;
-        public void SetTrigger(string n) => triggers.Add(n);
+        public void SetTrigger(string n)
+        {
+            triggers.Add(n);
+            if (stateMachines.TryGetValue(n, out var list))
+                foreach (var b in list) b.OnStateMachineEnter(this, Animator.StringToHash(n));
+        }
+        public static int StringToHash(string name) { unchecked { int h = 17; foreach (var c in name) h = h * 31 + c; return h; } }
         public void ResetTrigger(string n) => triggers.Remove(n);
         public bool IsInTransition(int layer) => false;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { stateName = state };
