@@ -162,7 +162,8 @@ namespace UnityEngine
         {
             var text = message?.ToString() ?? "Null";
             if (type == LogType.Error || type == LogType.Exception) EngineLoop.errors.Add(text);
-            if (!unityLogger.logEnabled) return;
+            // with the logger off, errors still reach standard error (the device's own log)
+            if (!unityLogger.logEnabled) { if (type == LogType.Error) Console.Error.WriteLine("[Error] " + text); return; }
             sink?.Invoke(type, text);
             Application.RaiseLog(text, stack, type);
         }
