@@ -113,6 +113,8 @@ namespace Host
             // ---- prefabs ----
             BuildPrefabs(game, touch, pockles, decorations, zukan, challenge, messages, ads);
 
+            WireButtons(game, messages, decorations, magic, zukan);
+
             // ---- data kept in the inspector ----
             weather.weatherData = WeatherColours();
             tutorial.godLookPos = rig;
@@ -466,6 +468,31 @@ namespace Host
             Object.FindObjectOfType<DebugManager>().activeBtnPrefab = debugBtn;
             var ruby = Asset(UI("Ruby", null, typeof(Text)));
             messages.rubyPrefab = ruby;
+        }
+
+        /// <summary>The onClick calls the inspector would wire, for the buttons the player clicks.</summary>
+        static void WireButtons(GameManager game, MessageManager messages, DecorationManager decorations, MagicManager magic, ZukanManager zukan)
+        {
+            void Wire(GameObject button, Object target, string method, object arg = null)
+            {
+                var b = button.GetComponent<Button>() ?? button.AddComponent<Button>();
+                if (arg == null) b.onClick.AddPersistentCall(target, method); else b.onClick.AddPersistentCall(target, method, arg);
+            }
+            var decoUnit = decorations.decoUnitPrefab;
+            Wire(decoUnit, decoUnit.GetComponent<DecoBtnInfo>(), nameof(DecoBtnInfo.ThisButtonEvent));
+            Wire(zukan.zukanUnitPrefab, zukan.zukanUnitPrefab.GetComponent<BoxScript>(), nameof(BoxScript.OpenDetailView));
+            Wire(decorations.deleteUnitPrefab, decorations.deleteUnitPrefab.GetComponent<DeleteBtnInfo>(), nameof(DeleteBtnInfo.MoveObjPos));
+            Wire(messages.messagePanel, messages, nameof(MessageManager.NextMessage));
+            Wire(game.levelCloseBtn, game, nameof(GameManager.OpenLevelUpCanvas), false);
+            Wire(game.popupCloseButton, game, nameof(GameManager.CloseAllPopUp));
+            var tutorial = Object.FindObjectOfType<TutorialManager>();
+            Wire(tutorial.highlightObjs[0], game, nameof(GameManager.OpenMenu), true);
+            Wire(tutorial.highlightObjs[1], game, nameof(GameManager.OpenCanvas), 3);
+            Wire(tutorial.highlightObjs[2], game, nameof(GameManager.OpenCanvas), 2);
+            for (int i = 0; i < game.menuTabs.Length; i++) Wire(game.menuTabs[i].gameObject, game, nameof(GameManager.OpenCanvas), i);
+            Wire(decorations.btnComplete.gameObject, decorations, nameof(DecorationManager.SetComplete));
+            Wire(decorations.popupPurchaseBtnText.transform.parent.gameObject, decorations, nameof(DecorationManager.PurchaseItem));
+            Wire(magic.popupPurchaseBtnText.transform.parent.gameObject, magic, nameof(MagicManager.PurchaseItem));
         }
 
         /// <summary>A creature model: PockleScript (or the book's script), CharacterController, Animator,

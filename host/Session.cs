@@ -154,7 +154,14 @@ namespace Host
             }
             var col = go.GetComponent<Collider>();
             var world = col != null ? col.bounds.center : go.transform.position;
-            var point = Camera.main.WorldToScreenPoint(world);
+            var cam = Camera.main;
+            var point = cam.WorldToScreenPoint(world);
+            if (point.z <= 0 || point.x < 0 || point.y < 0 || point.x > Screen.width || point.y > Screen.height)
+            {
+                // off the screen: the player first turns to look at it
+                (cam.transform.parent ?? cam.transform).LookAt(world);
+                point = cam.WorldToScreenPoint(world);
+            }
             Input.QueueMouseDown(point);
             Input.QueueMouseUp(point);
             Frames(2);

@@ -428,8 +428,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
                 DecorationManager.Instance.UpdateList();
             }
 
-            // The spotlight target and the button that pops are different list entries.
-            spotLightGoalObj = DecorationManager.Instance.decoBtnList[3];
+            spotLightGoalObj = DecorationManager.Instance.decoBtnList[1];
             spotLightWall.SetActive(true);
             SystemManager.Instance.PopBoundAnimationMin(DecorationManager.Instance.decoBtnList[1]);
             // Scrolls to the start so the highlighted button is visible.
