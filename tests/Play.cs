@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -13,9 +14,32 @@ namespace Tests
 {
     public static class Play
     {
+        static System.Diagnostics.Process server;
+
+        /// <summary>The stub servers (python's http.server over stubs/servers), started once per run.</summary>
+        static void StartServer()
+        {
+            if (server != null) return;
+            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start(); int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+            var root = Path.GetFullPath(Path.Combine(DataAssets.Folder, "..", "..", "stubs", "servers"));
+            server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("python3", $"-m http.server {port} --bind 127.0.0.1 --directory {root}")
+                { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
+            AppDomain.CurrentDomain.ProcessExit += (_, __) => { try { server.Kill(); } catch (InvalidOperationException) { } };
+            var url = $"http://127.0.0.1:{port}";
+            Environment.SetEnvironmentVariable("WWW_HOST_MAP", $"adconfig.example={url}/adconfig;content-server.example={url}/content");
+            using var client = new System.Net.Http.HttpClient();
+            for (int i = 0; i < 100; i++)
+            {
+                try { client.GetStringAsync(url + "/adconfig/ojipockledx/admin/video").Wait(); return; }
+                catch (AggregateException) { System.Threading.Thread.Sleep(100); }
+            }
+        }
+
         /// <summary>A fresh save file; the given keys (int, float or string values) written into it.</summary>
         public static string Save(params (string key, object value)[] entries)
         {
+            StartServer();
             var path = Path.Combine(Path.GetTempPath(), "parkgame-tests", Guid.NewGuid().ToString("N") + ".txt");
             Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", path);
             PlayerPrefs.Load();
@@ -45,6 +69,8 @@ namespace Tests
         {
             var s = Session.Start();
             s.Frames(3);
+            // the ad weights come from the stub server
+            for (int i = 0; i < 500 && (Get<AdManager>().dictNativeAdRate.Count == 0 || Get<AdManager>().dictVideoAdRate.Count == 0 || Get<AdManager>().dictBannerAdRate.Count == 0); i++) { s.Frame(); System.Threading.Thread.Sleep(10); }
             return s;
         }
 
@@ -58,5 +84,45 @@ namespace Tests
         }
 
         public static T Get<T>() where T : Component => (T)Session.Component(typeof(T).Name);
+
+        public static List<GameObject> Pockles => Get<PockleManager>().pockleList;
+
+        /// <summary>Taps a pockle until it is found (the sixth tap), walking closer when it is out of reach.</summary>
+        public static bool Find(Session s, GameObject pockle)
+        {
+            for (int i = 0; i < 30 && pockle; i++) { s.Tap(pockle.GetComponent<PockleScript>().core); s.Wait(0.4f); }
+            return !pockle;
+        }
+
+        /// <summary>Taps every heart, gold heart and ticket on the screen, and lets the counts catch up.</summary>
+        public static void Collect(Session s)
+        {
+            s.Wait(0.6f);
+            foreach (var h in UnityEngine.Object.FindObjectsOfType<HeartScript>())
+                if (h && !h.isSwiped) s.Tap(h.gameObject);
+            s.Wait(3);
+        }
+
+        /// <summary>Waits in real time: the game's own clock (DateTime.UtcNow) moves too.</summary>
+        public static void WaitReal(Session s, float seconds)
+        {
+            s.RealTime = true;
+            s.Wait(seconds);
+            s.RealTime = false;
+        }
+
+        /// <summary>No script threw (the engine logs exceptions and goes on; a test should not).</summary>
+        public static void NoExceptions()
+        {
+            var thrown = EngineLoop.errors.Where(e => e.StartsWith("System.") || e.Contains("Exception:")).ToArray();
+            Assert.True(thrown.Length == 0, string.Join("\n\n", thrown));
+        }
+
+        /// <summary>Taps the message panel until the story closes.</summary>
+        public static void Read(Session s)
+        {
+            for (int i = 0; i < 20 && Get<MessageManager>().messagePanel.activeSelf; i++) { s.Wait(0.6f); s.Execute("click MessagePanel"); }
+            s.Wait(0.5f);
+        }
     }
 }
