@@ -394,6 +394,8 @@ namespace Host
             var balloon = Asset(new GameObject("Balloon", typeof(MeshRenderer)));
             pockles.pocklePrefab.GetComponent<PockleScript>().balloonModel = balloon;
             pockles.zukanPocklePrefab = Asset(Pockle("ZukanPockle", typeof(ZukanPockleScript), typeof(DragRotatePockle)));
+            zukan.detailPockle = Pockle("DetailPockle", typeof(ZukanPockleScript), typeof(DragRotatePockle));
+            zukan.detailPockle.transform.SetParent(game.popupDetailPockle.transform, false);
 
             // the god: GodScript, Animator, a core to touch and the wand's glow
             var god = Asset(new GameObject("God", typeof(GodScript), typeof(Animator)));
@@ -482,6 +484,8 @@ namespace Host
             Wire(decoUnit, decoUnit.GetComponent<DecoBtnInfo>(), nameof(DecoBtnInfo.ThisButtonEvent));
             Wire(zukan.zukanUnitPrefab, zukan.zukanUnitPrefab.GetComponent<BoxScript>(), nameof(BoxScript.OpenDetailView));
             Wire(decorations.deleteUnitPrefab, decorations.deleteUnitPrefab.GetComponent<DeleteBtnInfo>(), nameof(DeleteBtnInfo.MoveObjPos));
+            var unit = Object.FindObjectOfType<ChallengeManager>().challengeUnitPrefab.GetComponent<ChallengeUnitScript>();
+            Wire(unit.getButton, unit, nameof(ChallengeUnitScript.GetRewardMyReward));
             Wire(messages.messagePanel, messages, nameof(MessageManager.NextMessage));
             Wire(game.levelCloseBtn, game, nameof(GameManager.OpenLevelUpCanvas), false);
             Wire(game.popupCloseButton, game, nameof(GameManager.CloseAllPopUp));

@@ -86,7 +86,7 @@ namespace Host
                 case "call": return Call(parts[1], parts[2], parts.Length > 3 ? line.Trim().Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries)[3] : null);
                 case "click": Click(Find(string.Join(" ", parts.Skip(1))) ?? throw new ArgumentException("no object " + parts[1])); Frame(); return null;
                 case "tap": Tap(Find(string.Join(" ", parts.Skip(1))) ?? throw new ArgumentException("no object " + parts[1])); return null;
-                case "drag": Drag(Float(parts[1]), Float(parts[2])); return null;
+                case "drag": Drag(Float(parts[1]), Float(parts[2]), parts.Length > 3 ? Find(parts[3]) : null); return null;
                 case "pinch": IT_Gesture.SendPinch(new PinchInfo { magnitude = Float(parts[1]) }); Frame(); return null;
                 case "key": if (parts[1] == "escape") { Input.QueueKey(KeyCode.Escape); Frame(); } return null;
                 case "wait": Wait(Float(parts[1])); return null;
@@ -167,18 +167,22 @@ namespace Host
             Frames(2);
         }
 
-        /// <summary>A finger drawn across the screen by (dx, dy) pixels: the mouse held and moved, and the gesture's drag.</summary>
-        public void Drag(float dx, float dy)
+        /// <summary>A finger drawn across the screen by (dx, dy) pixels and held a moment: the mouse held and
+        /// moved, the gesture's drag, and pointer down and up to the object it starts on, if one is named.</summary>
+        public void Drag(float dx, float dy, GameObject on = null)
         {
             var from = new Vector3(Screen.width / 2f, Screen.height / 2f);
             var to = from + new Vector3(dx, dy);
+            var data = new PointerEventData(EventSystem.current) { position = from };
             Input.QueueMouseDown(from);
             Frame();
+            if (on != null) ExecuteEvents.ExecuteHierarchy(on, data, ExecuteEvents.pointerDownHandler);
             Input.QueueMouseMove(to);
             IT_Gesture.SendDragging(new DragInfo { delta = new Vector2(dx, dy) });
-            Frame();
+            Frames(5);
             Input.QueueMouseUp(to);
             Frame();
+            if (on != null) ExecuteEvents.ExecuteHierarchy(on, data, ExecuteEvents.pointerUpHandler);
         }
 
         /// <summary>A component's member, or a path of members: print GameManager.heart, GameManager.canvasUI.activeSelf.</summary>

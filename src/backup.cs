@@ -461,6 +461,7 @@ public class ChallengeManager : SingletonMonoBehaviour<ChallengeManager> {
             //デイリーチャレンジの時間は負の値を取らないようにする
             if (restTime < 0) {
                 ResetLimitTime();
+                restTime = SingletonMonoBehaviour<DataManager>.Instance.timeEndDailyChallenge - currentTime;
             }
             //残り時間表示
             System.TimeSpan t = new System.TimeSpan(0, 0, (int)restTime + 1);
