@@ -293,9 +293,7 @@ public class DecoObjInfo : MonoBehaviour
                 timer += Time.deltaTime / 50;
             }
             _Z = Mathf.Sin(Time.time * 1.5f) * 12.0f;
-            // Uses Time.time as the weight, so after the first second the angle follows the target
-            // directly.
-            _angle.z = Mathf.LerpAngle(_angle.z, _Z, Time.time);
+            _angle.z = Mathf.LerpAngle(_angle.z, _Z, timer);
             _seat.transform.localEulerAngles = _angle;
             yield return null;
         }

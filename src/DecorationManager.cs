@@ -779,6 +779,9 @@ public class DecorationManager : SingletonSerializedMonoBehaviour<DecorationMana
 			Debug.LogWarning("Dict内にキーが登録されていません:" + nameEn);
 		} else {
 			dictPlacedObj[nameEn].Remove(_obj);
+			if (dictPlacedObj[nameEn].Count == 0) {
+				dictPlacedObj.Remove(nameEn);
+			}
 		}
 	}
 
