@@ -59,7 +59,8 @@ namespace Tests
         /// <summary>A save whose tutorial is finished (the state every job but the tutorial starts from).</summary>
         public static string FinishedSave(params (string key, object value)[] more)
         {
-            var list = new List<(string, object)> { ("IS_FINISHED_TUTORIAL", 1) };
+            // an old save: the double-heart time it was made with has long passed
+            var list = new List<(string, object)> { ("IS_FINISHED_TUTORIAL", 1), ("TIME_END_DOUBLE_COIN", (Now - 100).ToString()) };
             list.AddRange(more);
             return Save(list.ToArray());
         }
@@ -67,6 +68,7 @@ namespace Tests
         /// <summary>Starts the game on the current save and runs its first frames (the title).</summary>
         public static Session Start()
         {
+            UnityEngine.Random.InitState(7);                     // the same park every run
             var s = Session.Start();
             s.Frames(3);
             // the ad weights come from the stub server

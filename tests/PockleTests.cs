@@ -71,8 +71,8 @@ namespace Tests
             pockle.transform.position = new Vector3(0, -20, 0);
             s.Frames(2);
             Assert.True(pockle.transform.position.y > -1);
-            Assert.True(Play.Get<GameManager>().CheckGroundTag(Physics.RaycastAll(pockle.transform.position + Vector3.up * 5, Vector3.down, 10, 1 << LayerMask.NameToLayer("Ground"))[0].collider.gameObject)
-                || pockle.transform.position.y > 5);
+            var ground = Physics.RaycastAll(pockle.transform.position + Vector3.up * 5, Vector3.down, 10, 1 << LayerMask.NameToLayer("Ground"));
+            Assert.True(pockle.transform.position.y > 5 || ground.Length > 0 && Play.Get<GameManager>().CheckGroundTag(ground[0].collider.gameObject));   // in the air or on open ground
         }
     }
 }
