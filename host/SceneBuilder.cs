@@ -575,6 +575,8 @@ namespace Host
             wingPart.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
             wingPart.transform.SetParent(wing.transform, false);
             Resources.Register("Prefab/Pockle/wing", wing);
+            Resources.Register("Prefab/Pockle/Butterfly/ButterflyTex", Blank("ButterflyTex"));
+            Resources.Register("Prefab/Pockle/Butterfly/ButterflyTexNight", Blank("ButterflyTexNight"));
             foreach (var name in messages.decorationData.nameEn.Skip(1).Select(n => n.ToLower()))
             {
                 Resources.Register("Prefab/Decoration/" + name, Asset(Decoration(name)));

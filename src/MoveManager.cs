@@ -266,7 +266,7 @@ public class MoveManager : SingletonMonoBehaviour<MoveManager>
         RemoveWatchTarget(false);
         // 神より遠い場所から探す
         SingletonSerializedMonoBehaviour<PockleManager>.Instance.SearchFarPockle();
-        var targetObj = SingletonMonoBehaviour<GameManager>.Instance.nearPockle;
+        var targetObj = SingletonMonoBehaviour<GameManager>.Instance.farPockle;
         // Speed is zeroed so the target stays where the jump was aimed during the 5 seconds of
         // turning and flying.
         targetObj.GetComponent<PockleScript>().speed= 0;
