@@ -323,7 +323,12 @@ namespace Host
             decorations.decorationBox = new GameObject("DecorationBox");
             decorations.exceptionMat = new Material((Shader)null) { name = "Exception" };
             decorations.removeAnim = AnimationCurve.Linear(0, 0, 1, 1);
-            decorations.btnComplete = UI("BtnComplete", game.canvasDecoration.transform, typeof(Image), typeof(Button)).GetComponent<Button>();
+            decorations.listView = UI("ListView", game.canvasDecoration.transform, typeof(Image));
+            decorations.deleteView = UI("DeleteView", game.canvasDecoration.transform, typeof(Image));
+            decorations.editView = UI("EditView", game.canvasDecoration.transform, typeof(Image));
+            decorations.deleteView.SetActive(false);
+            decorations.editView.SetActive(false);
+            decorations.btnComplete = UI("BtnComplete", decorations.editView.transform, typeof(Image), typeof(Button)).GetComponent<Button>();
 
             // picture book
             zukan.conditionImages = Enumerable.Range(0, 3).Select(i => UI("ConditionImage" + i, game.popupReleasePockleCondition.transform, typeof(Image)).GetComponent<Image>()).ToArray();
@@ -384,7 +389,10 @@ namespace Host
             ads.loadAdPanel.SetActive(false);
 
             // the log and frame-rate readouts
-            UI("LogDisplay", root, typeof(Text), typeof(LogDisplay)).GetComponent<LogDisplay>().logText = null;
+            var log = UI("LogDisplay", root, typeof(Text), typeof(LogDisplay));
+            log.GetComponent<LogDisplay>().logText = log.GetComponent<Text>();
+            var fps = UI("FPS", root, typeof(Text), typeof(FPS));
+            fps.GetComponent<FPS>().fpsText = fps.GetComponent<Text>();
         }
 
         static void BuildPrefabs(GameManager game, TouchManager touch, PockleManager pockles, DecorationManager decorations,
@@ -497,6 +505,10 @@ namespace Host
             Wire(decorations.btnComplete.gameObject, decorations, nameof(DecorationManager.SetComplete));
             Wire(decorations.popupPurchaseBtnText.transform.parent.gameObject, decorations, nameof(DecorationManager.PurchaseItem));
             Wire(magic.popupPurchaseBtnText.transform.parent.gameObject, magic, nameof(MagicManager.PurchaseItem));
+            var sound = Object.FindObjectOfType<SoundManager>();
+            sound.bgmSlider.onValueChanged.AddPersistentCall(sound, nameof(SoundManager.ChangeVolumeBGM), sound.bgmSlider);
+            sound.seSlider.onValueChanged.AddPersistentCall(sound, nameof(SoundManager.ChangeVolumeSE), sound.seSlider);
+            game.notificationSettingToggle.onValueChanged.AddPersistentCall(game, nameof(GameManager.ChangeNotificationSetting), game.notificationSettingToggle);
         }
 
         /// <summary>A creature model: PockleScript (or the book's script), CharacterController, Animator,

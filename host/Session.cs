@@ -31,6 +31,8 @@ namespace Host
                 typeof(IT_Gesture).GetField(e, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)?.SetValue(null, null);
             EventSystem.pointerTargets.Clear();
             Time.timeScale = 1;
+            Screen.SetResolution(750, 1334, true);           // the device's own size at launch
+            Application.targetFrameRate = -1;
             PlayerPrefs.Load();
             SceneBuilder.Build();
             return new Session { RealTime = realTime };
