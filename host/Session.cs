@@ -30,6 +30,7 @@ namespace Host
             foreach (var e in new[] { "onDraggingE", "onPinchE" })
                 typeof(IT_Gesture).GetField(e, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)?.SetValue(null, null);
             EventSystem.pointerTargets.Clear();
+            GoogleMobileAds.Api.MobileAds.Reset();
             Time.timeScale = 1;
             Screen.SetResolution(750, 1334, true);           // the device's own size at launch
             Application.targetFrameRate = -1;
@@ -141,6 +142,7 @@ namespace Host
             if (go.transform is RectTransform)
             {
                 EventSystem.pointerTargets.Clear();
+            GoogleMobileAds.Api.MobileAds.Reset();
                 EventSystem.pointerTargets.Add(go);
                 var data = new PointerEventData(EventSystem.current) { position = new Vector2(Screen.width / 2f, Screen.height / 2f) };
                 Input.QueueMouseDown(data.position);
@@ -152,6 +154,7 @@ namespace Host
                 ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
                 Frame();
                 EventSystem.pointerTargets.Clear();
+            GoogleMobileAds.Api.MobileAds.Reset();
                 return;
             }
             var col = go.GetComponent<Collider>();

@@ -531,7 +531,7 @@ public class InAppPurchase : MonoBehaviour, IStoreListener
         SingletonMonoBehaviour<GameManager>.Instance.PopUpText("購入完了！", "金のハートを" + _totalValue + "pt追加しました！");
 
         //購入数を記録
-        PlayerPrefs.SetInt("GOLD_HEART_PURCHASED", PlayerPrefs.GetInt("GOLD_HEART_PURCHASED") + _totalValue * 10);
+        PlayerPrefs.SetInt("GOLD_HEART_PURCHASED", PlayerPrefs.GetInt("GOLD_HEART_PURCHASED") + _totalValue);
 
         // Unity Analyticsにも記録
         string analyticsStr = SingletonMonoBehaviour<DebugManager>.Instance.isDebug ? "DEBUG_" : string.Empty;

@@ -287,7 +287,7 @@ public class PockleScript : MonoBehaviour {
 			SingletonMonoBehaviour<GameManager>.Instance.UpdatePockleValue();
 			SingletonSerializedMonoBehaviour<PockleManager>.Instance.SearchNearPockle();
 			//今飛去ってるおじぽっくるがいくつあるか更新
-			PlayerPrefs.SetInt("REST_POCKLE_VALUE", PlayerPrefs.GetInt("REST_POCKLE_VALUE") - 1);
+			if(!isVideoPockle) PlayerPrefs.SetInt("REST_POCKLE_VALUE", PlayerPrefs.GetInt("REST_POCKLE_VALUE") - 1);
 			SingletonMonoBehaviour<ZukanManager>.Instance.CheckExistRankUpPockle();
 			// When the last non-video creature leaves, the full-refill time becomes now plus
 			// interval times the level's maximum. For example, an interval of 600 and a maximum of

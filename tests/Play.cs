@@ -59,8 +59,10 @@ namespace Tests
         /// <summary>A save whose tutorial is finished (the state every job but the tutorial starts from).</summary>
         public static string FinishedSave(params (string key, object value)[] more)
         {
-            // an old save: the double-heart time it was made with has long passed
-            var list = new List<(string, object)> { ("IS_FINISHED_TUTORIAL", 1), ("TIME_END_DOUBLE_COIN", (Now - 100).ToString()) };
+            // an old save: the boosts and locks it was made with have long passed
+            var past = (Now - 100).ToString();
+            var list = new List<(string, object)> { ("IS_FINISHED_TUTORIAL", 1), ("TIME_END_DOUBLE_COIN", past), ("TIME_END_DECO_LOCK", past),
+                ("TIME_END_TICKET_LOCK", past), ("TIME_END_RELEASE_CONDITION_LOCK", past) };
             list.AddRange(more);
             return Save(list.ToArray());
         }
