@@ -26,7 +26,10 @@ namespace Host
         public static Session Start(bool realTime = false)
         {
             EngineLoop.Reset();
-            typeof(DataManager).GetField("created", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            // the game's private state starts empty in a new process (DataManager.created, the store's controller); its string constants stay
+            foreach (var type in typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+                foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => !f.IsLiteral && !f.IsInitOnly && f.FieldType != typeof(string) && !f.Name.Contains("<")))
+                    f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
             foreach (var e in new[] { "onDraggingE", "onPinchE" })
                 typeof(IT_Gesture).GetField(e, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)?.SetValue(null, null);
             EventSystem.pointerTargets.Clear();
