@@ -374,7 +374,21 @@ namespace Host
 
             screenshot.Buttons = Enumerable.Range(0, 2).Select(i => UI("ShotButton" + i, game.canvasScreenShot.transform, typeof(Image), typeof(Button))).ToArray();
             web.referenceRect = (RectTransform)UI("WebViewRect", game.canvasWebView.transform).transform;
-            debug.debubActiveObjs = new GameObject[0];
+            // the debug panel: sliders (each with its currentText), a toggle, and a switch per part of the park
+            var panel = UI("DebugPanel", root, typeof(Image));
+            debug.debubActiveObjs = new[] { panel };
+            foreach (var (name, min, max, method) in new[] { ("FovSlider", 20f, 100f, "ChangeFov"), ("FpsSlider", 0f, 10f, "ChangeFPS"), ("TimeSlider", 0f, 1439f, "ChangeTime"),
+                ("WeatherSlider", 0f, 1439f, "ChangeWether"), ("FarSlider", 100f, 3000f, "ChangeCameraFar"), ("PockleSlider", 1f, 1f, "SelectPockle") })
+            {
+                var slider = UI(name, panel.transform, typeof(Slider)).GetComponent<Slider>();
+                UI("currentText", slider.transform, typeof(Text));
+                slider.minValue = min; slider.maxValue = max; slider.value = min;
+                slider.onValueChanged.AddPersistentCall(debug, method, slider);
+            }
+            var fx = UI("FxProToggle", panel.transform, typeof(Toggle)).GetComponent<Toggle>();
+            fx.onValueChanged.AddPersistentCall(debug, nameof(DebugManager.ChangeFxPro), fx);
+            debug.Contentbox = UI("DebugContent", panel.transform);
+            debug.parkModel = GameObject.Find("Park");
 
             // the title's news banner
             var banner = UI("TitleNews", game.canvasTitle.transform, typeof(RawImage), typeof(WebImageTexture));
@@ -474,7 +488,8 @@ namespace Host
             var delete = Asset(UI("DeleteUnit", null, typeof(Image), typeof(Button), typeof(DeleteBtnInfo)));
             decorations.deleteUnitPrefab = delete;
 
-            var debugBtn = Asset(UI("DebugActiveBtn", null, typeof(Image), typeof(Button)));
+            var debugBtn = Asset(UI("DebugActiveBtn", null, typeof(Image)));
+            UI("Text", UI("Background", UI("Toggle", debugBtn.transform, typeof(Toggle)).transform, typeof(Image)).transform, typeof(Text));
             Object.FindObjectOfType<DebugManager>().activeBtnPrefab = debugBtn;
             var ruby = Asset(UI("Ruby", null, typeof(Text)));
             messages.rubyPrefab = ruby;

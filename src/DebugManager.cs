@@ -43,6 +43,7 @@ public class DebugManager : SingletonMonoBehaviour<DebugManager> {
     public void LevelUp() {
         // GetInt returns 0 when the key is missing, so the first level-up saves 1.
         PlayerPrefs.SetInt("LEVEL", PlayerPrefs.GetInt("LEVEL") + 1);
+        SingletonMonoBehaviour<GameManager>.Instance.level = PlayerPrefs.GetInt("LEVEL");
         SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SingletonMonoBehaviour<SoundManager>.Instance.SE_levelUp);
     }
 
@@ -78,13 +79,18 @@ public class DebugManager : SingletonMonoBehaviour<DebugManager> {
             GameObject pos = info.pocklePos[i].posObj;
 
             // ポケの親子付け
+            info.belongPockle = pockle;
             pockle.transform.SetParent(pos.transform);
             // ポケの位置を飾りの子オブジェクトの位置と回転に移動させる
             pockle.transform.SetPositionAndRotation(pos.transform.position, pos.transform.rotation);
 
             // シェイク
             switch (name) {
-                case "balloon":
+                case "balloonred":
+                case "balloonblue":
+                case "balloonyellow":
+                case "balloongreen":
+                case "balloonpink":
                     StartCoroutine(info.Balloon());
                     break;
                 case "blanco":

@@ -38,6 +38,9 @@ public class LevelDisignChecker : SingletonSerializedMonoBehaviour<LevelDisignCh
 
         int pockleNum = MessageManager.Instance.pockleData.nameEn.Length;
         pockleInfo = new PockleInfo[pockleNum];
+        for (int i = 0; i < pockleNum; i++) {
+            pockleInfo[i] = new PockleInfo();
+        }
 
         dictHasValue.Clear();
         dictDecoNum.Clear();
