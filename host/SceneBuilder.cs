@@ -102,7 +102,11 @@ namespace Host
             pockles.godPosCamera = new GameObject("GodPosCamera");
             pockles.godPosCamera.transform.SetParent(rig.transform, false);
             pockles.godPosCamera.transform.localPosition = new Vector3(-0.5f, -0.2f, 0.7f);
-            game.UICamera = null;
+            // the UI's camera: orthographic, one unit a pixel, in front of the canvases at z 0
+            game.UICamera = new GameObject("UICamera", typeof(Camera)).GetComponent<Camera>();
+            game.UICamera.orthographic = true;
+            game.UICamera.orthographicSize = Screen.height / 2f;
+            game.UICamera.transform.position = new Vector3(0, 0, -100);
 
             // ---- the park ----
             BuildPark(game, touch, pockles, tutorial, weather);
@@ -211,6 +215,18 @@ namespace Host
             weather.sun = new GameObject("Sun", typeof(MeshRenderer));
             weather.sun.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
             weather.snow = new GameObject("Snow", typeof(ParticleSystem));
+
+            var water = new GameObject("Ocean", typeof(MeshRenderer), typeof(UVScroll));
+            water.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = "Ocean" };
+            var glass = new GameObject("FountainGlass", typeof(MeshRenderer), typeof(ScrollTextureRefraction));
+            glass.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = "Refraction" };
+            new GameObject("Windmill", typeof(RotateObj)).GetComponent<RotateObj>()._rotation = new Vector3(0, 0, 1);
+            var shadows = new GameObject("CloudShadows", typeof(ShadowMoving)).GetComponent<ShadowMoving>();
+            shadows.shadows = Enumerable.Range(0, 2).Select(i => new GameObject("Shadow" + i)).ToArray();
+            shadows.startPos = new[] { new Vector3(20, 0, 20), new Vector3(-20, 0, 40) };
+            shadows.rand = new[] { 0.3f, 7.1f };
+            shadows.xValue = new float[2];
+            shadows.zValue = new float[2];
 
             var pin = new GameObject("Pin", typeof(Projector));
             pin.GetComponent<Projector>().material = new Material((Shader)null);
@@ -402,6 +418,16 @@ namespace Host
             ads.loadAdPanel = UI("LoadAdPanel", root, typeof(Image));
             ads.loadAdPanel.SetActive(false);
 
+            // the scene's small components
+            tutorial.highlightObjs[0].AddComponent<ButtonOffset>();
+            UI("TouchIcon", game.canvasTitle.transform, typeof(Image), typeof(BlinkImage));
+            UI("RainbowFrame", game.canvasLevelUp.transform, typeof(Image), typeof(RainbowColor));
+            game.canvasUI.AddComponent<SafeAreaBounds>();
+            UI("ShopFrame", game.canvasShop.transform, typeof(Image), typeof(ShopFrameScript));
+            UI("LoadingIcon", ads.loadAdPanel.transform, typeof(Image), typeof(RatateLoading));
+            var ruby = UI("RubyText", messages.messagePanel.transform, typeof(Text), typeof(RubyScript));
+            ruby.GetComponent<Text>().fontSize = 30;
+
             // the log and frame-rate readouts
             var log = UI("LogDisplay", root, typeof(Text), typeof(LogDisplay));
             log.GetComponent<LogDisplay>().logText = log.GetComponent<Text>();
@@ -413,7 +439,7 @@ namespace Host
             ZukanManager zukan, ChallengeManager challenge, MessageManager messages, AdManager ads)
         {
             pockles.pocklePrefab = Asset(Pockle("Pockle", typeof(PockleScript)));
-            var balloon = Asset(new GameObject("Balloon", typeof(MeshRenderer)));
+            var balloon = Asset(new GameObject("Balloon", typeof(MeshRenderer), typeof(BalloonSize)));
             pockles.pocklePrefab.GetComponent<PockleScript>().balloonModel = balloon;
             pockles.zukanPocklePrefab = Asset(Pockle("ZukanPockle", typeof(ZukanPockleScript), typeof(DragRotatePockle)));
             zukan.detailPockle = Pockle("DetailPockle", typeof(ZukanPockleScript), typeof(DragRotatePockle));

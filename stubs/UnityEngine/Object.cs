@@ -174,7 +174,7 @@ namespace UnityEngine
 
         static bool Serialized(FieldInfo f)
         {
-            if (f.IsNotSerialized || f.IsInitOnly || f.IsLiteral) return false;
+            if (f.IsNotSerialized || f.IsLiteral || f.IsInitOnly && !IsEngineType(f.DeclaringType)) return false;
             if (f.DeclaringType == typeof(Object) || f.DeclaringType == typeof(Component)) return false;
             if (IsEngineType(f.DeclaringType)) return true;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
@@ -195,6 +195,12 @@ namespace UnityEngine
             {
                 var copy = (Array)a.Clone();
                 for (int i = 0; i < a.Length; i++) copy.SetValue(CopyValue(a.GetValue(i), map), i);
+                return copy;
+            }
+            if (v is IDictionary dict && t.IsGenericType)
+            {
+                var copy = (IDictionary)Activator.CreateInstance(t);
+                foreach (DictionaryEntry e in dict) copy[CopyValue(e.Key, map)] = CopyValue(e.Value, map);
                 return copy;
             }
             if (v is IList list && t.IsGenericType)
