@@ -5,23 +5,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>Runs SDK callbacks on a later frame, after Update, as the SDK's do.</summary>
-internal static class AdfurikunLater
-{
-    public static void Frames(int frames, Action action)
-    {
-        int due = Time.frameCount + frames;
-        Action hook = null;
-        hook = () =>
-        {
-            if (Time.frameCount < due) return;
-            EngineLoop.afterUpdate -= hook;
-            try { action(); } catch (Exception e) { Debug.LogException(e); }
-        };
-        EngineLoop.afterUpdate += hook;
-    }
-}
-
 /// <summary>The reward video: prepares on the frame after it is enabled (onPrepareSuccess);
 /// playMovieReward plays it: onStartPlaying, onFinishPlaying, onCloseAd on the next three frames,
 /// then the next video prepares.</summary>
@@ -53,7 +36,7 @@ public class AdfurikunMovieRewardUtility : MonoBehaviour
     {
         if (preparing) return;
         preparing = true;
-        AdfurikunLater.Frames(1, () =>
+        EngineLoop.Later(1, () =>
         {
             preparing = false;
             if (!this) return;
@@ -66,19 +49,19 @@ public class AdfurikunMovieRewardUtility : MonoBehaviour
 
     public void playMovieReward()
     {
-        if (!isPreparedMovieReward()) { AdfurikunLater.Frames(1, () => { if (this) onNotPrepared?.Invoke(appID); }); return; }
+        if (!isPreparedMovieReward()) { EngineLoop.Later(1, () => { if (this) onNotPrepared?.Invoke(appID); }); return; }
         prepared = false;
         string key = adnetworkKey;
         if (failShow)
         {
-            AdfurikunLater.Frames(1, () => { if (this) onFailedPlaying?.Invoke(appID, key); });
-            AdfurikunLater.Frames(1, () => { if (this) Prepare(); });
+            EngineLoop.Later(1, () => { if (this) onFailedPlaying?.Invoke(appID, key); });
+            EngineLoop.Later(1, () => { if (this) Prepare(); });
             return;
         }
-        AdfurikunLater.Frames(1, () => { if (this) onStartPlaying?.Invoke(appID, key); });
-        AdfurikunLater.Frames(2, () => { if (this) onFinishPlaying?.Invoke(appID, key); });
-        AdfurikunLater.Frames(3, () => { if (this) onCloseAd?.Invoke(appID, key); });
-        AdfurikunLater.Frames(3, () => { if (this) Prepare(); });
+        EngineLoop.Later(1, () => { if (this) onStartPlaying?.Invoke(appID, key); });
+        EngineLoop.Later(2, () => { if (this) onFinishPlaying?.Invoke(appID, key); });
+        EngineLoop.Later(3, () => { if (this) onCloseAd?.Invoke(appID, key); });
+        EngineLoop.Later(3, () => { if (this) Prepare(); });
     }
 }
 
@@ -115,7 +98,7 @@ public class AdfurikunMovieNativeAdViewUtility : MonoBehaviour
     public void loadMovieNativeAdView()
     {
         bool fail = failLoad || !isInitialized;
-        AdfurikunLater.Frames(1, () =>
+        EngineLoop.Later(1, () =>
         {
             if (!this) return;
             if (fail) { isLoaded = false; onLoadError?.Invoke(appID, isInitialized ? "NO_AD" : "NOT_INITIALIZED"); return; }
@@ -131,9 +114,9 @@ public class AdfurikunMovieNativeAdViewUtility : MonoBehaviour
         if (!isLoaded) return;
         isVisible = true;
         isPaused = false;
-        if (failShow) { AdfurikunLater.Frames(1, () => { if (this) onPlayError?.Invoke(appID, "PLAY_ERROR"); }); return; }
-        AdfurikunLater.Frames(1, () => { if (this && isVisible && !isPaused) onPlayStart?.Invoke(appID); });
-        AdfurikunLater.Frames(2, () => { if (this && isVisible && !isPaused) onPlayFinish?.Invoke(appID, true); });
+        if (failShow) { EngineLoop.Later(1, () => { if (this) onPlayError?.Invoke(appID, "PLAY_ERROR"); }); return; }
+        EngineLoop.Later(1, () => { if (this && isVisible && !isPaused) onPlayStart?.Invoke(appID); });
+        EngineLoop.Later(2, () => { if (this && isVisible && !isPaused) onPlayFinish?.Invoke(appID, true); });
     }
 
     public void hideMovieNativeAdView() => isVisible = false;

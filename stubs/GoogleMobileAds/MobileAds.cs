@@ -10,23 +10,6 @@ using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
-    /// <summary>Runs SDK callbacks on a later frame, after Update, as the SDK's do.</summary>
-    internal static class AdsLater
-    {
-        public static void Frames(int frames, Action action)
-        {
-            int due = Time.frameCount + frames;
-            Action hook = null;
-            hook = () =>
-            {
-                if (Time.frameCount < due) return;
-                EngineLoop.afterUpdate -= hook;
-                try { action(); } catch (Exception e) { Debug.LogException(e); }
-            };
-            EngineLoop.afterUpdate += hook;
-        }
-    }
-
     public static class MobileAds
     {
         /// <summary>TEST-ONLY switch, set by a test's own call and nothing else: while true every
@@ -107,7 +90,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request)
         {
             bool fail = MobileAds.failLoad;
-            AdsLater.Frames(1, () =>
+            EngineLoop.Later(1, () =>
             {
                 if (isDestroyed) return;
                 if (fail) { OnAdFailedToLoad?.Invoke(this, MobileAds.NoFill()); return; }
@@ -141,7 +124,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request)
         {
             bool fail = MobileAds.failLoad;
-            AdsLater.Frames(1, () =>
+            EngineLoop.Later(1, () =>
             {
                 if (destroyed) return;
                 if (fail) { OnAdFailedToLoad?.Invoke(this, MobileAds.NoFill()); return; }
@@ -154,8 +137,8 @@ namespace GoogleMobileAds.Api
         {
             if (!loaded || destroyed) { Debug.Log("Interstitial is not ready to be shown."); return; }
             loaded = false;
-            AdsLater.Frames(1, () => OnAdOpening?.Invoke(this, EventArgs.Empty));
-            AdsLater.Frames(2, () => OnAdClosed?.Invoke(this, EventArgs.Empty));
+            EngineLoop.Later(1, () => OnAdOpening?.Invoke(this, EventArgs.Empty));
+            EngineLoop.Later(2, () => OnAdClosed?.Invoke(this, EventArgs.Empty));
         }
 
         public void Destroy() { destroyed = true; loaded = false; }
@@ -182,7 +165,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request, string adUnitId)
         {
             bool fail = MobileAds.failLoad;
-            AdsLater.Frames(1, () =>
+            EngineLoop.Later(1, () =>
             {
                 if (fail) { OnAdFailedToLoad?.Invoke(this, MobileAds.NoFill()); return; }
                 loaded = true;
@@ -194,10 +177,10 @@ namespace GoogleMobileAds.Api
         {
             if (!loaded) { Debug.Log("Rewarded video is not ready to be shown."); return; }
             loaded = false;
-            AdsLater.Frames(1, () => OnAdOpening?.Invoke(this, EventArgs.Empty));
-            AdsLater.Frames(1, () => OnAdStarted?.Invoke(this, EventArgs.Empty));
-            AdsLater.Frames(2, () => OnAdRewarded?.Invoke(this, new Reward { Type = "Reward", Amount = 1 }));
-            AdsLater.Frames(2, () => OnAdClosed?.Invoke(this, EventArgs.Empty));
+            EngineLoop.Later(1, () => OnAdOpening?.Invoke(this, EventArgs.Empty));
+            EngineLoop.Later(1, () => OnAdStarted?.Invoke(this, EventArgs.Empty));
+            EngineLoop.Later(2, () => OnAdRewarded?.Invoke(this, new Reward { Type = "Reward", Amount = 1 }));
+            EngineLoop.Later(2, () => OnAdClosed?.Invoke(this, EventArgs.Empty));
         }
     }
 }

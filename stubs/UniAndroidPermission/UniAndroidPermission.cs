@@ -19,12 +19,6 @@ public static class UniAndroidPermission
     public static void RequestPermission(AndroidPermission permission, Action onAllow = null, Action onDeny = null, Action onDenyAndNeverAskAgain = null)
     {
         requests.Add(permission);
-        Action answer = null;
-        answer = () =>
-        {
-            EngineLoop.afterUpdate -= answer;
-            if (granted) onAllow?.Invoke(); else onDeny?.Invoke();
-        };
-        EngineLoop.afterUpdate += answer;
+        EngineLoop.Later(0, () => { if (granted) onAllow?.Invoke(); else onDeny?.Invoke(); });
     }
 }

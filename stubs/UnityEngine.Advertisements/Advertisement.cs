@@ -29,21 +29,8 @@ namespace UnityEngine.Advertisements
         public static void Show(string placementId, ShowOptions showOptions)
         {
             var callback = showOptions?.resultCallback;
-            if (failLoad || failShow) Later(1, () => callback?.Invoke(ShowResult.Failed));
-            else Later(2, () => callback?.Invoke(ShowResult.Finished));
-        }
-
-        static void Later(int frames, Action action)
-        {
-            int due = Time.frameCount + frames;
-            Action hook = null;
-            hook = () =>
-            {
-                if (Time.frameCount < due) return;
-                EngineLoop.afterUpdate -= hook;
-                try { action(); } catch (Exception e) { Debug.LogException(e); }
-            };
-            EngineLoop.afterUpdate += hook;
+            if (failLoad || failShow) EngineLoop.Later(1, () => callback?.Invoke(ShowResult.Failed));
+            else EngineLoop.Later(2, () => callback?.Invoke(ShowResult.Finished));
         }
     }
 }

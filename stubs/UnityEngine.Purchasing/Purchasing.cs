@@ -35,19 +35,6 @@ namespace UnityEngine.Purchasing
 
         /// <summary>TEST-ONLY: a fresh process: unpaid again, record cleared.</summary>
         public static void Reset() { purchaseApproved = false; purchasesInitiated.Clear(); }
-
-        internal static void Later(Action action)
-        {
-            int due = Time.frameCount + 1;
-            Action hook = null;
-            hook = () =>
-            {
-                if (Time.frameCount < due) return;
-                EngineLoop.afterUpdate -= hook;
-                try { action(); } catch (Exception e) { Debug.LogException(e); }
-            };
-            EngineLoop.afterUpdate += hook;
-        }
     }
 
     public enum ProductType { Consumable, NonConsumable, Subscription }
@@ -174,7 +161,7 @@ namespace UnityEngine.Purchasing
             var products = builder.products.Select((p, i) => new Product(
                 new ProductDefinition(p.id, p.ids?.For(store) ?? p.id, p.type),
                 new ProductMetadata("¥" + (120 * (i + 1))))).ToArray();
-            StandInStore.Later(() =>
+            EngineLoop.Later(1, () =>
             {
                 if (products.Length == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
                 else listener.OnInitialized(new Controller(listener, new ProductCollection(products)), new Extensions());
@@ -192,11 +179,11 @@ namespace UnityEngine.Purchasing
             {
                 if (product == null) { Debug.LogError("InitiatePurchase: product is null"); return; }
                 StandInStore.purchasesInitiated.Add(product.definition.id);
-                if (!product.availableToPurchase || !products.all.Contains(product)) { StandInStore.Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable)); return; }
-                if (purchaseInProgress) { StandInStore.Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending)); return; }
+                if (!product.availableToPurchase || !products.all.Contains(product)) { EngineLoop.Later(1, () => listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable)); return; }
+                if (purchaseInProgress) { EngineLoop.Later(1, () => listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending)); return; }
                 purchaseInProgress = true;
                 bool paid = StandInStore.purchaseApproved;
-                StandInStore.Later(() =>
+                EngineLoop.Later(1, () =>
                 {
                     purchaseInProgress = false;
                     if (!paid) { listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined); return; }
@@ -211,7 +198,7 @@ namespace UnityEngine.Purchasing
         class Extensions : IExtensionProvider, IAppleExtensions
         {
             public T GetExtension<T>() where T : IStoreExtension => this is T t ? t : default;
-            public void RestoreTransactions(Action<bool> callback) => StandInStore.Later(() => callback?.Invoke(false));
+            public void RestoreTransactions(Action<bool> callback) => EngineLoop.Later(1, () => callback?.Invoke(false));
         }
     }
 }
