@@ -60,15 +60,6 @@ namespace UnityEngine
     }
 
     public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, D = 100, S = 115, W = 119, Mouse0 = 323, Mouse1 = 324 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
-    public struct Touch
-    {
-        public int fingerId;
-        public Vector2 position, deltaPosition;
-        public TouchPhase phase;
-        public int tapCount;
-    }
 
     /// <summary>Input state; the host sets it between frames through the internal methods.</summary>
     public static class Input
@@ -89,7 +80,6 @@ namespace UnityEngine
         public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0;
         public static float GetAxisRaw(string name) => GetAxis(name);
         public static int touchCount => held || up ? 1 : 0;
-        public static Touch GetTouch(int i) => new Touch { position = mouse, phase = down ? TouchPhase.Began : up ? TouchPhase.Ended : TouchPhase.Moved };
         public static bool touchSupported => true;
         public static bool multiTouchEnabled { get; set; }
 

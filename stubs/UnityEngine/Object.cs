@@ -11,7 +11,6 @@ namespace UnityEngine
 {
     public enum HideFlags { None = 0, HideAndDontSave = 61 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public class Object
     {
@@ -285,13 +284,6 @@ namespace UnityEngine
                 else AttachComponent((Component)Cloner.CreateInstance(t));
             }
             EngineLoop.Register(this);
-        }
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString(), typeof(MeshFilter), typeof(MeshRenderer));
-            if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>(); else go.AddComponent<BoxCollider>();
-            return go;
         }
 
         internal void ReplaceTransform(Transform t)

@@ -119,12 +119,6 @@ namespace UnityEngine
         internal override bool Intersect(Ray ray, out float distance, out Vector3 normal) => IntersectBox(ray, new Bounds(center, size), out distance, out normal);
     }
 
-    public class MeshCollider : BoxCollider
-    {
-        public Mesh sharedMesh;
-        public bool convex;
-    }
-
     public class SphereCollider : Collider
     {
         public Vector3 center;
@@ -132,16 +126,6 @@ namespace UnityEngine
         float WorldRadius { get { var s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
         public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * WorldRadius * 2);
         internal override bool Intersect(Ray ray, out float distance, out Vector3 normal) => IntersectSphere(ray, transform.TransformPoint(center), WorldRadius, out distance, out normal);
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f, height = 2f;
-        public int direction = 1;
-        Vector3 Size => new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2);
-        public override Bounds bounds => LocalBoxBounds(new Bounds(center, Size));
-        internal override bool Intersect(Ray ray, out float distance, out Vector3 normal) => IntersectBox(ray, new Bounds(center, Size), out distance, out normal);
     }
 
     public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
@@ -180,7 +164,6 @@ namespace UnityEngine
             velocity = Time.deltaTime > 0 ? (target - start) / Time.deltaTime : Vector3.zero;
             return flags;
         }
-        public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime + Physics.gravity * Time.deltaTime); return isGrounded; }
     }
 
     public class PhysicMaterial : Object { }

@@ -238,14 +238,6 @@ namespace UnityEngine
         }
     }
 
-    public class RenderTexture : Texture
-    {
-        public static RenderTexture active { get; set; }
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
-        public static RenderTexture GetTemporary(int width, int height) => new RenderTexture(width, height, 0);
-        public static RenderTexture GetTemporary(int width, int height, int depth) => new RenderTexture(width, height, depth);
-        public static void ReleaseTemporary(RenderTexture t) { }
-    }
 
     public class Sprite : Object
     {
@@ -312,9 +304,6 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; public Transform rootBone; }
-    public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; public bool flipX, flipY; }
-    public class LineRenderer : Renderer { public int positionCount; public void SetPosition(int i, Vector3 p) { } }
-    public class TrailRenderer : Renderer { public float time; public void Clear() { } }
 
     public enum LightType { Spot, Directional, Point, Area }
     public enum LightShadows { None, Hard, Soft }
@@ -344,9 +333,6 @@ namespace UnityEngine
         public void RecalculateBounds() { }
     }
 
-    public class Skybox : Behaviour { public Material material; }
-    public class Flare : Object { }
-    public class LensFlare : Behaviour { public float brightness = 1; public Color color = Color.white; public Flare flare; }
 
     // ---- camera ----
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
@@ -359,7 +345,6 @@ namespace UnityEngine
         public int cullingMask = -1;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public RenderTexture targetTexture;
         public bool allowHDR, allowMSAA;
         public Rect rect = new Rect(0, 0, 1, 1);
 
@@ -399,10 +384,6 @@ namespace UnityEngine
         public Ray ViewportPointToRay(Vector3 v) => ScreenPointToRay(new Vector3(v.x * Screen.width, v.y * Screen.height, 0));
     }
 
-    public static class ScreenCapture
-    {
-        public static Texture2D CaptureScreenshotAsTexture() { var t = new Texture2D(Screen.width, Screen.height); t.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0); return t; }
-    }
 
     // ---- sound ----
     public class AudioClip : Object
@@ -505,11 +486,4 @@ namespace UnityEngine
     }
     public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
 
-    public class Animation : Behaviour
-    {
-        public bool isPlaying { get; private set; }
-        public bool Play() { isPlaying = true; return true; }
-        public bool Play(string name) { isPlaying = true; return true; }
-        public void Stop() { isPlaying = false; }
-    }
 }
