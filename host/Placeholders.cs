@@ -1,6 +1,6 @@
 // The inspector's part: every serialized field of the scene's scripts that the scene builder left
 // empty gets a blank placeholder of its type (a UI object with its component, a material, a sprite,
-// a clip, an empty array), as a scene file would have filled it.
+// a clip, an empty array, an empty string), as a scene file would have filled it.
 using System;
 using System.Collections;
 using System.Linq;
@@ -47,6 +47,11 @@ namespace Host
                     if (typeof(IList).IsAssignableFrom(f.FieldType) && f.FieldType.IsGenericType)
                     {
                         if (value == null) f.SetValue(script, Activator.CreateInstance(f.FieldType));
+                        continue;
+                    }
+                    if (f.FieldType == typeof(string))
+                    {
+                        if (value == null) f.SetValue(script, "");          // the engine never serializes a null string
                         continue;
                     }
                     if (f.FieldType == typeof(AnimationCurve))

@@ -1,6 +1,6 @@
 // The start: does the engine's part and no more. Builds the scene "Main", runs the player loop in
 // real time, and reads typed lines from standard input as the player's input:
-//   call <Component> <Method> [arg]   click <object>   tap <object>   drag <dx> <dy>   pinch <delta>
+//   call <Component> <Method> [arg]   click <object>   tap <object>   drag <dx> <dy>   slide <slider> <value>   pinch <delta>
 //   key escape   wait <seconds>   pause   resume   print <Component>.<member>   quit
 // Settings: PLAYERPREFS_PATH (the save file), WWW_HOST_MAP (hosts to the stub server).
 using System;
@@ -24,6 +24,7 @@ namespace Host
 
             Console.WriteLine("prefs: " + PlayerPrefs.FilePath);
             var session = Session.Start(realTime: true);
+            session.Frame();                                  // the engine runs the first frame before any input
             reader.Start();
             while (!session.Quit)
             {

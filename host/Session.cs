@@ -145,7 +145,6 @@ namespace Host
             if (go.transform is RectTransform)
             {
                 EventSystem.pointerTargets.Clear();
-            GoogleMobileAds.Api.MobileAds.Reset();
                 EventSystem.pointerTargets.Add(go);
                 var data = new PointerEventData(EventSystem.current) { position = new Vector2(Screen.width / 2f, Screen.height / 2f) };
                 Input.QueueMouseDown(data.position);
@@ -157,7 +156,6 @@ namespace Host
                 ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
                 Frame();
                 EventSystem.pointerTargets.Clear();
-            GoogleMobileAds.Api.MobileAds.Reset();
                 return;
             }
             var col = go.GetComponent<Collider>();

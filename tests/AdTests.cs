@@ -88,6 +88,8 @@ namespace Tests
             s.Execute("call GameManager OpenMenu false");                             // back to an empty park
             s.Wait(0.5f);
             Assert.NotEmpty(BannerView.shown);
+            s.Execute("tap HeartBox");                                                 // a UI tap leaves the ads as they are
+            Assert.NotEmpty(BannerView.shown);
             Assert.Equal(new Vector2(640, -120), Play.Get<GameManager>().radarBase.GetComponent<RectTransform>().anchoredPosition);
             Play.Get<AdManager>().HideBanner();
             s.Frame();
