@@ -283,6 +283,8 @@ namespace Host
             game.popupDecorationShop = Popup("PopupDecorationShop");
             game.popupMagicShop = Popup("PopupMagicShop");
             game.popupGetWaitingBonus = Popup("PopupGetWaitingBonus");
+            UI("GodHeartBtn", game.popupGetWaitingBonus.transform, typeof(Image), typeof(Button));
+            UI("DoubleGodHeartBtn", game.popupGetWaitingBonus.transform, typeof(Image), typeof(Button));
             game.popUpAddVideoPockle = Popup("PopUpAddVideoPockle");
             game.popupNotificationSetting = Popup("PopupNotificationSetting");
             game.popupPerformanceSetting = Popup("PopupPerformanceSetting");
@@ -327,6 +329,7 @@ namespace Host
             tutorial.spotLightWall.SetActive(false);
             tutorial.tutorialPanel = UI("TutorialPanel", root, typeof(Image));
             tutorial.tutorialPanel.SetActive(false);
+            UI("TutorialPanelClose", tutorial.tutorialPanel.transform, typeof(Image), typeof(Button));
 
             // decoration shop: three payment tabs and lists (0 video, 1 hearts, 2 gold hearts)
             decorations.tabs = Enumerable.Range(0, 3).Select(i => UI("DecoTab" + i, game.canvasDecoration.transform, typeof(Image), typeof(Button))).ToArray();
@@ -345,6 +348,7 @@ namespace Host
             decorations.deleteView.SetActive(false);
             decorations.editView.SetActive(false);
             decorations.btnComplete = UI("BtnComplete", decorations.editView.transform, typeof(Image), typeof(Button)).GetComponent<Button>();
+            UI("DeleteModeBtn", decorations.listView.transform, typeof(Image), typeof(Button));
 
             // picture book
             zukan.conditionImages = Enumerable.Range(0, 3).Select(i => UI("ConditionImage" + i, game.popupReleasePockleCondition.transform, typeof(Image)).GetComponent<Image>()).ToArray();
@@ -354,6 +358,9 @@ namespace Host
             zukan.detailNextBtn = UI("DetailNext", game.popupDetailPockle.transform, typeof(Image), typeof(Button));
             zukan.detailPreviousBtn = UI("DetailPrevious", game.popupDetailPockle.transform, typeof(Image), typeof(Button));
             zukan.btnReleaseConditionByVideo = UI("ReleaseByVideo", game.popupReleasePockleCondition.transform, typeof(Image), typeof(Button)).GetComponent<Button>();
+            zukan.btnRankUp = UI("RankUp", game.popupDetailPockle.transform, typeof(Image), typeof(Button));
+            zukan.btnShowReleaseConditionPopup = UI("OpenReleasePockleConditionPopUp", game.popupDetailPockle.transform, typeof(Image), typeof(Button));
+            UI("ReleaseConditionByTicket", game.popupReleasePockleCondition.transform, typeof(Image), typeof(Button));
             zukan.blackMat = new Material((Shader)null) { name = "Black" };
 
             // magic shop: five items
@@ -363,6 +370,7 @@ namespace Host
             magic.itemImageSprites = Enumerable.Range(0, 6).Select(i => BlankSprite("Magic" + i)).ToArray();
             magic.popupPurchaseBtnText = UI("Text", UI("MagicPurchaseBtn", game.popupMagicShop.transform, typeof(Image), typeof(Button)).transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
             magic.magicTicketBtn = UI("MagicTicketBtn", game.canvasMagic.transform, typeof(Image), typeof(Button)).GetComponent<Button>();
+            for (int i = 2; i < 6; i++) UI("MagicItemBtn" + i, game.canvasMagic.transform, typeof(Image), typeof(Button));
             magic.godMat = new Material((Shader)null) { name = "God" };
 
             // daily challenges
@@ -407,7 +415,7 @@ namespace Host
             debug.parkModel = GameObject.Find("Park");
 
             // the title's news banner
-            var banner = UI("TitleNews", game.canvasTitle.transform, typeof(RawImage), typeof(WebImageTexture));
+            var banner = UI("TitleNews", game.canvasTitle.transform, typeof(RawImage), typeof(WebImageTexture), typeof(Button));
             banner.GetComponent<WebImageTexture>()._rawImage = banner.GetComponent<RawImage>();
 
             // ads: the networks' components
@@ -542,10 +550,38 @@ namespace Host
             Wire(tutorial.highlightObjs[0], game, nameof(GameManager.OpenMenu), true);
             Wire(tutorial.highlightObjs[1], game, nameof(GameManager.OpenCanvas), 3);
             Wire(tutorial.highlightObjs[2], game, nameof(GameManager.OpenCanvas), 2);
-            for (int i = 0; i < game.menuTabs.Length; i++) Wire(game.menuTabs[i].gameObject, game, nameof(GameManager.OpenCanvas), i);
+            for (int i = 0; i < 6; i++) Wire(game.menuTabs[i].gameObject, game, nameof(GameManager.OpenCanvas), i);
+            Wire(game.menuTabs[6].gameObject, game, nameof(GameManager.OpenShop));
             Wire(decorations.btnComplete.gameObject, decorations, nameof(DecorationManager.SetComplete));
             Wire(decorations.popupPurchaseBtnText.transform.parent.gameObject, decorations, nameof(DecorationManager.PurchaseItem));
             Wire(magic.popupPurchaseBtnText.transform.parent.gameObject, magic, nameof(MagicManager.PurchaseItem));
+            for (int i = 0; i < magic.tabs.Length; i++) Wire(magic.tabs[i], magic, nameof(MagicManager.ChangeTab), i);
+            Wire(magic.magicTicketBtn.gameObject, magic, nameof(MagicManager.SetShopInfo), 1);
+            for (int i = 2; i < 6; i++) Wire(Session.Find("MagicItemBtn" + i), magic, nameof(MagicManager.SetShopInfo), i);
+            Wire(zukan.detailNextBtn, zukan, nameof(ZukanManager.ChangeNextPockle), true);
+            Wire(zukan.detailPreviousBtn, zukan, nameof(ZukanManager.ChangeNextPockle), false);
+            Wire(zukan.btnRankUp, zukan, nameof(ZukanManager.RankUp));
+            Wire(zukan.btnShowReleaseConditionPopup, zukan, nameof(ZukanManager.OpenReleasePockleConditionPopUp));
+            Wire(zukan.btnReleaseConditionByVideo.gameObject, zukan, nameof(ZukanManager.ReleaseConditionByVideo));
+            Wire(Session.Find("ReleaseConditionByTicket"), zukan, nameof(ZukanManager.ReleaseConditionByTicket));
+            Wire(Session.Find("DeleteModeBtn"), decorations, nameof(DecorationManager.OpenDeleteView));
+            var iap = Object.FindObjectOfType<InAppPurchase>();
+            Wire(iap.purchaseBtns[0].gameObject, iap, nameof(InAppPurchase.PurchaseOjiwarp));
+            Wire(iap.purchaseBtns[1].gameObject, iap, nameof(InAppPurchase.PurchaseRemoveAds));
+            Wire(iap.purchaseBtns[2].gameObject, iap, nameof(InAppPurchase.PurchaseRemoveVideoAds));
+            for (int i = 1; i <= 5; i++)
+            {
+                Wire(iap.purchaseBtns[2 + i].gameObject, iap, nameof(InAppPurchase.PurchaseTicket), i);
+                Wire(iap.purchaseBtns[7 + i].gameObject, iap, nameof(InAppPurchase.PurchaseGoldHeart), i);
+            }
+            var banner = Object.FindObjectOfType<WebImageTexture>();
+            Wire(banner.gameObject, banner, nameof(WebImageTexture.MoveURL));
+            Wire(Session.Find("TutorialPanelClose"), tutorial, nameof(TutorialManager.OpenTutorialPanel), false);
+            var touch = Object.FindObjectOfType<TouchManager>();
+            Wire(Session.Find("GodHeartBtn"), touch, nameof(TouchManager.GetGodHeart), false);
+            Wire(Session.Find("DoubleGodHeartBtn"), touch, nameof(TouchManager.WatchVideoForDoubleGodHeart));
+            game.fpsToggle.GetComponent<Toggle>().onValueChanged.AddPersistentCall(game, nameof(GameManager.ChangeFPS));
+            game.resolutionToggle.GetComponent<Toggle>().onValueChanged.AddPersistentCall(game, nameof(GameManager.ChangeResolution));
             var sound = Object.FindObjectOfType<SoundManager>();
             sound.bgmSlider.onValueChanged.AddPersistentCall(sound, nameof(SoundManager.ChangeVolumeBGM), sound.bgmSlider);
             sound.seSlider.onValueChanged.AddPersistentCall(sound, nameof(SoundManager.ChangeVolumeSE), sound.seSlider);

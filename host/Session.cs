@@ -93,6 +93,7 @@ namespace Host
                 case "click": Click(Find(string.Join(" ", parts.Skip(1))) ?? throw new ArgumentException("no object " + parts[1])); Frame(); return null;
                 case "tap": Tap(Find(string.Join(" ", parts.Skip(1))) ?? throw new ArgumentException("no object " + parts[1])); return null;
                 case "drag": Drag(Float(parts[1]), Float(parts[2]), parts.Length > 3 ? Find(parts[3]) : null); return null;
+                case "slide": (Find(parts[1]) ?? throw new ArgumentException("no object " + parts[1])).GetComponent<Slider>().value = Float(parts[2]); Frame(); return null;
                 case "pinch": IT_Gesture.SendPinch(new PinchInfo { magnitude = Float(parts[1]) }); Frame(); return null;
                 case "key": if (parts[1] == "escape") { Input.QueueKey(KeyCode.Escape); Frame(); } return null;
                 case "wait": Wait(Float(parts[1])); return null;

@@ -21,13 +21,13 @@ namespace Tests
             Assert.True(Play.Get<GameManager>().popupDetailPockle.activeSelf);
             Assert.Equal("No.01", zukan.detailNumText.text);
             Assert.True(zukan.btnRankUp.activeSelf);
-            s.Execute("call ZukanManager RankUp");
+            s.Execute("click RankUp");
             Assert.Equal(1, PlayerPrefsEx.GetDictionary("DICT_POCKLE_RANK")["Haramaki"]);
             Assert.False(zukan.btnRankUp.activeSelf);
             Assert.Equal("30 + 10", zukan.detailHeartValueText.text);
             s.Execute("drag -300 0 DetailPockle");                          // held: the model turns
             Assert.True(zukan.detailPockle.transform.eulerAngles.y > 190);
-            s.Execute("call ZukanManager ChangeNextPockle true");
+            s.Execute("click DetailNext");
             Assert.Equal("No.02", zukan.detailNumText.text);
             Assert.Same(zukan.blackMat, zukan.detailPockle.transform.Find("BODY").GetComponent<Renderer>().sharedMaterial);   // not found yet
             Play.NoExceptions();
@@ -41,27 +41,29 @@ namespace Tests
             var zukan = Play.Get<ZukanManager>();
             s.Execute("call GameManager OpenCanvas 1");
             s.Execute("click Box1");
-            s.Execute("call ZukanManager ChangeNextPockle true");              // David: needs a bench
+            s.Execute("click DetailNext");              // David: needs a bench
             Assert.True(zukan.btnShowReleaseConditionPopup.activeSelf);
-            s.Execute("call ZukanManager OpenReleasePockleConditionPopUp");
-            s.Execute("call ZukanManager ReleaseConditionByTicket");
+            s.Execute("click OpenReleasePockleConditionPopUp");
+            s.Execute("click ReleaseConditionByTicket");
             Assert.Equal(0, PlayerPrefs.GetInt("TICKET"));
             Assert.Equal(1, PlayerPrefsEx.GetDictionary("DICT_RELEASE_CONDITION")["David"]);
             Assert.True(zukan.conditionImageBox.activeSelf);
             Assert.Equal("x1", zukan.conditionNameTexts[0].text);
 
-            s.Execute("call ZukanManager ChangeNextPockle true");              // Balloon: no ticket left
-            s.Execute("call ZukanManager OpenReleasePockleConditionPopUp");
-            s.Execute("call ZukanManager ReleaseConditionByTicket");
+            s.Execute("click DetailNext");              // Balloon: no ticket left
+            s.Execute("click OpenReleasePockleConditionPopUp");
+            s.Execute("click ReleaseConditionByTicket");
             Assert.False(PlayerPrefsEx.GetDictionary("DICT_RELEASE_CONDITION").ContainsKey("Balloon"));
             Assert.Equal("チケット不足", Play.Get<GameManager>().popUpMessageTitle.text);
 
-            s.Execute("call ZukanManager OpenReleasePockleConditionPopUp");
-            s.Execute("call ZukanManager ReleaseConditionByVideo");
+            s.Execute("click OpenReleasePockleConditionPopUp");
+            s.Execute("click ReleaseByVideo");
             s.Wait(4);
             Assert.Equal(1, PlayerPrefsEx.GetDictionary("DICT_RELEASE_CONDITION")["Balloon"]);
             Assert.InRange(PlayerPrefsEx.GetLong("TIME_END_RELEASE_CONDITION_LOCK") - Play.Now, 3590, 3600);
-            s.Execute("call ZukanManager OpenReleasePockleConditionPopUp");
+            s.Execute("click Box3");                                            // the video closed the page
+            s.Execute("click DetailNext");                                      // the next one still locked
+            s.Execute("click OpenReleasePockleConditionPopUp");
             s.Wait(1.1f);
             Assert.False(zukan.btnReleaseConditionByVideo.interactable);       // locked for an hour
             Assert.NotEqual("無料で見る", zukan.endReleaseConditionLockText.text);

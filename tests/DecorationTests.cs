@@ -35,7 +35,7 @@ namespace Tests
             var data = saved.Split(',');
             Assert.Equal(float.Parse(data[3], System.Globalization.CultureInfo.InvariantCulture), bench.transform.position.z, 1);
             s.Execute("call GameManager OpenCanvas 3");
-            s.Execute("call DecorationManager OpenDeleteView");
+            s.Execute("click DeleteModeBtn");
             for (int i = 0; i < 10 && bench; i++) { s.Tap(bench); s.Wait(1); }
             Assert.False(bench);
             Assert.Equal("", PlayerPrefs.GetString("PLASED_DECORATIONS_INFO"));

@@ -75,7 +75,7 @@ namespace Tests
             Play.Read(s);
             Assert.True(Play.Get<GameManager>().popupGetWaitingBonus.activeSelf);
             Assert.Equal("60", Play.Get<GameManager>().getWaitingBonusText.text);
-            s.Execute("call TouchManager WatchVideoForDoubleGodHeart");
+            s.Execute("click DoubleGodHeartBtn");
             s.Wait(4);
             Assert.Equal((120, 20), (PlayerPrefs.GetInt("HEART"), PlayerPrefs.GetInt("GOLD_HEART")));
             Assert.Equal(0, touch.ValueConvertWaitingTime(Play.Now - PlayerPrefsEx.GetLong("TIME_LAST_GET_WAIT_BONUS")));

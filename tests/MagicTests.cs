@@ -18,7 +18,7 @@ namespace Tests
 
         static void Buy(Host.Session s, int item)
         {
-            s.Execute("call MagicManager SetShopInfo " + item);
+            s.Execute(item == 1 ? "click MagicTicketBtn" : "click MagicItemBtn" + item);
             s.Execute("click MagicPurchaseBtn");
         }
 

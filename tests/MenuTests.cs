@@ -14,7 +14,7 @@ namespace Tests
         [Fact]
         public void TheMenuOpensEachCanvasAndCloses()
         {
-            var s = Park(("TIME_FULL_POCKLE", (Play.Now + 600).ToString()));
+            var s = Park(("TIME_FULL_POCKLE", (Play.Now + 600).ToString()), ("IS_ALLOWED_OPEN_SHOP", 1));
             var game = Play.Get<GameManager>();
             s.Execute("click MenuButton");
             s.Wait(0.5f);
@@ -64,16 +64,16 @@ namespace Tests
             Assert.Equal(60, Application.targetFrameRate);
             var full = game.originalResolution;
             s.Execute("call GameManager OpenPopUpPerformanceSetting");
-            s.Execute("call GameManager ChangeFPS");
+            s.Execute("click FpsToggle");
             Assert.Equal(30, Application.targetFrameRate);
             Assert.False(PlayerPrefsEx.GetBool("SETTING_FPS"));
-            s.Execute("call GameManager ChangeResolution");
+            s.Execute("click ResolutionToggle");
             Assert.Equal(((int)full.x / 2, (int)full.y / 2), (Screen.width, Screen.height));
             Assert.False(PlayerPrefsEx.GetBool("SETTING_RESOLUTION"));
-            s.Execute("call GameManager ChangeResolution");
-            s.Execute("call GameManager ChangeResolution");
+            s.Execute("click ResolutionToggle");
+            s.Execute("click ResolutionToggle");
             Assert.Equal(((int)full.x / 2, (int)full.y / 2), (Screen.width, Screen.height));   // from the original: never a quarter
-            s.Execute("call GameManager ChangeFPS");
+            s.Execute("click FpsToggle");
             Assert.Equal(60, Application.targetFrameRate);
             s.Wait(1);
             Assert.EndsWith("fps", game.fpsText.text);
@@ -112,10 +112,10 @@ namespace Tests
             var sound = Play.Get<SoundManager>();
             Assert.Equal((4f, 7f), (sound.bgmSlider.value, sound.seSlider.value));
             Assert.Equal(0.4f, sound.audioBGM.volume, 3);
-            sound.bgmSlider.value = 2;
+            s.Execute("slide BGMSlider 2");
             Assert.Equal(2f, PlayerPrefs.GetFloat("SETTING_BGM_VOLUME"));
             Assert.Equal("20%", sound.bgmVolumeText.text);
-            sound.seSlider.value = 0;
+            s.Execute("slide SESlider 0");
             Assert.Equal(0f, PlayerPrefs.GetFloat("SETTING_SE_VOLUME"));
             var time = Play.Get<WeatherManager>().time;
             s.Wait(3);

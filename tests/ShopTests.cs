@@ -13,18 +13,22 @@ namespace Tests
             var s = Play.Enter();
             var game = Play.Get<GameManager>();
             Assert.EndsWith("¥120", Play.Get<InAppPurchase>().priceTexts[0].text.Trim());   // prices filled at initialisation
-            s.Execute("call GameManager OpenShop");
+            s.Execute("click MenuButton");
+            s.Wait(0.5f);
+            s.Execute("click MenuTab6");
             Assert.True(game.popupChoice.activeSelf);
             s.Execute("click ChoiceYes");
             Assert.True(PlayerPrefsEx.GetBool("IS_ALLOWED_OPEN_SHOP"));
             Assert.True(game.canvasShop.activeSelf);
             s.Execute("call GameManager OpenMenu false");
             s.Wait(0.5f);
-            s.Execute("call GameManager OpenShop");                                       // asked once only
+            s.Execute("click MenuButton");
+            s.Wait(0.5f);
+            s.Execute("click MenuTab6");                                                  // asked once only
             Assert.True(game.canvasShop.activeSelf);
 
-            s.Execute("call InAppPurchase PurchaseOjiwarp");
-            s.Execute("call InAppPurchase PurchaseTicket 1");
+            s.Execute("click Product0");
+            s.Execute("click Product3");
             s.Wait(0.5f);
             Assert.False(PlayerPrefsEx.GetBool("IS_PURCHASED_OJIWARP"));
             Assert.Equal(0, PlayerPrefs.GetInt("TICKET"));

@@ -43,7 +43,7 @@ namespace Tests
             s.Execute("click LevelCloseBtn");
             Assert.Equal(6, Stage);
             Play.Read(s);
-            s.Execute("call TutorialManager OpenTutorialPanel false");
+            s.Execute("click TutorialPanelClose");
             Assert.Equal(7, Stage);
             Play.Read(s);
             Play.WaitReal(s, 2.5f);                 // two pockles come

@@ -52,7 +52,7 @@ namespace Tests
                 if (i == 0)
                 {
                     Assert.Equal(16, Play.Get<WebImageTexture>()._rawImage.texture.width);
-                    s.Execute("call WebImageTexture MoveURL");
+                    s.Execute("click TitleNews");
                     Assert.Equal(urls[0], Application.openedURLs.Last());
                 }
                 s.Execute("quit");
@@ -93,6 +93,9 @@ namespace Tests
                 Assert.Null(tv.TVScreenMat.mainTexture);                                  // the body was no image
                 Assert.True(new WWW("http://content-server.example/x.jpg").texture.isBogus());
                 Assert.Null(Play.Get<WebImageTexture>()._rawImage.texture);               // no news today
+                var opened = Application.openedURLs.Count;
+                s.Execute("click TitleNews");                                             // opens nothing
+                Assert.Equal(opened, Application.openedURLs.Count);
                 Assert.False(PlayerPrefs.HasKey("TITLE_NEWS_NO"));
             }
             finally
