@@ -118,17 +118,26 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
             Dictionary<string, int> tempDict = new Dictionary<string, int>();
 
             //--- 辞書に格納
-            for (int i = 0; i < splitString.Length; i++)
+            try
             {
+                for (int i = 0; i < splitString.Length; i++)
+                {
 
-                // A segment without ':' throws IndexOutOfRangeException, a non-integer weight
-                // throws FormatException, and a repeated name throws ArgumentException from Add;
-                // in every case the old dictionary is kept.
-                var key = splitString[i].Split(':')[0];
-                //--- もらってきた値で
-                var value = int.Parse(splitString[i].Split(':')[1]);
+                    // A segment without ':' throws IndexOutOfRangeException, a non-integer weight
+                    // throws FormatException, and a repeated name throws ArgumentException from Add;
+                    // in every case the old dictionary is kept and the bad string is dropped, so the
+                    // next start fetches it again.
+                    var key = splitString[i].Split(':')[0];
+                    //--- もらってきた値で
+                    var value = int.Parse(splitString[i].Split(':')[1]);
 
-                tempDict.Add(key, value);
+                    tempDict.Add(key, value);
+                }
+            }
+            catch (System.Exception)
+            {
+                PlayerPrefs.DeleteKey(_key);
+                return;
             }
 
             switch (_key)
@@ -163,8 +172,8 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
                 //--- 初回（キーが存在しない場合）
                 if (!PlayerPrefs.HasKey(_key))
                 {
-                    // The response is saved before parsing, so a bad body is stored and will throw
-                    // again on every later start.
+                    // The response is saved before parsing; ConvertDictionary drops it again if it
+                    // does not parse.
                     PlayerPrefs.SetString(_key, www.text);
                     Debug.Log("初回、広告番号をネットから取得" + www.text);
                     ConvertDictionary(_key);
@@ -279,10 +288,10 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
         }
         else
         {
-            // All three keys must exist in the video config, or KeyNotFoundException is thrown.
-            var admobRate = SingletonSerializedMonoBehaviour<AdManager>.Instance.dictVideoAdRate["admob"];
-            var unityAdsRate = SingletonSerializedMonoBehaviour<AdManager>.Instance.dictVideoAdRate["unityads"];
-            var adfuriRate = SingletonSerializedMonoBehaviour<AdManager>.Instance.dictVideoAdRate["adfuri"];
+            // A network missing from the video config, or a config not yet loaded, weighs 0.
+            var admobRate = SingletonSerializedMonoBehaviour<AdManager>.Instance.dictVideoAdRate.GetValueEx("admob", 0);
+            var unityAdsRate = SingletonSerializedMonoBehaviour<AdManager>.Instance.dictVideoAdRate.GetValueEx("unityads", 0);
+            var adfuriRate = SingletonSerializedMonoBehaviour<AdManager>.Instance.dictVideoAdRate.GetValueEx("adfuri", 0);
             string[] videoAddType = { "unityads", "admob", "adfuri" };
             // The weights line up by index with videoAddType, so both arrays must keep the same
             // order.
@@ -490,7 +499,7 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
     {
         if (PlayerPrefsEx.GetBool("IS_FINISHED_TUTORIAL")
             && !PlayerPrefsEx.GetBool("IS_PURCHASED_REMOVE_ADS")
-            && dictBannerAdRate["admob"] > 0)
+            && dictBannerAdRate.GetValueEx("admob", 0) > 0)
         {
             _Admob.ShowBanner();
         }
@@ -500,7 +509,7 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
     {
         if (PlayerPrefsEx.GetBool("IS_FINISHED_TUTORIAL")
             && !PlayerPrefsEx.GetBool("IS_PURCHASED_REMOVE_ADS")
-            && dictBannerAdRate["admob"] > 0)
+            && dictBannerAdRate.GetValueEx("admob", 0) > 0)
         {
             _Admob.ShowSmartBanner();
         }

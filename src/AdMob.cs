@@ -270,6 +270,12 @@ public class AdMob : MonoBehaviour
         }
 
 
+        // A previous interstitial not yet closed is released before the new one replaces it.
+        if (interstitial != null)
+        {
+            interstitial.Destroy();
+        }
+
         // Initialize an InterstitialAd.
         interstitial = new InterstitialAd(adUnitIdInterstitial);
 

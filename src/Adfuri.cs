@@ -37,10 +37,9 @@ public class Adfuri : MonoBehaviour
     public void AdfuriInit()
     {
         //--- ネイティブ広告
-        if (AdManager.Instance.dictNativeAdRate["adfuri"] > 0)
+        if (AdManager.Instance.dictNativeAdRate.GetValueEx("adfuri", 0) > 0)
         {
-            // Indexing dictNativeAdRate["adfuri"] above throws KeyNotFoundException if the cached
-            // or downloaded native config has no "adfuri" entry, and the same holds for the video
+            // A config with no "adfuri" entry, or none loaded yet, weighs 0 here and in the video
             // config below.
             if (!PlayerPrefsEx.GetBool("IS_PURCHASED_REMOVE_ADS")) //--- 広告削除購入していない
             {
@@ -56,7 +55,7 @@ public class Adfuri : MonoBehaviour
         {
             // Reward video is set up only on a LAN (Wi-Fi) connection; on mobile data
             // rewardUtility stays null and ShowVideo falls back to UnityAds.
-            if (AdManager.Instance.dictVideoAdRate["adfuri"] > 0)
+            if (AdManager.Instance.dictVideoAdRate.GetValueEx("adfuri", 0) > 0)
             {
                 // Called from here only when the video weight is above zero, so a weight of 0
                 // keeps the prefab inactive.

@@ -148,6 +148,12 @@ public class ScreenShotManager : SingletonMonoBehaviour<ScreenShotManager>
         image2.GetComponent<RectTransform>().sizeDelta = new Vector2(width + 10, height + 10);
 
         Sprite sprite = Sprite.Create(texture, new Rect(0, 0, Screen.width, Screen.height), Vector2.zero);
+        // The previous preview's sprite and texture are released before this one replaces them.
+        if (image.sprite != null)
+        {
+            Destroy(image.sprite.texture);
+            Destroy(image.sprite);
+        }
         image.sprite = sprite;
     }
 

@@ -78,14 +78,17 @@ public class TVScreenTexture : SingletonMonoBehaviour<TVScreenTexture>
         {
             yield return www_img;
 
+            // Each read of texture makes a new one, so it is read once for the check and the screen.
+            var texture = www_img.texture;
             //error?
-            if (www_img.texture.isBogus())
+            if (texture.isBogus())
             {
                 Debug.Log("画像をダウンロードできませんでした");
+                Destroy(texture);
             }
             else
             {
-                TVScreenMat.mainTexture = www_img.texture;
+                TVScreenMat.mainTexture = texture;
                 TVScreenMat.color = Color.white;
                 Destroy(www_img.texture);
             }

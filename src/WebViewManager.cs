@@ -60,6 +60,11 @@ public class WebViewManager : SingletonMonoBehaviour<WebViewManager>
 		GameManager.Instance.canvasWebView.SetActive(false);
 		webView.Hide();
 		SoundManager.Instance.PauseBGM(false);
+		// The banner hidden on open comes back where the park shows it: menu closed, park empty.
+		if(SceneManager.GetActiveScene().name == "Main" && !GameManager.Instance.canvasMenu.activeSelf && SingletonSerializedMonoBehaviour<PockleManager>.Instance.pockleList.Count == 0)
+		{
+			AdManager.Instance.ShowBanner();
+		}
 	}
 
 	public void MoveURL(string _url)

@@ -79,6 +79,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ABadCachedConfigIsFetchedAgainAndNoConfigShowsNoBannerButPlaysTheFirstVideo()
+        {
+            Play.FinishedSave(("TICKET", 0), ("TIME_FULL_POCKLE", Future), ("VIDEO_AD_RATE", ""));
+            var s = Play.Enter();
+            var ads = Play.Get<AdManager>();
+            Assert.Equal(30, ads.dictVideoAdRate["adfuri"]);                        // the empty body was dropped and fetched again
+            ads.HideBanner();
+            ads.dictVideoAdRate.Clear();                                             // as before the first fetch
+            ads.dictBannerAdRate.Clear();
+            s.Execute("call AdManager ShowBanner");
+            Assert.Empty(BannerView.shown);
+            s.Execute("call AdManager WatchVideoAd Ticket");                           // the first video goes to Unity Ads
+            s.Wait(4);
+            Assert.Equal(1, PlayerPrefs.GetInt("TICKET"));
+        }
+
+        [Fact]
         public void TheBannerShowsOnAnEmptyParkAndHides()
         {
             Play.FinishedSave(("TIME_FULL_POCKLE", Future), ("REST_POCKLE_VALUE", 0));
@@ -89,6 +106,11 @@ namespace Tests
             s.Wait(0.5f);
             Assert.NotEmpty(BannerView.shown);
             s.Execute("tap HeartBox");                                                 // a UI tap leaves the ads as they are
+            Assert.NotEmpty(BannerView.shown);
+            s.Execute("call WebViewManager OpenPrivacyPolicy");
+            Assert.Empty(BannerView.shown);
+            s.Execute("key escape");                                                   // closing the web view brings it back
+            s.Wait(0.5f);
             Assert.NotEmpty(BannerView.shown);
             Assert.Equal(new Vector2(640, -120), Play.Get<GameManager>().radarBase.GetComponent<RectTransform>().anchoredPosition);
             Play.Get<AdManager>().HideBanner();

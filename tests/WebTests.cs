@@ -126,6 +126,12 @@ namespace Tests
                 s.Execute("call ScreenShotManager TakePicture");                         // a second press closes it
                 Assert.Equal(1, Time.timeScale);
                 Assert.False(Play.Get<GameManager>().canvasScreenShot.activeSelf);
+                var first = shot.ScreenShotImage.sprite;
+                var firstTexture = first.texture;
+                s.Execute("call ScreenShotManager TakePicture");                         // the next picture releases the last preview
+                s.Wait(0.5f);
+                Assert.True(first == null && firstTexture == null);
+                s.Execute("call ScreenShotManager TakePicture");
 
                 UniAndroidPermission.granted = false;                                   // storage refused: no picture
                 File.Delete(file);

@@ -13,7 +13,6 @@ namespace UnityEngine
         readonly Task task;
         byte[] data;
         string errorText;
-        Texture2D tex;
 
         public string url { get; }
 
@@ -58,12 +57,15 @@ namespace UnityEngine
         public string error { get { task.Wait(); return errorText; } }
         public byte[] bytes { get { task.Wait(); return data ?? new byte[0]; } }
         public string text => System.Text.Encoding.UTF8.GetString(bytes);
-        /// <summary>The body as an image; a body that is no image gives the engine's 8x8 error texture.</summary>
+        /// <summary>The body as an image, a new texture on every read as the engine makes it; a body
+        /// that is no image gives the engine's 8x8 error texture.</summary>
         public Texture2D texture
         {
             get
             {
-                if (tex == null) { tex = new Texture2D(2, 2); tex.LoadImage(bytes); tex.name = url; }
+                var tex = new Texture2D(2, 2);
+                tex.LoadImage(bytes);
+                tex.name = url;
                 return tex;
             }
         }
