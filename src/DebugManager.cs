@@ -161,9 +161,9 @@ public class DebugManager : SingletonMonoBehaviour<DebugManager> {
         // colours without "#".
         string[] _text = weatherDataString.Split(char.Parse("/"));
 
-        // A string with no "/" is rejected, including one that holds a single entry. In that case
-        // the array is cleared instead of keeping the previous data.
-        if (_text.Length<=1) {
+        // An empty string is rejected, and the array is cleared instead of keeping the previous
+        // data; a single entry with no "/" is read.
+        if (string.IsNullOrEmpty(weatherDataString)) {
             Debug.LogError("データが入力されていません");
             debugWeatherData = new WeatherData[0];
             return;
@@ -225,9 +225,9 @@ public class DebugManager : SingletonMonoBehaviour<DebugManager> {
     public void CreateSelectedPockle(Slider _slider) {
         GameObject obj = SingletonSerializedMonoBehaviour<PockleManager>.Instance.CreatePockle((int)_slider.value, SingletonMonoBehaviour<GameManager>.Instance.pockleBox.transform);
         bool isMove = true;
-        obj.GetComponent<PockleScript>().isMove = isMove;
-         obj.GetComponent<CharacterController>().enabled = isMove;
         if (obj != null) {
+            obj.GetComponent<PockleScript>().isMove = isMove;
+             obj.GetComponent<CharacterController>().enabled = isMove;
             SingletonSerializedMonoBehaviour<PockleManager>.Instance.SetRandomPosition(obj);
         }
         SingletonMonoBehaviour<GameManager>.Instance.UpdatePockleValue();

@@ -331,8 +331,9 @@ public class DecoObjInfo : MonoBehaviour
             {
                 timer += Time.deltaTime / 50;
             }
-            // Swings within ±20 degrees, but returns to -90 after the rider leaves.
-            _X = Mathf.Sin(Time.time * 1f) * 20;
+            // Swings within ±20 degrees about its rest angle of -90, and returns to -90 after the
+            // rider leaves.
+            _X = -90 + Mathf.Sin(Time.time * 1f) * 20;
             _angle.x = Mathf.LerpAngle(_angle.x, _X, timer);
             _seat.transform.localEulerAngles = _angle;
             yield return null;

@@ -483,14 +483,13 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
                         tempLevelPoint += 1;
                     }
                     // Levelling up is tied to the displayed points, so the gauge visibly reaches
-                    // the right end first. The overflow is kept: with a threshold of 100 and a
-                    // displayed 105, both values become 5 and LevelUp stores that.
+                    // the right end first. The overflow is kept: with a threshold of 100, a
+                    // displayed 105 and a real 130, they become 5 and 30 and LevelUp stores 30.
                     if (tempLevelPoint >= nextLevelUpPoint)
                     {
                         tempLevelPoint -= nextLevelUpPoint;
-                        // levelPoint is overwritten with the carried remainder. Any points that
-                        // had not yet been counted up are dropped at this point.
-                        levelPoint = tempLevelPoint;
+                        // Points not yet counted up stay in levelPoint and go on counting.
+                        levelPoint -= nextLevelUpPoint;
                         //ゲージが右に到着したときにLEVEL UP
                         LevelUp();
                     }
@@ -1793,7 +1792,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         long currentTime = System.DateTime.UtcNow.Ticks / 10000000;//予測線の移動のために秒単位に直している
         long fullTime = SingletonMonoBehaviour<DataManager>.Instance.timeFullPockle;
         long restTime = fullTime - currentTime;
-        Mathf.Clamp(restTime, float.NegativeInfinity, time_interval * GetMaxPockleValue(level));//計算値はマイナスになることもある
+        restTime = (long)Mathf.Clamp(restTime, float.NegativeInfinity, time_interval * GetMaxPockleValue(level));//計算値はマイナスになることもある
 
         // Tutorial step 5 pins the remaining time at 99 s, so the meter and spawn logic stay in
         // the countdown state.

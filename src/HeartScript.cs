@@ -50,6 +50,8 @@ public class HeartScript : MonoBehaviour, IPointerDownHandler, IPointerEnterHand
             iOSHapticFeedback.Instance.Trigger(iOSHapticFeedback.iOSFeedbackType.ImpactLight);
             isSwiped = true; 
             RectTransform rect = GetComponent<RectTransform>();    // 座標を取得
+            // The endless bobbing from Start is stopped so it does not pull against the flight.
+            rect.DOKill();
             Sequence seq = DOTween.Sequence();
             SoundManager.Instance.PlaySE(SoundManager.Instance.SE_touch);
             Vector3 goal = Vector3.zero;

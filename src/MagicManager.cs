@@ -70,8 +70,6 @@ public class MagicManager : SingletonMonoBehaviour<MagicManager>
         selectedItemNum = _no;
         string itemTitle = "おじレーダー";
 
-        // Cases 4 and 5 leave the title, purchase button and price box as the previous item set
-        // them, so those labels carry over from whatever was opened before.
         switch (_no)
         {
             case 1://まほうチケット
@@ -115,12 +113,20 @@ public class MagicManager : SingletonMonoBehaviour<MagicManager>
                 break;
 			case 4://でかぽっくる
 				itemTitle = "でかぽっくる";
+				popupTitleText.text = itemTitle + "をつかう";
 				popupCaptionText.text = "15分の間おじぽっくるが大きくなって見つかりやすく！";
+				popupPriceBox.SetActive(true);
+				popupPurchaseBtnText.text = "チケットを使用";
+				popupPurchaseBtnPriceText.text = "1";
 				selectedPaymentType = DataManager.PaymentType.Ticket;
 				break;
 			case 5://ハート２倍
 				itemTitle = "ハート２倍";
+				popupTitleText.text = itemTitle + "をつかう";
 				popupCaptionText.text = "5分の間ハートの量が2倍に";
+				popupPriceBox.SetActive(true);
+				popupPurchaseBtnText.text = "チケットを使用";
+				popupPurchaseBtnPriceText.text = "1";
 				selectedPaymentType = DataManager.PaymentType.Ticket;
 				break;
 
@@ -142,8 +148,6 @@ public class MagicManager : SingletonMonoBehaviour<MagicManager>
                 SingletonSerializedMonoBehaviour<AdManager>.Instance.WatchVideoAd(DataManager.RewardType.Ticket);
                 break;
             case DataManager.PaymentType.Ticket:
-                // Items 4 and 5 have no case below, so their price stays 0 and they pass the
-                // ticket check at any balance.
                 int price = 0;
 
                 switch (selectedItemNum)
@@ -160,6 +164,10 @@ public class MagicManager : SingletonMonoBehaviour<MagicManager>
                         break;
                     case 3://タイムスリップ
                         price = 3;
+                        break;
+                    case 4://でかぽっくる
+                    case 5://ハート２倍
+                        price = 1;
                         break;
                 }
 
@@ -219,9 +227,11 @@ public class MagicManager : SingletonMonoBehaviour<MagicManager>
                             SingletonMonoBehaviour<MessageManager>.Instance.DisplayMessageDirect("よし、タイプスリップじゃな\nまかせるのじゃ！", UseTimeSlip);
                             break;
 						case 4://でかぽっくる
+							SingletonMonoBehaviour<GameManager>.Instance.RemoveTicket(price);
 							MagicBigPockle();
 							break;
                         case 5://ハート２倍
+							SingletonMonoBehaviour<GameManager>.Instance.RemoveTicket(price);
 							MagicDoubleCoin();
 							break;
 

@@ -944,7 +944,6 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
                 }
 
                 whileCount2++;
-                whileCount2++;
                 if (whileCount2 > 100)
                 {
                     Debug.LogError("Whileエラー発生！");

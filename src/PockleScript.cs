@@ -140,13 +140,13 @@ public class PockleScript : MonoBehaviour {
 			totalTime++;
 			if (!isDebugDontMove) {
 				OneSecAction();
-				// This runs after OneSecAction, so the direction set here replaces the one
-				// SelectAction just chose. On a second divisible by both 10 and 12, such as 60,
-				// the values picked here win.
+				// This runs after OneSecAction, so on a second divisible by both 10 and 12, such as
+				// 60, the values picked here replace the ones SelectAction chose; on its other
+				// 12-second ticks SelectAction's heading is kept.
 				if(totalTime%10 == 0){
 					speed = Random.Range(0, 7);
 					direction = Random.Range(-180, 180);
-				}else{
+				}else if(totalTime%12 != 0){
 					direction = 0f;
 				}
 			}

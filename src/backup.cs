@@ -244,20 +244,19 @@ public class LevelDisignChecker : SingletonSerializedMonoBehaviour<LevelDisignCh
                 case 0:
                     break;
                 case 1: // ハートで支払う
-                    // The affordability test charges only for the shortfall, but the running
-                    // balance is reduced by the full count. Example: price 10, need 3, own 2 needs
-                    // 10 but subtracts 30. Later items in the same list see that lower balance.
+                    // Only the shortfall is charged, to the test and to the running balance.
+                    // Example: price 10, need 3, own 2 needs and subtracts 10.
                     if (heartLeft < (decorationPrice * (requireNum - dictHasValue[decorationName]))) {
                         canPurchase = false;
                     } else {
-                        heartLeft -= decorationPrice * requireNum;
+                        heartLeft -= decorationPrice * Mathf.Max(0, requireNum - dictHasValue[decorationName]);
                     }
                     break;
                 case 2: // 金のハートで支払う
                     if (goldHeartLeft < (decorationPrice * (requireNum - dictHasValue[decorationName]))) {
                         canPurchase = false;
                     } else {
-                        goldHeartLeft -= decorationPrice * requireNum;
+                        goldHeartLeft -= decorationPrice * Mathf.Max(0, requireNum - dictHasValue[decorationName]);
                     }
                     break;
             }

@@ -92,6 +92,8 @@ namespace Tests
             Assert.Equal(Enumerable.Range(2, levels.Length), levels);                // one level at a time
             Assert.Equal(checker.level - 1, levels.Length);
             Assert.True(checker.levelPoint < int.Parse(Play.Get<MessageManager>().levelData.levelUpPoint[checker.level]));   // what is left is short of the next level
+            (checker.heart, checker.dictHasValue["bench"], checker.dictHasValue["cardboard"]) = (300, 1, 1);
+            Assert.True(checker.CheckCanPurchaseObjs(new[] { "bench:2", "cardboard:2" }));   // one more of each: 200 + 100
         }
     }
 }

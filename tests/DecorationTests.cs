@@ -104,6 +104,16 @@ namespace Tests
             var angles = Enumerable.Range(0, 60).Select(_ => { s.Frame(); return Mathf.DeltaAngle(0, seat.localEulerAngles.z); }).ToArray();
             Assert.True(angles.Max() - angles.Min() > 2);                            // and it rocks
             Play.NoExceptions();
+
+            Play.FinishedSave(("LEVEL", 5), ("DICT_FOUND_COUNT", "|Haramaki:1"), ("REST_POCKLE_VALUE", 0), ("TIME_FULL_POCKLE", Future),
+                ("PURCHASED_DECORATIONS_VALUE", "|hammock:1"), ("PLASED_DECORATIONS_INFO", "hammock,0.0,0.0,20.0,0"));
+            s = Play.Enter();
+            var hammock = Play.Get<DecorationManager>().decorationBox.transform.Find("hammock").Find("Seat");
+            hammock.localEulerAngles = new Vector3(-90, 0, 0);                       // the hammock's seat rests upright at -90
+            Play.Get<PockleManager>().LoadPockle();
+            Assert.Same(hammock, Play.Pockles.Single().transform.parent.parent);
+            s.Wait(20);
+            Assert.All(Enumerable.Range(0, 60).Select(_ => { s.Frame(); return Mathf.DeltaAngle(-90, hammock.localEulerAngles.x); }), a => Assert.InRange(a, -21f, 21f));   // it swings about its rest
         }
     }
 }

@@ -61,16 +61,20 @@ namespace Tests
         [Fact]
         public void BigPocklesDoubleHeartsTheVideoTicketAndTheRefusals()
         {
-            var s = Shop(0);
-            Buy(s, 3);                                               // 3 tickets: none
+            var s = Shop(2);
+            Buy(s, 3);                                               // 3 tickets: 2 are not enough
             Assert.Equal("チケットが\nたりません", Play.Get<GameManager>().popUpMessageText.text);
             Buy(s, 4);
+            Assert.Equal(("でかぽっくるをつかう", "1"), (Play.Get<MagicManager>().popupTitleText.text, Play.Get<MagicManager>().popupPurchaseBtnPriceText.text));
             Assert.InRange(PlayerPrefsEx.GetLong("TIME_END_BIG_POCKLE") - Play.Now, 899, 900);
             Assert.All(Play.Pockles, p => Assert.Equal(0.6f, p.transform.localScale.x, 3));
             Buy(s, 5);
             Assert.InRange(PlayerPrefsEx.GetLong("TIME_END_DOUBLE_COIN") - Play.Now, 299, 300);
+            Assert.Equal(0, PlayerPrefs.GetInt("TICKET"));           // a ticket each
             s.Execute("call GameManager OpenMenu true");
             s.Wait(0.5f);
+            Buy(s, 4);                                               // none left
+            Assert.Equal("チケットが\nたりません", Play.Get<GameManager>().popUpMessageText.text);
             Buy(s, 1);                                               // a ticket for a video
             s.Wait(4);
             Play.Collect(s);
