@@ -84,9 +84,12 @@ public static class PlayerPrefsEx
 	/// <returns></returns>
 	public static Vector3 GetVector3(string key)
 	{
-		// On a missing key the result is an empty array, so the indexing below throws rather than
-		// returning a zero vector.
+		// On a missing key the result is an empty array, and a zero vector is returned.
 		var floatArray = GetFloatArray(key);
+		if (floatArray.Length == 0)
+		{
+			return Vector3.zero;
+		}
 
 		return new Vector3(floatArray[0], floatArray[1], floatArray[2]);
 	}
@@ -137,8 +140,8 @@ public static class PlayerPrefsEx
 		}
 
 		// The literal comma matches SPLIT, which the readers split on; changing one without the
-		// other breaks reading back.
-		string strValue = string.Join(",", System.Array.ConvertAll(floatArray,(v) => v.ToString()));
+		// other breaks reading back. Numbers are written with "." in every locale.
+		string strValue = string.Join(",", System.Array.ConvertAll(floatArray,(v) => v.ToString(System.Globalization.CultureInfo.InvariantCulture)));
 
 		PlayerPrefs.SetString(key, strValue);
 	}
@@ -162,9 +165,8 @@ public static class PlayerPrefsEx
 			//一つ一つfloat型に変換して元の配列に戻す
 			for (int i = 0; i < strArray.Length; i++)
 			{
-				// Parsing uses the current culture; any value containing the separator comma would
-				// split into extra items.
-				floatArray[i] = float.Parse(strArray[i]);
+				// Parsing uses the invariant culture, the one SetFloatArray writes with.
+				floatArray[i] = float.Parse(strArray[i], System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			return floatArray;

@@ -10,7 +10,7 @@ public class RubyScript : UIBehaviour, IMeshModifier
     /************          Public            ************/
     public int rubyValue = 0;                                                  // ルビの数。
     /// <summary>
-    /// Holds at most 10 rubies; an eleventh marker makes the index go out of range.
+    /// Holds 10 rubies to start with; both arrays grow by 10 when a text has more markers.
     /// </summary>
     public RubyData[] rubyData = new RubyData[10];                             // ルビデータ
     public GameObject[] rubyPrefabs = new GameObject[10];                      // ルビのプレハブを格納。
@@ -28,7 +28,7 @@ public class RubyScript : UIBehaviour, IMeshModifier
         // Each call handles only the first marker and then recurses on the shortened text, until
         // one of the three symbols is missing.
         int num1 = txt1.IndexOf('[');                                     // [ の OBJ 内での Index(番号)を得る
-        int num2 = txt1.IndexOf(':');                                     // : の OBJ 内での Index(番号)を得る
+        int num2 = txt1.IndexOf(':', num1 + 1);                           // [ の後の : の OBJ 内での Index(番号)を得る
         int num3 = txt1.IndexOf(']');                                     // ] の OBJ 内での Index(番号)を得る
 
         //{ [ }、{ : }、{ ] }どれかが見つからない場合　処理を終了 
@@ -39,6 +39,7 @@ public class RubyScript : UIBehaviour, IMeshModifier
         string str3 = txt1.Substring(num2 + 1, num3 - num2 - 1);        // : と ] の間のOBJ
         string str4 = txt1.Substring(num3 + 1);                         // ] の後のOBJ
 
+        if (rubyValue == rubyData.Length) { Array.Resize(ref rubyData, rubyValue + 10); Array.Resize(ref rubyPrefabs, rubyValue + 10); }
         rubyData[rubyValue].num1 = num1;
         // The minus 2 makes num2 the index of the last base character once "[" and ":" are
         // removed, e.g. "a[bc:x]" gives num1 1, num2 2.
@@ -65,7 +66,7 @@ public class RubyScript : UIBehaviour, IMeshModifier
         ResetRuby();                                                            // 下にあるResetRuby();の説明参照
 
         int num1 = _text.IndexOf('<');                                          // < の OBJ 内での Index(番号)を得る
-        int num2 = _text.IndexOf(':');                                          // : の OBJ 内での Index(番号)を得る
+        int num2 = _text.IndexOf(':', num1 + 1);                                // < の後の : の OBJ 内での Index(番号)を得る
         int num3 = _text.IndexOf('>');                                          // > の OBJ 内での Index(番号)を得る
         // Loops while all three symbols are present; each pass strips the first marker and keeps
         // its reading.
@@ -76,6 +77,7 @@ public class RubyScript : UIBehaviour, IMeshModifier
             string str3 = _text.Substring(num2 + 1, num3 - num2 - 1);         // : と > の間のOBJ
             string str4 = _text.Substring(num3 + 1);                          // > の後   のOBJ
 
+            if (rubyValue == rubyData.Length) { Array.Resize(ref rubyData, rubyValue + 10); Array.Resize(ref rubyPrefabs, rubyValue + 10); }
             rubyData[rubyValue].num1 = num1;
             // The minus 2 corrects for the removed "<" and ":", giving the index of the last base
             // character in the stripped text.
@@ -85,7 +87,7 @@ public class RubyScript : UIBehaviour, IMeshModifier
             rubyValue++;
             _text = str1 + str2 + str4;
             num1 = _text.IndexOf('<');                                          // < の OBJ 内での Index(番号)を得る
-            num2 = _text.IndexOf(':');                                          // : の OBJ 内での Index(番号)を得る
+            num2 = _text.IndexOf(':', num1 + 1);                                // < の後の : の OBJ 内での Index(番号)を得る
             num3 = _text.IndexOf('>');                                          // > の OBJ 内での Index(番号)を得る
         }
 
@@ -143,7 +145,8 @@ public class RubyScript : UIBehaviour, IMeshModifier
     {
         int i = 0; // letter index
         // Each character is six vertices in the triangle stream; the midpoint of vertex 0 and
-        // vertex 2 is its centre. At most 100 characters fit in textMeshPos.
+        // vertex 2 is its centre. textMeshPos is sized to the characters of this pass.
+        textMeshPos = new Vector2[vertexList.Count / 6];
         for (var p = 0; p < vertexList.Count; p += 6)
         {
             textMeshPos[i] = new Vector2((vertexList[p].position.x + vertexList[p + 2].position.x) * 0.5f, (vertexList[p].position.y + vertexList[p + 2].position.y) * 0.5f);

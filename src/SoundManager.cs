@@ -119,9 +119,8 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
     // 継続SE
     public void PlayStoppableSE(AudioClip _clip, bool _play)
     {
-        // At SE volume 0 the stop branch is skipped too, so a looping SE that started before
-        // muting keeps playing.
-        if (PlayerPrefs.GetFloat("SETTING_SE_VOLUME") > 0)
+        // At SE volume 0 nothing starts, but a looping SE that started before muting still stops.
+        if (PlayerPrefs.GetFloat("SETTING_SE_VOLUME") > 0 || !_play)
         {
 
             if (_play)

@@ -10,7 +10,7 @@ using DG.Tweening;
 
 /// <summary>
 /// Shared helpers. The fade coroutines use unscaled time, so they still run while timeScale is 0,
-/// but their WaitForSeconds delay is scaled.
+/// but their WaitForSeconds delay is scaled, except FadeTimeScale's, which waits in real time.
 /// </summary>
 public class SystemManager : SingletonMonoBehaviour<SystemManager>
 {
@@ -67,8 +67,8 @@ public class SystemManager : SingletonMonoBehaviour<SystemManager>
         // 目的の方向
         Vector3 _angle = _fromAngle;
 
-        // The last frame stops short of _rate 1, so the final angle can fall slightly short of
-        // _toAngle, and no final value is set. With _time of 0 or less the loop never runs.
+        // The last frame stops short of _rate 1, so the target angle is set after the loop. With
+        // _time of 0 or less the loop never runs.
         while (_timer < _time)
         {
             // 補間値
@@ -83,6 +83,7 @@ public class SystemManager : SingletonMonoBehaviour<SystemManager>
             _timer += Time.unscaledDeltaTime;
             yield return null;
         }
+        _selfTrans.eulerAngles = _toAngle;
     }
 
     // ImageのFade
@@ -146,9 +147,8 @@ public class SystemManager : SingletonMonoBehaviour<SystemManager>
         }
 
         Camera.main.GetComponent<Blur>().iterations = _toValue;
-        // The spread ends at 1.0 when shown, although the fade only rises to 0.5, so it jumps at
-        // the end.
-        Camera.main.GetComponent<Blur>().blurSpread = (display) ? 1.0f :0.0f ;
+        // The spread ends where the fade reached, 0.5 when shown as in SetBlur.
+        Camera.main.GetComponent<Blur>().blurSpread = (display) ? 0.5f :0.0f ;
         if (!display)
         {
             Camera.main.GetComponent<Blur>().enabled = false;
@@ -195,7 +195,7 @@ public class SystemManager : SingletonMonoBehaviour<SystemManager>
     // TimeScaleとBGMのピッチを変更
     public static IEnumerator FadeTimeScale(float _fromValue, float _toValue, float _waitTime, float _fadeTime)
     {
-        yield return new WaitForSeconds(_waitTime);
+        yield return new WaitForSecondsRealtime(_waitTime);
         float time = 0;
 
         while (time <= _fadeTime)

@@ -132,6 +132,11 @@ namespace Tests
             s.Frame();
             Assert.False(mark);
             Assert.Equal(0, ruby.rubyValue);
+            Assert.Equal("時:強敵", ruby.CutRuby("時:[強敵:きょうてき]"));              // an ordinary colon before the marker
+            text.text = ruby.GetExceptRubyText("12:00 " + new string('あ', 120) + "<漢字:かんじ>", Color.red);
+            Assert.Equal(126, ruby.rubyData[0].num1);
+            s.Frame();
+            Assert.True(ruby.rubyPrefabs[0].transform.localPosition.y > -200);        // over characters past the hundredth
         }
 
         [Fact]

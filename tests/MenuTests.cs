@@ -115,8 +115,11 @@ namespace Tests
             s.Execute("slide BGMSlider 2");
             Assert.Equal(2f, PlayerPrefs.GetFloat("SETTING_BGM_VOLUME"));
             Assert.Equal("20%", sound.bgmVolumeText.text);
+            sound.PlayStoppableSE(sound.SE_magic, true);                                  // a looping SE, as the god's magic has
             s.Execute("slide SESlider 0");
             Assert.Equal(0f, PlayerPrefs.GetFloat("SETTING_SE_VOLUME"));
+            sound.PlayStoppableSE(sound.SE_magic, false);
+            Assert.False(sound.audioSE.isPlaying);                                        // it stops, muted or not
             var time = Play.Get<WeatherManager>().time;
             s.Wait(3);
             Assert.Same(time >= 360 && time < 1080 ? sound.BGM_noon : sound.BGM_night, sound.audioBGM.clip);   // the title music gave way to the park's
