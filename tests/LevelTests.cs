@@ -18,7 +18,7 @@ namespace Tests
             Assert.True(Play.Find(s, Play.Pockles[0]));
             Play.Collect(s);
             Assert.Equal(3, PlayerPrefs.GetInt("LEVEL"));
-            Assert.Equal(10, PlayerPrefs.GetInt("LEVEL_POINT"));        // 110 counted past 100: the rest is carried
+            Assert.Equal(10, PlayerPrefs.GetInt("LEVEL_POINT"));        // 70 counted past 60: the 10 over is carried
             Assert.Equal(150, game.nextLevelUpPoint);
             Assert.True(game.canvasLevelUp.activeSelf);
             Assert.False(game.closeObjs[1].activeSelf);                  // rank 2 opens area 1
