@@ -232,7 +232,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         // The full native size is captured before any resolution change, so ChangeResolution can
         // restore it later and compute the half size from it.
         originalResolution = new Vector2(Screen.width, Screen.height);
-        if (!PlayerPrefsEx.GetBool("SETTING_RESOLUTION"))
+        if (!PlayerPrefsEx.GetBool(DataManager.SETTING_RESOLUTION))
         {
             // Half resolution is the default. Full resolution applies only once SETTING_RESOLUTION
             // has been set to true.
@@ -244,24 +244,24 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         // vSync is turned off so that Unity applies targetFrameRate. While vSync is on, Unity
         // ignores the frame-rate target.
         QualitySettings.vSyncCount = 0;
-        Application.targetFrameRate = PlayerPrefsEx.GetBool("SETTING_FPS") ? 60 : 30;
+        Application.targetFrameRate = PlayerPrefsEx.GetBool(DataManager.SETTING_FPS) ? 60 : 30;
 
         isAppearNewPockle = false;
         isInitialLoaded = false;
         isOpeningMenu = false;
 
-        level = PlayerPrefs.GetInt("LEVEL");
-        levelPoint = PlayerPrefs.GetInt("LEVEL_POINT");
+        level = PlayerPrefs.GetInt(DataManager.LEVEL);
+        levelPoint = PlayerPrefs.GetInt(DataManager.LEVEL_POINT);
         tempLevelPoint = levelPoint;
-        heart = PlayerPrefs.GetInt("HEART");
+        heart = PlayerPrefs.GetInt(DataManager.HEART);
         tempHeart = heart;
-        goldHeart = PlayerPrefs.GetInt("GOLD_HEART");
+        goldHeart = PlayerPrefs.GetInt(DataManager.GOLD_HEART);
         tempGoldHeart = goldHeart;
-        ticket = PlayerPrefs.GetInt("TICKET");
+        ticket = PlayerPrefs.GetInt(DataManager.TICKET);
         tempTicket = ticket;
         // Slot 1 of ARRAY_CHALLENGE_VALUE holds the movement distance. OpenCanvas writes it back
         // to that same slot when the challenge tab opens.
-        SingletonMonoBehaviour<ChallengeManager>.Instance.moveDist = PlayerPrefsEx.GetIntArray("ARRAY_CHALLENGE_VALUE")[1];
+        SingletonMonoBehaviour<ChallengeManager>.Instance.moveDist = PlayerPrefsEx.GetIntArray(DataManager.ARRAY_CHALLENGE_VALUE)[1];
         // Levels beyond the end of the levelUpPoint table all use a fixed 4000 points per level.
         // This branch must match the one in LevelUp.
         if (level >= SingletonMonoBehaviour<DataManager>.Instance.levelUpPoint.Length)
@@ -296,7 +296,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         SingletonMonoBehaviour<SoundManager>.Instance.PlayBGM(SingletonMonoBehaviour<SoundManager>.Instance.BGM_title);
         
         //通知初期化
-        if (PlayerPrefsEx.GetBool("IS_ASKED_NOTIFICATION"))
+        if (PlayerPrefsEx.GetBool(DataManager.IS_ASKED_NOTIFICATION))
         {
             UniLocalNotification.Initialize();
             SingletonMonoBehaviour<DataManager>.Instance.isInitializedLocalNotification = true;
@@ -304,16 +304,16 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
         ChangeActiveKeepOut();
 
-        if (PlayerPrefs.HasKey("USER_ID"))
+        if (PlayerPrefs.HasKey(DataManager.USER_ID))
         {
-            userIDText.text = "ID:" + PlayerPrefs.GetString("USER_ID");
+            userIDText.text = "ID:" + PlayerPrefs.GetString(DataManager.USER_ID);
         }
         else
         {
             userIDText.text = string.Empty;
         }
 
-        if (PlayerPrefsEx.GetBool("IS_COMPLETED_ALL"))
+        if (PlayerPrefsEx.GetBool(DataManager.IS_COMPLETED_ALL))
         {
             fountainGod.SetActive(true);
             fountainDavid.SetActive(false);
@@ -349,11 +349,11 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
             yield return null;
 
             SingletonSerializedMonoBehaviour<PockleManager>.Instance.SetGodMode(DataManager.GodMode.Out);
-            if (PlayerPrefs.GetInt("REST_POCKLE_VALUE") > 0)
+            if (PlayerPrefs.GetInt(DataManager.REST_POCKLE_VALUE) > 0)
             {
                 // This restores as many pockles as were still waiting when the game was saved. A
                 // value of 0 or less loads none.
-                for (int j = 1; j <= PlayerPrefs.GetInt("REST_POCKLE_VALUE"); j++)
+                for (int j = 1; j <= PlayerPrefs.GetInt(DataManager.REST_POCKLE_VALUE); j++)
                 {
                     SingletonSerializedMonoBehaviour<PockleManager>.Instance.LoadPockle();
                 }
@@ -572,7 +572,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     {
         // The level text reads the stored value instead of the field, so it must run after LevelUp
         // has saved. The level is padded to two digits, for example Lv.03.
-        var _level = PlayerPrefs.GetInt("LEVEL");
+        var _level = PlayerPrefs.GetInt(DataManager.LEVEL);
         levelText.text = "Lv." + string.Format("{0:D2}", _level);
     }
     public void UpdatePointInfo()
@@ -631,9 +631,9 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     {
         // The carried remainder is saved before the level is incremented, so the stored state is
         // consistent if the app closes during the level-up screen.
-        PlayerPrefs.SetInt("LEVEL_POINT", levelPoint);
-        PlayerPrefs.SetInt("LEVEL", PlayerPrefs.GetInt("LEVEL") + 1);
-        level = PlayerPrefs.GetInt("LEVEL");
+        PlayerPrefs.SetInt(DataManager.LEVEL_POINT, levelPoint);
+        PlayerPrefs.SetInt(DataManager.LEVEL, PlayerPrefs.GetInt(DataManager.LEVEL) + 1);
+        level = PlayerPrefs.GetInt(DataManager.LEVEL);
 
         // This must stay the same as the threshold lookup in Start, so the gauge has the same
         // denominator before and after a level-up.
@@ -709,14 +709,14 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     {
         // The stored value and the field are reduced by the same amount, and the display is set
         // directly to the new value so spending does not animate.
-        PlayerPrefs.SetInt("HEART", PlayerPrefs.GetInt("HEART") - _value);
+        PlayerPrefs.SetInt(DataManager.HEART, PlayerPrefs.GetInt(DataManager.HEART) - _value);
         heart -= _value;
         tempHeart = heart;
         SingletonMonoBehaviour<GameManager>.Instance.UpdatePointInfo();
     }
     public void RemoveGoldHeart(int _value)
     {
-        PlayerPrefs.SetInt("GOLD_HEART", PlayerPrefs.GetInt("GOLD_HEART") - _value);
+        PlayerPrefs.SetInt(DataManager.GOLD_HEART, PlayerPrefs.GetInt(DataManager.GOLD_HEART) - _value);
         goldHeart -= _value;
         tempGoldHeart = goldHeart;
         SingletonMonoBehaviour<GameManager>.Instance.UpdatePointInfo();
@@ -762,7 +762,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
     public void RemoveTicket(int _value)
     {
-        PlayerPrefs.SetInt("TICKET", PlayerPrefs.GetInt("TICKET") - _value);
+        PlayerPrefs.SetInt(DataManager.TICKET, PlayerPrefs.GetInt(DataManager.TICKET) - _value);
         ticket -= _value;
         tempTicket = ticket;
         SingletonMonoBehaviour<GameManager>.Instance.UpdatePointInfo();
@@ -850,7 +850,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
                 StartCoroutine(SystemManager.FadeCanvasGrounp(canvasTitle.GetComponent<CanvasGroup>(), 0f, 1, false));
                 StartCoroutine(SystemManager.FadeBlur(5, 0, 0f, 1f, false));
 
-                if (PlayerPrefsEx.GetBool("IS_FINISHED_TUTORIAL"))
+                if (PlayerPrefsEx.GetBool(DataManager.IS_FINISHED_TUTORIAL))
                 {
                     // The value 360 up to but not including 1080 selects the daytime BGM, and
                     // anything else selects the night BGM.
@@ -1096,7 +1096,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
                 // The distance is updated and saved before the list is rebuilt, so the challenge
                 // progress includes movement up to this moment.
                 SingletonMonoBehaviour<ChallengeManager>.Instance.AddMoveDistance();
-                PlayerPrefsEx.ExchangeIntArray("ARRAY_CHALLENGE_VALUE", 1, ((int)SingletonMonoBehaviour<ChallengeManager>.Instance.moveDist));//i番目をvalueへ
+                PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_VALUE, 1, ((int)SingletonMonoBehaviour<ChallengeManager>.Instance.moveDist));//i番目をvalueへ
                 ChangeCanvas(canvasChallenge);
 
                 SingletonMonoBehaviour<ChallengeManager>.Instance.challengeScrollView.GetComponent<ScrollRect>().verticalNormalizedPosition = 1;
@@ -1115,7 +1115,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
     public void OpenPopUpNotificationSetting()
     {
-        notificationSettingToggle.isOn = PlayerPrefsEx.GetBool("SETTING_ENABLE_NOTIFICATION");
+        notificationSettingToggle.isOn = PlayerPrefsEx.GetBool(DataManager.SETTING_ENABLE_NOTIFICATION);
         PopUpWindow(popupNotificationSetting);
     }
     public void ChangeNotificationSetting(Toggle _toggle)
@@ -1130,22 +1130,22 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
                 //通知を許可していないので設定アプリへ移動
                 SingletonMonoBehaviour<GameManager>.Instance.PopUpText("設定アプリに移動します", "設定アプリで\n通知を許可してください");
                 //通知のオンフラグはリセット
-                PlayerPrefs.DeleteKey("SETTING_ENABLE_NOTIFICATION");
+                PlayerPrefs.DeleteKey(DataManager.SETTING_ENABLE_NOTIFICATION);
                 isMoveToSettingApp = true;
             }
         }
         else
         {
             SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SingletonMonoBehaviour<SoundManager>.Instance.SE_btnOff);
-            PlayerPrefsEx.SetBool("SETTING_ENABLE_NOTIFICATION", _toggle.isOn);
+            PlayerPrefsEx.SetBool(DataManager.SETTING_ENABLE_NOTIFICATION, _toggle.isOn);
             Debug.Log("SETTING_ENABLE_NOTIFICATIONは" + _toggle.isOn);
         }
     }
 
     public void OpenPopUpPerformanceSetting()
     {
-        var isFPS = PlayerPrefsEx.GetBool("SETTING_FPS");
-        var isResolution = PlayerPrefsEx.GetBool("SETTING_RESOLUTION");
+        var isFPS = PlayerPrefsEx.GetBool(DataManager.SETTING_FPS);
+        var isResolution = PlayerPrefsEx.GetBool(DataManager.SETTING_RESOLUTION);
         // The knob position is the saved state: x 50 means on and x -50 means off. ChangeFPS and
         // ChangeResolution tween it to the same values.
         fpsToggle.transform.localPosition = new Vector3(isFPS ? 50 : -50, 0, 0);
@@ -1156,9 +1156,9 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     public void ChangeFPS()
     {
         SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SingletonMonoBehaviour<SoundManager>.Instance.SE_btnOff);
-        var isFPS = PlayerPrefsEx.GetBool("SETTING_FPS");
+        var isFPS = PlayerPrefsEx.GetBool(DataManager.SETTING_FPS);
         isFPS = !isFPS;
-        PlayerPrefsEx.SetBool("SETTING_FPS", isFPS);
+        PlayerPrefsEx.SetBool(DataManager.SETTING_FPS, isFPS);
 
         fpsToggle.transform.DOLocalMoveX(isFPS ? 50 : -50, 0.4f).SetEase(Ease.OutBounce);
 
@@ -1177,9 +1177,9 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     public void ChangeResolution()
     {
         SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SingletonMonoBehaviour<SoundManager>.Instance.SE_btnOff);
-        var isResolution = PlayerPrefsEx.GetBool("SETTING_RESOLUTION");
+        var isResolution = PlayerPrefsEx.GetBool(DataManager.SETTING_RESOLUTION);
         isResolution = !isResolution;
-        PlayerPrefsEx.SetBool("SETTING_RESOLUTION", isResolution);
+        PlayerPrefsEx.SetBool(DataManager.SETTING_RESOLUTION, isResolution);
 
         resolutionToggle.transform.DOLocalMoveX(isResolution ? 50 : -50, 0.4f).SetEase(Ease.OutBounce);
 
@@ -1200,7 +1200,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     {
         // This runs only while full resolution is on. Answering yes flips the setting, which here
         // means switching to half resolution.
-        if (PlayerPrefsEx.GetBool("SETTING_RESOLUTION"))
+        if (PlayerPrefsEx.GetBool(DataManager.SETTING_RESOLUTION))
         {
             choiceTitleText.text = "解像度の設定";
             choiceMessageText.text = "お使いの端末では\n快適にプレイするのが\nむずかしいかもしれません\n解像度を下げて快適に遊びますか？\n<size=30>(この設定は後からでも変更できます)</size>";
@@ -1221,9 +1221,9 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     public void ChangeResolutionYes()
     {
         SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SingletonMonoBehaviour<SoundManager>.Instance.SE_btnOff);
-        var isResolution = PlayerPrefsEx.GetBool("SETTING_RESOLUTION");
+        var isResolution = PlayerPrefsEx.GetBool(DataManager.SETTING_RESOLUTION);
         isResolution = !isResolution;
-        PlayerPrefsEx.SetBool("SETTING_RESOLUTION", isResolution);
+        PlayerPrefsEx.SetBool(DataManager.SETTING_RESOLUTION, isResolution);
 
         if (isResolution)
         {
@@ -1574,17 +1574,17 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
             return;
         }
         //満タン時刻を過ぎていたら最大数まで復活
-        long fullTime = PlayerPrefsEx.GetLong("TIME_FULL_FOOD");
+        long fullTime = PlayerPrefsEx.GetLong(DataManager.TIME_FULL_FOOD);
         // Once the stored full time has passed, the food count is refilled to the maximum of 3.
         if (currentTime > fullTime)
         {
             Debug.Log("10分以上経過したのでコイン最大数まで復活");
-            PlayerPrefs.SetInt("REST_FOOD_VALUE", 3);
+            PlayerPrefs.SetInt(DataManager.REST_FOOD_VALUE, 3);
         }
 
         // Food already on the ground counts against the stock, so with 3 in stock and 2 placed,
         // only 1 is created. The result is clamped to 0..3.
-        var restValue = PlayerPrefs.GetInt("REST_FOOD_VALUE") - foodBox.transform.childCount;//もとの数からいま出ている数を減らす
+        var restValue = PlayerPrefs.GetInt(DataManager.REST_FOOD_VALUE) - foodBox.transform.childCount;//もとの数からいま出ている数を減らす
         restValue = Mathf.Clamp(restValue, 0, 3);//最大は3つまで
         Debug.Log(restValue + "個のたべものを生成");
 
@@ -1701,11 +1701,11 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         }
 
         //ポックルがいなくて出現時刻を過ぎた時
-        if (PlayerPrefs.GetInt("REST_POCKLE_VALUE") <= 0 && restTime < 0)
+        if (PlayerPrefs.GetInt(DataManager.REST_POCKLE_VALUE) <= 0 && restTime < 0)
         {
             if (isInitialLoaded)
             {
-                PlayerPrefs.SetInt("REST_POCKLE_VALUE", _comingPockleValue);
+                PlayerPrefs.SetInt(DataManager.REST_POCKLE_VALUE, _comingPockleValue);
                 for (int i = 1; i <= _comingPockleValue; i++)
                 {
                     SingletonSerializedMonoBehaviour<PockleManager>.Instance.LoadPockle();
@@ -1715,11 +1715,11 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         //何度も書くと異常な数が生成されてしまうので
         else if (restTime < -1800)
         {
-            var currentPockleValue = PlayerPrefs.GetInt("REST_POCKLE_VALUE");
+            var currentPockleValue = PlayerPrefs.GetInt(DataManager.REST_POCKLE_VALUE);
             var comingPockleValue = _comingPockleValue - currentPockleValue;
             if (comingPockleValue > 0)
             {
-                PlayerPrefs.SetInt("REST_POCKLE_VALUE", _comingPockleValue);
+                PlayerPrefs.SetInt(DataManager.REST_POCKLE_VALUE, _comingPockleValue);
                 for (int i = 1; i <= _comingPockleValue - currentPockleValue; i++)
                 {
                     SingletonSerializedMonoBehaviour<PockleManager>.Instance.LoadPockle();
@@ -1727,7 +1727,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
             }
             //time_fullからまた繰り返し始める
             SingletonMonoBehaviour<GameManager>.Instance.currentTime = System.DateTime.UtcNow.Ticks / 10000000;
-            PlayerPrefsEx.SetLong("TIME_FULL_POCKLE", SingletonMonoBehaviour<GameManager>.Instance.currentTime);
+            PlayerPrefsEx.SetLong(DataManager.TIME_FULL_POCKLE, SingletonMonoBehaviour<GameManager>.Instance.currentTime);
             SingletonMonoBehaviour<DataManager>.Instance.timeFullPockle = SingletonMonoBehaviour<GameManager>.Instance.currentTime;
         }
     }
@@ -1776,7 +1776,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         SingletonMonoBehaviour<ChallengeManager>.Instance.UpdateRestTimeText();
 
         //ご褒美演出
-        long spendTime = SingletonMonoBehaviour<GameManager>.Instance.currentTime - PlayerPrefsEx.GetLong("TIME_LAST_GET_WAIT_BONUS");
+        long spendTime = SingletonMonoBehaviour<GameManager>.Instance.currentTime - PlayerPrefsEx.GetLong(DataManager.TIME_LAST_GET_WAIT_BONUS);
         SingletonMonoBehaviour<TouchManager>.Instance.godHeartValue = SingletonMonoBehaviour<TouchManager>.Instance.ValueConvertWaitingTime(spendTime);
 
         if (SingletonMonoBehaviour<TouchManager>.Instance.godHeartValue > 0 && SingletonSerializedMonoBehaviour<PockleManager>.Instance.god.GetComponent<GodScript>().godMode == DataManager.GodMode.Out)
