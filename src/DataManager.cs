@@ -428,7 +428,7 @@ public class DataManager : SingletonMonoBehaviour<DataManager>
         if (pause)
         {
             //チャレンジ進捗度を保存
-            PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_VALUE, 1, (int)ChallengeManager.Instance.moveDist);
+            PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_VALUE, ChallengeNumber.MoveDistance, (int)ChallengeManager.Instance.moveDist);
             PlayerPrefs.Save();
 
             if (PlayerPrefsEx.GetBool(DataManager.SETTING_ENABLE_NOTIFICATION))
@@ -511,7 +511,7 @@ public class DataManager : SingletonMonoBehaviour<DataManager>
         Debug.Log("アプリを終了OnApplicationQuit");
 
         //チャレンジ進捗度を保存
-        PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_VALUE, 1, (int)ChallengeManager.Instance.moveDist);
+        PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_VALUE, ChallengeNumber.MoveDistance, (int)ChallengeManager.Instance.moveDist);
         PlayerPrefs.Save();
     }
 }

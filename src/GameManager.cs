@@ -261,7 +261,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         tempTicket = ticket;
         // Slot 1 of ARRAY_CHALLENGE_VALUE holds the movement distance. OpenCanvas writes it back
         // to that same slot when the challenge tab opens.
-        SingletonMonoBehaviour<ChallengeManager>.Instance.moveDist = PlayerPrefsEx.GetIntArray(DataManager.ARRAY_CHALLENGE_VALUE)[1];
+        SingletonMonoBehaviour<ChallengeManager>.Instance.moveDist = PlayerPrefsEx.GetIntArray(DataManager.ARRAY_CHALLENGE_VALUE)[ChallengeNumber.MoveDistance];
         // Levels beyond the end of the levelUpPoint table all use a fixed 4000 points per level.
         // This branch must match the one in LevelUp.
         if (level >= SingletonMonoBehaviour<DataManager>.Instance.levelUpPoint.Length)
@@ -1096,7 +1096,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
                 // The distance is updated and saved before the list is rebuilt, so the challenge
                 // progress includes movement up to this moment.
                 SingletonMonoBehaviour<ChallengeManager>.Instance.AddMoveDistance();
-                PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_VALUE, 1, ((int)SingletonMonoBehaviour<ChallengeManager>.Instance.moveDist));//i番目をvalueへ
+                PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_VALUE, ChallengeNumber.MoveDistance, ((int)SingletonMonoBehaviour<ChallengeManager>.Instance.moveDist));//i番目をvalueへ
                 ChangeCanvas(canvasChallenge);
 
                 SingletonMonoBehaviour<ChallengeManager>.Instance.challengeScrollView.GetComponent<ScrollRect>().verticalNormalizedPosition = 1;
