@@ -895,25 +895,25 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
             switch (canvasMode)
             {
                 case DataManager.CanvasMode.None:
-                    OpenCanvas(0);
+                    OpenCanvas(CanvasNumber.None);
                     break;
                 case DataManager.CanvasMode.Zukan:
-                    OpenCanvas(1);
+                    OpenCanvas(CanvasNumber.Zukan);
                     break;
                 case DataManager.CanvasMode.Magic:
-                    OpenCanvas(2);
+                    OpenCanvas(CanvasNumber.Magic);
                     break;
                 case DataManager.CanvasMode.Decoration:
-                    OpenCanvas(3);
+                    OpenCanvas(CanvasNumber.Decoration);
                     break;
                 case DataManager.CanvasMode.Challenge:
-                    OpenCanvas(4);
+                    OpenCanvas(CanvasNumber.Challenge);
                     break;
                 case DataManager.CanvasMode.Setting:
-                    OpenCanvas(5);
+                    OpenCanvas(CanvasNumber.Setting);
                     break;
                 case DataManager.CanvasMode.Shop:
-                    OpenCanvas(6);
+                    OpenCanvas(CanvasNumber.Shop);
                     break;
             }
             
@@ -993,25 +993,25 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     {
         switch (_CanvasNum)
         {
-            case 0:
+            case CanvasNumber.None:
                 canvasMode = DataManager.CanvasMode.None;
                 break;
-            case 1:
+            case CanvasNumber.Zukan:
                 canvasMode = DataManager.CanvasMode.Zukan;
                 break;
-            case 2:
+            case CanvasNumber.Magic:
                 canvasMode = DataManager.CanvasMode.Magic;
                 break;
-            case 3:
+            case CanvasNumber.Decoration:
                 canvasMode = DataManager.CanvasMode.Decoration;
                 break;
-            case 4:
+            case CanvasNumber.Challenge:
                 canvasMode = DataManager.CanvasMode.Challenge;
                 break;
-            case 5:
+            case CanvasNumber.Setting:
                 canvasMode = DataManager.CanvasMode.Setting;
                 break;
-            case 6:
+            case CanvasNumber.Shop:
                 canvasMode = DataManager.CanvasMode.Shop;
                 break;
         }
@@ -1252,7 +1252,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         // stays set and the shop opens directly.
         if (PlayerPrefsEx.GetBool("IS_ALLOWED_OPEN_SHOP"))
         {
-            OpenCanvas(6);
+            OpenCanvas(CanvasNumber.Shop);
         }
         else
         {
@@ -1272,32 +1272,32 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
     {
         PlayerPrefsEx.SetBool("IS_ALLOWED_OPEN_SHOP", true);
         CloseAllPopUp();
-        OpenCanvas(6);
+        OpenCanvas(CanvasNumber.Shop);
     }
 
     public void ChangeMenuTab(int _tabNumber)
     {
         switch (_tabNumber)
         {
-            case 1:
+            case CanvasNumber.Zukan:
                 menuTitleText.text = "おじぽっくる図鑑";
                 break;
 
-            case 2:
+            case CanvasNumber.Magic:
                 menuTitleText.text = "魔法をつかう";
                 break;
 
-            case 3:
+            case CanvasNumber.Decoration:
                 menuTitleText.text = "こうえんグッズ";
                 break;
 
-            case 4:
+            case CanvasNumber.Challenge:
                 menuTitleText.text = "デイリーチャレンジ";
                 break;
-            case 5:
+            case CanvasNumber.Setting:
                 menuTitleText.text = "せってい";
                 break;
-            case 6:
+            case CanvasNumber.Shop:
                 menuTitleText.text = "ショップ";
                 break;
         }
