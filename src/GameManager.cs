@@ -1837,34 +1837,34 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         bool _isCanMove = false;
         switch (_obj.tag)
         {
-            case "Area0":
+            case TagName.Area0:
                 _isCanMove = true;
                 break;
-            case "Area1":
+            case TagName.Area1:
                 if (!closeObjs[1].activeSelf)
                 {
                     _isCanMove = true;
                 }
                 break;
-            case "Area2":
+            case TagName.Area2:
                 if (!closeObjs[2].activeSelf)
                 {
                     _isCanMove = true;
                 }
                 break;
-            case "Area3":
+            case TagName.Area3:
                 if (!closeObjs[3].activeSelf)
                 {
                     _isCanMove = true;
                 }
                 break;
-            case "Area4":
+            case TagName.Area4:
                 if (!closeObjs[4].activeSelf)
                 {
                     _isCanMove = true;
                 }
                 break;
-            case "Area5":
+            case TagName.Area5:
                 if (!closeObjs[5].activeSelf)
                 {
                     _isCanMove = true;
