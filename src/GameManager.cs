@@ -1625,33 +1625,33 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
             while (pos == Vector3.zero);
             Quaternion angle = Quaternion.Euler(new Vector3(0, UnityEngine.Random.Range(0, 360f), 0));//とりあえず360度ランダムにしとく
 
-            var plvLv = 0;
+            var foodLv = 0;
 
             // Higher levels add food tiers. Up to level 6 only tier 0 appears, and above level 18
             // it is any of 0 to 4, so foodPrefab needs at least 5 entries.
             if (level <= 6)
             {
-                plvLv = 0;
+                foodLv = 0;
             }
             else if (level <= 10)
             {
-                plvLv = UnityEngine.Random.Range(0, 2);
+                foodLv = UnityEngine.Random.Range(0, 2);
             }
             else if (level <= 14)
             {
-                plvLv = UnityEngine.Random.Range(0, 3);
+                foodLv = UnityEngine.Random.Range(0, 3);
             }
             else if (level <= 18)
             {
-                plvLv = UnityEngine.Random.Range(0, 4);
+                foodLv = UnityEngine.Random.Range(0, 4);
             }
             else
             {
-                plvLv = UnityEngine.Random.Range(0, 5);
+                foodLv = UnityEngine.Random.Range(0, 5);
             }
 
-            var _pock = Instantiate(foodPrefab[plvLv], foodBox.transform);
-            _pock.transform.SetPositionAndRotation(pos, angle);
+            var _food = Instantiate(foodPrefab[foodLv], foodBox.transform);
+            _food.transform.SetPositionAndRotation(pos, angle);
         }
     }
 
