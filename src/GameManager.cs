@@ -585,7 +585,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
         // The gauge shows the displayed points as a fraction of the threshold. For example, 50 out
         // of 200 gives a fill of 0.25.
-        levelGauge.fillAmount = (float)tempLevelPoint / (float)nextLevelUpPoint;
+        levelGauge.fillAmount = (float)tempLevelPoint / nextLevelUpPoint;
 
         ticketText.text = tempTicket.ToString();
         subTicketText.text = tempTicket.ToString();
