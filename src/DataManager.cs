@@ -437,7 +437,7 @@ public class DataManager : SingletonMonoBehaviour<DataManager>
                 // all creatures are already out.
                 if(GameManager.Instance.restTime > 0)
                 {
-                    UniLocalNotification.Register(((int)GameManager.Instance.restTime), "ぽっくる達が出現したようじゃ！", "みつけて！おじぽっくるDX");
+                    UniLocalNotification.Register((int)GameManager.Instance.restTime, "ぽっくる達が出現したようじゃ！", "みつけて！おじぽっくるDX");
                 }
 
                 Debug.Log("バックグラウンド移行、データを保存、ぽっくる全登場まで" + GameManager.Instance.restTime + "秒");
@@ -452,7 +452,7 @@ public class DataManager : SingletonMonoBehaviour<DataManager>
             // The weather is not redrawn while the collection screen is open.
             if (!GameManager.Instance.canvasZukan.activeSelf)
             {
-                WeatherManager.Instance.ChangeWeaterBasedOnTime((true), WeatherManager.Instance.time);
+                WeatherManager.Instance.ChangeWeaterBasedOnTime(true, WeatherManager.Instance.time);
                 WeatherManager.Instance.ChangeButterflyTex();
                 Debug.Log("バックグラウンドから復帰、天気を変更");
             }

@@ -1096,7 +1096,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
                 // The distance is updated and saved before the list is rebuilt, so the challenge
                 // progress includes movement up to this moment.
                 SingletonMonoBehaviour<ChallengeManager>.Instance.AddMoveDistance();
-                PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_VALUE, ChallengeNumber.MoveDistance, ((int)SingletonMonoBehaviour<ChallengeManager>.Instance.moveDist));//i番目をvalueへ
+                PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_VALUE, ChallengeNumber.MoveDistance, (int)SingletonMonoBehaviour<ChallengeManager>.Instance.moveDist);//i番目をvalueへ
                 ChangeCanvas(canvasChallenge);
 
                 SingletonMonoBehaviour<ChallengeManager>.Instance.challengeScrollView.GetComponent<ScrollRect>().verticalNormalizedPosition = 1;
