@@ -409,12 +409,10 @@ public class DataManager : SingletonMonoBehaviour<DataManager>
             switch (UnityEngine.Random.Range(1, 3))
             {
                 case 1:
-                    int index1 = UnityEngine.Random.Range(0, number.Length);
-                    c[i] = number[index1];
+                    c[i] = number[UnityEngine.Random.Range(0, number.Length)];
                     break;
                 case 2:
-                    int index2 = UnityEngine.Random.Range(0, upper.Length);
-                    c[i] = upper[index2];
+                    c[i] = upper[UnityEngine.Random.Range(0, upper.Length)];
                     break;
             }
         }
