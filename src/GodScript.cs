@@ -65,10 +65,10 @@ public class GodScript : MonoBehaviour
                 _Transform.position = currentPos;
                 break;
             case DataManager.GodMode.Park:
-                Vector3 goalPos2 = PockleManager.Instance.godPosPark.transform.position;
+                Vector3 parkGoalPos = PockleManager.Instance.godPosPark.transform.position;
                 // In the park the hover is twice as large (±0.2).
-                goalPos2.y += (Mathf.PerlinNoise(0, Time.time / 2) - 0.5f) / 2.5f;
-                _Transform.position = Vector3.Lerp(_Transform.position, goalPos2, Time.deltaTime * 5);
+                parkGoalPos.y += (Mathf.PerlinNoise(0, Time.time / 2) - 0.5f) / 2.5f;
+                _Transform.position = Vector3.Lerp(_Transform.position, parkGoalPos, Time.deltaTime * 5);
                
                 SystemManager.SmoothLookAt(gameObject, godLookPos.transform.position, 5);
                 break;
