@@ -675,11 +675,11 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
         //アナリティクス
         string evName = (SingletonMonoBehaviour<DebugManager>.Instance.isDebug ? "DEBUG_" : string.Empty) + "レベルアップ";
-        Dictionary<string, object> evNum = new Dictionary<string, object>
+        Dictionary<string, object> evParams = new Dictionary<string, object>
         {
             { "レベル", level },
         };
-        Analytics.CustomEvent(evName, evNum);
+        Analytics.CustomEvent(evName, evParams);
     }
 
     public void AddHeart()
@@ -742,11 +742,11 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
                 //アナリティクス
                 string evName = (SingletonMonoBehaviour<DebugManager>.Instance.isDebug ? "DEBUG_" : string.Empty) + "課金 (金のハート)";
-                Dictionary<string, object> evNum = new Dictionary<string, object>
+                Dictionary<string, object> evParams = new Dictionary<string, object>
                 {
                     { "使用ポイント数", _clampValue },
                 };
-                Analytics.CustomEvent(evName, evNum);
+                Analytics.CustomEvent(evName, evParams);
             }
         }
     }
@@ -788,11 +788,11 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
                 //アナリティクス
                 string evName = (SingletonMonoBehaviour<DebugManager>.Instance.isDebug ? "DEBUG_" : string.Empty) + "課金 (まほうチケット)";
-                Dictionary<string, object> evNum = new Dictionary<string, object>
+                Dictionary<string, object> evParams = new Dictionary<string, object>
                 {
                     { "使用枚数", _clampValue },
                 };
-                Analytics.CustomEvent(evName, evNum);
+                Analytics.CustomEvent(evName, evParams);
             }
         }
     }
