@@ -241,12 +241,12 @@ public class DataManager : SingletonMonoBehaviour<DataManager>
         {
             // Six challenge slots, all starting at 0. Slot 1 holds the move distance written on
             // pause and quit.
-            PlayerPrefsEx.SetIntArray(ARRAY_CHALLENGE_VALUE, new int[6]);
+            PlayerPrefsEx.SetIntArray(ARRAY_CHALLENGE_VALUE, new int[ChallengeManager.CHALLENGE_LIST_VALUE]);
         }
 
         if (!PlayerPrefs.HasKey(ARRAY_CHALLENGE_STATE))
         {
-            PlayerPrefsEx.SetIntArray(ARRAY_CHALLENGE_STATE, new int[6]);
+            PlayerPrefsEx.SetIntArray(ARRAY_CHALLENGE_STATE, new int[ChallengeManager.CHALLENGE_LIST_VALUE]);
         }
 
         if (!PlayerPrefs.HasKey(ARRAY_FOUND_COUNT))
