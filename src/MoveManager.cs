@@ -61,7 +61,7 @@ public class MoveManager : SingletonMonoBehaviour<MoveManager>
     {
         // The resolution setting halves the rotation speed, from -0.1 to -0.05 per DPI-scaled
         // pixel.
-        if (PlayerPrefsEx.GetBool("SETTING_RESOLUTION"))
+        if (PlayerPrefsEx.GetBool(DataManager.SETTING_RESOLUTION))
         {
             rotXSpeedModifier = -0.05f;
             rotYSpeedModifier = -0.05f;

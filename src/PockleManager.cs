@@ -78,7 +78,7 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
                     isNewType = true;
                     genPockle = i;
                     GameManager.Instance.isAppearNewPockle = true;
-                    if (PlayerPrefsEx.GetBool("IS_FINISHED_TUTORIAL"))
+                    if (PlayerPrefsEx.GetBool(DataManager.IS_FINISHED_TUTORIAL))
                     {
                         SetGodMode(DataManager.GodMode.Camera);
                         MessageManager.Instance.DisplayMessageDirect("おや、新種ぽっくるが現れたようじゃのう！", TutorialManager.Instance.GodInsertPockleBox);
@@ -741,7 +741,7 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
         //発見数を加算し、セーブする
         foundCount[pockleNo]++;
 
-        PlayerPrefsEx.ExchangeIntArray("ARRAY_FOUND_COUNT", pockleNo, foundCount[pockleNo]);
+        PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_FOUND_COUNT, pockleNo, foundCount[pockleNo]);
 
         string pockleName = _pockle.GetComponent<PockleScript>().pockleName;
         if (!dictFoundCount.ContainsKey(pockleName))
@@ -750,7 +750,7 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
         }
         dictFoundCount[pockleName]++;
 
-        PlayerPrefsEx.SetDictionary("DICT_FOUND_COUNT", dictFoundCount);
+        PlayerPrefsEx.SetDictionary(DataManager.DICT_FOUND_COUNT, dictFoundCount);
 
 
         //カメラの下の地面位置を取得し、移動位置に設定する
@@ -795,7 +795,7 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
             {
                 if (dictFoundCount.GetValueEx(MessageManager.Instance.pockleData.nameEn[i], 0) >= 1)
                 {
-                    if (i == MessageManager.Instance.pockleData.nameEn.Length - 1 && !PlayerPrefsEx.GetBool("IS_COMPLETED_ALL"))
+                    if (i == MessageManager.Instance.pockleData.nameEn.Length - 1 && !PlayerPrefsEx.GetBool(DataManager.IS_COMPLETED_ALL))
                     {
                         SoundManager.Instance.PlaySE(SoundManager.Instance.SE_fanfare);
                         StartCoroutine(SoundManager.Instance.FadeOutChangeBGM(SoundManager.Instance.BGM_god, 2f));
@@ -833,7 +833,7 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
         // starts leaving one second later.
         if (!isFinish)
         {
-            if (PlayerPrefsEx.GetBool("IS_FINISHED_TUTORIAL") && SingletonSerializedMonoBehaviour<PockleManager>.Instance.god.GetComponent<GodScript>().godMode == DataManager.GodMode.Camera)
+            if (PlayerPrefsEx.GetBool(DataManager.IS_FINISHED_TUTORIAL) && SingletonSerializedMonoBehaviour<PockleManager>.Instance.god.GetComponent<GodScript>().godMode == DataManager.GodMode.Camera)
             {
                 Invoke(nameof(InvokeGodByeBye), 1);
             }
@@ -1003,7 +1003,7 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
             //公園モードの場合はタッチ判定を有効にする
             case DataManager.GodMode.Park:
                 // Before the tutorial ends, Park mode changes nothing except the stored mode.
-                if (PlayerPrefsEx.GetBool("IS_FINISHED_TUTORIAL"))
+                if (PlayerPrefsEx.GetBool(DataManager.IS_FINISHED_TUTORIAL))
                 {
                     god.GetComponent<GodScript>().core.GetComponent<SphereCollider>().enabled = true;
                     god.transform.SetParent(GameManager.Instance.pockleBox.transform);

@@ -287,7 +287,7 @@ public class PockleScript : MonoBehaviour {
 			SingletonMonoBehaviour<GameManager>.Instance.UpdatePockleValue();
 			SingletonSerializedMonoBehaviour<PockleManager>.Instance.SearchNearPockle();
 			//今飛去ってるおじぽっくるがいくつあるか更新
-			if(!isVideoPockle) PlayerPrefs.SetInt("REST_POCKLE_VALUE", PlayerPrefs.GetInt("REST_POCKLE_VALUE") - 1);
+			if(!isVideoPockle) PlayerPrefs.SetInt(DataManager.REST_POCKLE_VALUE, PlayerPrefs.GetInt(DataManager.REST_POCKLE_VALUE) - 1);
 			SingletonMonoBehaviour<ZukanManager>.Instance.CheckExistRankUpPockle();
 			// When the last non-video creature leaves, the full-refill time becomes now plus
 			// interval times the level's maximum. For example, an interval of 600 and a maximum of
@@ -296,7 +296,7 @@ public class PockleScript : MonoBehaviour {
 				//時計回りを最大値に戻す
 				long time = SingletonMonoBehaviour<GameManager>.Instance.currentTime + GameManager.time_interval * SingletonMonoBehaviour<GameManager>.Instance.GetMaxPockleValue(SingletonMonoBehaviour<GameManager>.Instance.level);
 				// Stored both in PlayerPrefs and in DataManager so the two stay in step.
-				PlayerPrefsEx.SetLong("TIME_FULL_POCKLE", time);
+				PlayerPrefsEx.SetLong(DataManager.TIME_FULL_POCKLE, time);
 				SingletonMonoBehaviour<DataManager>.Instance.timeFullPockle = time;
 				SingletonMonoBehaviour<GameManager>.Instance.meterCircle.gameObject.SetActive(true);
 				SingletonMonoBehaviour<GameManager>.Instance.meterCircleFull.gameObject.SetActive(false);

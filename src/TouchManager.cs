@@ -214,7 +214,7 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
                             }
 
                             // 残りの餌の数を減らす
-                            PlayerPrefs.SetInt("REST_FOOD_VALUE", PlayerPrefs.GetInt("REST_FOOD_VALUE") - 1);
+                            PlayerPrefs.SetInt(DataManager.REST_FOOD_VALUE, PlayerPrefs.GetInt(DataManager.REST_FOOD_VALUE) - 1);
 
                             //　ハートを作る
                             FoodScript food = hit.collider.gameObject.GetComponent<FoodScript>() as FoodScript;
@@ -226,22 +226,22 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
                             Destroy(hit.collider.gameObject);
 
                             // 餌が満腹になる時間を変更
-                            long time_full_food = PlayerPrefsEx.GetLong("TIME_FULL_FOOD");
+                            long time_full_food = PlayerPrefsEx.GetLong(DataManager.TIME_FULL_FOOD);
                             // The full time is only restarted 600 seconds out when the previous
                             // one has passed. Feeding again before then does not extend it.
                             if (SingletonMonoBehaviour<GameManager>.Instance.currentTime > time_full_food)
                             {
                                 time_full_food = SingletonMonoBehaviour<GameManager>.Instance.currentTime + 600;
-                                PlayerPrefsEx.SetLong("TIME_FULL_FOOD", time_full_food);
+                                PlayerPrefsEx.SetLong(DataManager.TIME_FULL_FOOD, time_full_food);
                             }
 
                             // チャレンジチェック
                             SingletonMonoBehaviour<ChallengeManager>.Instance.AddAndCheckChallengeValue(ChallengeNumber.GetFood);
 
                             // 餌の説明
-                            if (!PlayerPrefsEx.GetBool("IS_FINISHED_FOOD_EXPLAIN"))
+                            if (!PlayerPrefsEx.GetBool(DataManager.IS_FINISHED_FOOD_EXPLAIN))
                             {
-                                PlayerPrefsEx.SetBool("IS_FINISHED_FOOD_EXPLAIN", true);
+                                PlayerPrefsEx.SetBool(DataManager.IS_FINISHED_FOOD_EXPLAIN, true);
                                 SingletonSerializedMonoBehaviour<PockleManager>.Instance.SetGodMode(DataManager.GodMode.Camera);
                                 SingletonMonoBehaviour<MessageManager>.Instance.DisplayMessageNumber(60);
                             }
@@ -467,7 +467,7 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
         {
             // Idle time is measured from the last collected bonus. The stored key defaults to 0 if
             // it was never set.
-            long waitTime = SingletonMonoBehaviour<GameManager>.Instance.currentTime - PlayerPrefsEx.GetLong("TIME_LAST_GET_WAIT_BONUS");
+            long waitTime = SingletonMonoBehaviour<GameManager>.Instance.currentTime - PlayerPrefsEx.GetLong(DataManager.TIME_LAST_GET_WAIT_BONUS);
             godHeartValue = ValueConvertWaitingTime(waitTime);
             // With zero idle hearts, tapping the guide does nothing.
             if (godHeartValue > 0)
@@ -550,7 +550,7 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
         SingletonMonoBehaviour<GameManager>.Instance.ChangeCanvas(SingletonMonoBehaviour<GameManager>.Instance.canvasUI);
 
         // 最後にハートを獲得した時間を更新
-        PlayerPrefsEx.SetLong("TIME_LAST_GET_WAIT_BONUS",SingletonMonoBehaviour<GameManager>.Instance.currentTime);
+        PlayerPrefsEx.SetLong(DataManager.TIME_LAST_GET_WAIT_BONUS,SingletonMonoBehaviour<GameManager>.Instance.currentTime);
     }
 
     /// <summary>
@@ -566,7 +566,7 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
         SingletonMonoBehaviour<GameManager>.Instance.ChangeCanvas(SingletonMonoBehaviour<GameManager>.Instance.canvasUI);
 
         // 最後にハートを獲得した時間を更新
-        PlayerPrefsEx.SetLong("TIME_LAST_GET_WAIT_BONUS", SingletonMonoBehaviour<GameManager>.Instance.currentTime);
+        PlayerPrefsEx.SetLong(DataManager.TIME_LAST_GET_WAIT_BONUS, SingletonMonoBehaviour<GameManager>.Instance.currentTime);
     }
 
     /// <summary>
@@ -651,10 +651,10 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
     {
         // Stored HEART is ten times the number of heart objects spawned. value 3 adds 30 to the
         // save but shows 3 icons.
-        PlayerPrefs.SetInt("HEART", PlayerPrefs.GetInt("HEART") + value * 10);
+        PlayerPrefs.SetInt(DataManager.HEART, PlayerPrefs.GetInt(DataManager.HEART) + value * 10);
 
         // レベル計算用ポイント
-        PlayerPrefs.SetInt("LEVEL_POINT", PlayerPrefs.GetInt("LEVEL_POINT") + value *10);
+        PlayerPrefs.SetInt(DataManager.LEVEL_POINT, PlayerPrefs.GetInt(DataManager.LEVEL_POINT) + value *10);
 
         int rateCanvas = 640;
         float rate = (float)rateCanvas / Screen.height; // 画面サイズの倍率
@@ -698,7 +698,7 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
 	public void CreateGoldHeart(int value)
     {
         // Gold hearts are also saved as ten times the spawned count.
-        PlayerPrefs.SetInt("GOLD_HEART", PlayerPrefs.GetInt("GOLD_HEART") + value * 10);
+        PlayerPrefs.SetInt(DataManager.GOLD_HEART, PlayerPrefs.GetInt(DataManager.GOLD_HEART) + value * 10);
 
         int rateCanvas = 640;
         float rate = (float)rateCanvas / Screen.height; // 画面サイズの倍率
@@ -739,7 +739,7 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
 	public void CreateTicket(int value)
     {
         // Tickets are saved one to one, unlike hearts.
-        PlayerPrefs.SetInt("TICKET", PlayerPrefs.GetInt("TICKET") + value);
+        PlayerPrefs.SetInt(DataManager.TICKET, PlayerPrefs.GetInt(DataManager.TICKET) + value);
 
         int rateCanvas = 640;
         float rate = (float)rateCanvas / Screen.height; // 画面サイズの倍率

@@ -466,7 +466,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
             MessageManager.Instance.DisplayMessageNumber(23);
             PockleManager.Instance.SetGodAction(GodActionName.Point);//神ぽ指挙動
             GameManager.Instance.canvasUI.SetActive(false);
-            PlayerPrefs.SetInt("REST_POCKLE_VALUE", 0);//回復時が早いとキレる）
+            PlayerPrefs.SetInt(DataManager.REST_POCKLE_VALUE, 0);//回復時が早いとキレる）
         }
     }
 
@@ -534,7 +534,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
         // count. The radar is shown first so it has a value to show.
         if (tutorialNum == 5)
         {
-            PlayerPrefsEx.SetLong("TIME_FULL_POCKLE", GameManager.Instance.currentTime);
+            PlayerPrefsEx.SetLong(DataManager.TIME_FULL_POCKLE, GameManager.Instance.currentTime);
             DataManager.Instance.timeFullPockle = GameManager.Instance.currentTime;
             GameManager.Instance.radarBase.SetActive(true);//タイマー
             GameManager.Instance.UpdatePockleValue();
@@ -587,7 +587,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
 
     public void AskNotification()
     {
-        PlayerPrefsEx.SetBool("IS_ASKED_NOTIFICATION", true);//通知許可のダイアログ出したとか記憶。２週目以降は出さない
+        PlayerPrefsEx.SetBool(DataManager.IS_ASKED_NOTIFICATION, true);//通知許可のダイアログ出したとか記憶。２週目以降は出さない
         // Opens the OS permission dialog. The flag saved above keeps later runs from asking again.
         UniLocalNotification.Initialize();//通知許可のダイアログる
         DataManager.Instance.isInitializedLocalNotification = true;
@@ -647,9 +647,9 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
     {
         // The saved flag makes this run once. A later call leaves the stage, buttons and analytics
         // untouched.
-        if (!PlayerPrefs.HasKey("IS_FINISHED_TUTORIAL"))//２回目以降は読み込まない
+        if (!PlayerPrefs.HasKey(DataManager.IS_FINISHED_TUTORIAL))//２回目以降は読み込まない
         {
-            PlayerPrefsEx.SetBool("IS_FINISHED_TUTORIAL", true);
+            PlayerPrefsEx.SetBool(DataManager.IS_FINISHED_TUTORIAL, true);
             // 100 is the finished stage, and no handler here reacts to it.
             tutorialNum = 100;//チュートリアル完了
 
@@ -811,7 +811,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
         PockleManager.Instance.SetGodMode(DataManager.GodMode.Return);
 
         // Saved as finished for good. A later call also repeats the analytics event.
-        PlayerPrefsEx.SetBool("IS_COMPLETED_ALL", true);
+        PlayerPrefsEx.SetBool(DataManager.IS_COMPLETED_ALL, true);
         MoveManager.Instance.cameraMode = DataManager.CameraMode.Watch;
         GameManager.Instance.canvasUI.SetActive(true);
 
