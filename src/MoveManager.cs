@@ -240,7 +240,7 @@ public class MoveManager : SingletonMonoBehaviour<MoveManager>
         if (!isDestroy)
         {
             // The watched object is the creature's core, so its PockleScript sits on the parent.
-            if (watchObject != null && watchObject.tag == "Pockle")
+            if (watchObject != null && watchObject.tag == TagName.Pockle)
             {
                 Debug.Log("半透明状態を初期化する");
                 PockleScript _pockleScript = SingletonMonoBehaviour<MoveManager>.Instance.watchObject.transform.parent.gameObject.GetComponent<PockleScript>();

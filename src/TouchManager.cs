@@ -150,12 +150,12 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
                 {
                     switch (hit.collider.tag)
                     {
-                        case "Area0":
-                        case "Area1":
-                        case "Area2":
-                        case "Area3":
-                        case "Area4":
-                        case "Area5":
+                        case TagName.Area0:
+                        case TagName.Area1:
+                        case TagName.Area2:
+                        case TagName.Area3:
+                        case TagName.Area4:
+                        case TagName.Area5:
                             // An area tag whose ground check fails shows the pin in the disabled
                             // color instead of moving.
                             if (SingletonMonoBehaviour<GameManager>.Instance.CheckGroundTag(hit.collider.gameObject))
@@ -172,14 +172,14 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
                             }
                             break;
 
-                        case "Water":
+                        case TagName.Water:
                             SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SingletonMonoBehaviour<SoundManager>.Instance.SE_touch);
                             SetMovePosition(hit.point);
                             GameObject particle = Instantiate(Particle_smokeTouch);
                             particle.transform.position = hit.point + Vector3.up * 0.5f;
                             break;
 
-                        case "Pockle":
+                        case TagName.Pockle:
                             if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.isEdit)
                             {
                                 // In edit mode, return skips the rest of Update for this frame.
@@ -192,7 +192,7 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
                             TouchPockle();
                             break;
 
-                        case "God":
+                        case TagName.God:
                             if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.isEdit)
                             {
                                 return;
@@ -201,13 +201,13 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
                             TouchGod();
                             break;
 
-                        case "Obstacle":
+                        case TagName.Obstacle:
                             pin.transform.position = hit.point + Vector3.up * 2;
                             pin.GetComponent<Projector>().material.color = disablePinColor;
                             pin.SetActive(true);
                             break;
 
-                        case "Food":
+                        case TagName.Food:
                             if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.isEdit)
                             {
                                 return;
@@ -247,7 +247,7 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
                             }
                             break;
 
-                        case "Decoration":
+                        case TagName.Decoration:
                             if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.isEdit && SingletonSerializedMonoBehaviour<DecorationManager>.Instance.buildObj == null)
                             {
                                 // Colliders are disabled first so this object cannot be hit again
@@ -262,7 +262,7 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
                             }
                             break;
 
-                        case "TVScreen":
+                        case TagName.TVScreen:
                             // A tap on a screen with an empty URL does nothing.
                             if (hit.collider.GetComponent<TVScreenTexture>().URL != string.Empty)
                             {
