@@ -77,9 +77,9 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
         CamParentTransform = CamParentObj.transform;
 
         // レイヤー(クライメラとポックルは当たらないように設定)
-        int camLayerNum = LayerMask.NameToLayer("Camera"); ;
-        int pockleLayerNum = LayerMask.NameToLayer("Pockle"); ;
-        int groundLayerNum = LayerMask.NameToLayer("Ground"); ;
+        int camLayerNum = LayerMask.NameToLayer(LayerName.Camera);
+        int pockleLayerNum = LayerMask.NameToLayer(LayerName.Pockle);
+        int groundLayerNum = LayerMask.NameToLayer(LayerName.Ground);
 
         // レイヤー同士が衝突しないようにする
         Physics.IgnoreLayerCollision(camLayerNum, pockleLayerNum);
