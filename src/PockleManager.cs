@@ -1012,7 +1012,7 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
 
             case DataManager.GodMode.Return:
                 //退場演出
-                SetGodAction("ByeBye");
+                SetGodAction(GodActionName.ByeBye);
                 // The exit waits 3 seconds, then raises verticalValue to 1 over 1 second. The jump
                 // sound at 3.5 seconds falls in the middle of that rise.
                 godByeByeSequence = DOTween.Sequence();

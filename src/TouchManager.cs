@@ -473,7 +473,7 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
             if (godHeartValue > 0)
             {
                 SingletonSerializedMonoBehaviour<PockleManager>.Instance.SetGodMode(DataManager.GodMode.Camera);
-                SingletonSerializedMonoBehaviour<PockleManager>.Instance.SetGodAction("UpHand");
+                SingletonSerializedMonoBehaviour<PockleManager>.Instance.SetGodAction(GodActionName.UpHand);
                 SingletonMonoBehaviour<MessageManager>.Instance.DisplayMessageDirect("お前さんがいない間に\nわしもハートを集めておいたぞい", ShowGetWaitingBonusPopUp);
             }
         }
@@ -519,7 +519,7 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
         // was shown.
         Invoke(nameof(InvokeNextMessage), 1.6f);
 
-        SingletonSerializedMonoBehaviour<PockleManager>.Instance.SetGodAction("Point");
+        SingletonSerializedMonoBehaviour<PockleManager>.Instance.SetGodAction(GodActionName.Point);
 
         string guestLogName = (SingletonMonoBehaviour<DebugManager>.Instance.isDebug ? "DEBUG_" : string.Empty) + "神ぽっくるハート選択";
         var parameters = new Dictionary<string, object>
