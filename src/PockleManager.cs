@@ -825,7 +825,7 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
         Debug.Log(MessageManager.Instance.pockleData.nameJa[pockleNo] + "を発見、" + dictFoundCount[pockleName] + "人目");
 
         //チャレンジでの発見数 + 1
-        ChallengeManager.Instance.AddAndCheckChallengeValue(0);
+        ChallengeManager.Instance.AddAndCheckChallengeValue(ChallengeNumber.FindPockle);
 
         Destroy(_pockle);
 

@@ -617,7 +617,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
         spotLightGoalObj = highlightObjs[2];
         spotLightWall.SetActive(true);
         GameManager.Instance.OpenMenu(true);
-        GameManager.Instance.OpenCanvas(2);
+        GameManager.Instance.OpenCanvas(CanvasNumber.Magic);
     }
 
     /// <summary>
