@@ -217,7 +217,7 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
                             PlayerPrefs.SetInt(DataManager.REST_FOOD_VALUE, PlayerPrefs.GetInt(DataManager.REST_FOOD_VALUE) - 1);
 
                             //　ハートを作る
-                            FoodScript food = hit.collider.gameObject.GetComponent<FoodScript>() as FoodScript;
+                            FoodScript food = hit.collider.gameObject.GetComponent<FoodScript>();
                             int foodValue = food.heartValue;
                             CreateHeart(foodValue);
                             SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SingletonMonoBehaviour<SoundManager>.Instance.SE_coin);
@@ -660,8 +660,8 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
         float rate = (float)rateCanvas / Screen.height; // 画面サイズの倍率
 
         // 画面の横幅と高さをCanvas基準にする
-        float width = (float)Screen.width * rate - 200;
-        float height = (float)Screen.height * rate - 200;
+        float width = Screen.width * rate - 200;
+        float height = Screen.height * rate - 200;
 
         // Each icon gets a random target within 80% of the canvas half-width and within the full
         // half-height, after a 200-unit margin. The canvas is normalised to 640 units of screen
@@ -704,8 +704,8 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
         float rate = (float)rateCanvas / Screen.height; // 画面サイズの倍率
 
         // 画面の横幅と高さをCanvas基準にする
-        float width = (float)Screen.width * rate - 200;
-        float height = (float)Screen.height * rate - 200;
+        float width = Screen.width * rate - 200;
+        float height = Screen.height * rate - 200;
 
         for (int i = 1; i <= value; i++)
         {
@@ -745,8 +745,8 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
         float rate = (float)rateCanvas / Screen.height; // 画面サイズの倍率
 
         // 画面の横幅と高さをCanvas基準にする
-        float width = (float)Screen.width * rate - 200;
-        float height = (float)Screen.height * rate - 200;
+        float width = Screen.width * rate - 200;
+        float height = Screen.height * rate - 200;
 
         for (int i = 1; i <= value; i++)
         {
