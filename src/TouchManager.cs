@@ -358,7 +358,7 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
         int pockleNo = tmpObj.GetComponent<PockleScript>().pockleNo;
         // A missing entry counts as zero finds, so the label reads the first and the NEW image
         // shows.
-        int num = SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictFoundCount.GetValueEx<string, int>(SingletonMonoBehaviour<MessageManager>.Instance.pockleData.nameEn[pockleNo], 0);
+        int num = SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictFoundCount.GetValueEx(SingletonMonoBehaviour<MessageManager>.Instance.pockleData.nameEn[pockleNo], 0);
         SingletonMonoBehaviour<GameManager>.Instance.followText.text = SingletonMonoBehaviour<MessageManager>.Instance.pockleData.nameJa[pockleNo] + " (" + (num + 1) + "人目)";
         // 発見した最初のポックルのみ（捕まえたカウントが0の時のみ表示する）
         SingletonMonoBehaviour<GameManager>.Instance.followText.GetComponent<FollowTextScript>().newImage.SetActive(num == 0);
@@ -427,7 +427,7 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
 
                 // The comparison is inclusive, so the effect still applies in the very second it
                 // ends.
-                bool isDoubleCoinEffect = SingletonMonoBehaviour<DataManager>.Instance.timeEndDoubleCoin >= SingletonMonoBehaviour<GameManager>.Instance.currentTime ? true : false;
+                bool isDoubleCoinEffect = SingletonMonoBehaviour<DataManager>.Instance.timeEndDoubleCoin >= SingletonMonoBehaviour<GameManager>.Instance.currentTime;
                 if (isDoubleCoinEffect)
                 {
                     heartValue *= 2;
