@@ -346,16 +346,16 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
     public void TouchPockle()
     {
         // The ray hits a child collider, and the creature script sits on its parent.
-        GameObject tmpObj = SingletonMonoBehaviour<MoveManager>.Instance.watchObject.transform.parent.gameObject;
-        PockleScript ps = tmpObj.GetComponent<PockleScript>();
+        GameObject pockleObj = SingletonMonoBehaviour<MoveManager>.Instance.watchObject.transform.parent.gameObject;
+        PockleScript ps = pockleObj.GetComponent<PockleScript>();
 
         SingletonMonoBehaviour<GameManager>.Instance.ChangeCanvas(SingletonMonoBehaviour<GameManager>.Instance.canvasWatch);
 
-        SingletonMonoBehaviour<GameManager>.Instance.followText.GetComponent<FollowTextScript>().followObj = tmpObj;
+        SingletonMonoBehaviour<GameManager>.Instance.followText.GetComponent<FollowTextScript>().followObj = pockleObj;
 
         SingletonMonoBehaviour<GameManager>.Instance.followText.GetComponent<FollowTextScript>().ChangePos();
 
-        int pockleNo = tmpObj.GetComponent<PockleScript>().pockleNo;
+        int pockleNo = pockleObj.GetComponent<PockleScript>().pockleNo;
         // A missing entry counts as zero finds, so the label reads the first and the NEW image
         // shows.
         int num = SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictFoundCount.GetValueEx(SingletonMonoBehaviour<MessageManager>.Instance.pockleData.nameEn[pockleNo], 0);
@@ -377,13 +377,13 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
         {
             SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SingletonMonoBehaviour<SoundManager>.Instance.SE_ducks[Random.Range(0, SingletonMonoBehaviour<SoundManager>.Instance.SE_ducks.Length)]);
             ps.isTouching = true;
-            CreateParticle(Particle_shock, tmpObj, 1);
+            CreateParticle(Particle_shock, pockleObj, 1);
             // Shrinks the core collider after the first touch. Later taps must hit closer to the
             // creature's center.
-            tmpObj.GetComponent<PockleScript>().core.GetComponent<SphereCollider>().radius = 0.2f;
+            pockleObj.GetComponent<PockleScript>().core.GetComponent<SphereCollider>().radius = 0.2f;
 
             // ハラマキの説明
-            SingletonMonoBehaviour<TutorialManager>.Instance.ExplainHaramaki(tmpObj);
+            SingletonMonoBehaviour<TutorialManager>.Instance.ExplainHaramaki(pockleObj);
         }
         else {
             // The first tap only sets isTouching, so the creature vanishes on the sixth tap
@@ -393,19 +393,19 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
             // 回数が5未満
             if (ps.touchCount < 5)
             {
-                CreateParticle(Particle_spray, tmpObj, 0.5f);
-                CreateParticle(Particle_sprayTwinkle, tmpObj, 0.5f);
+                CreateParticle(Particle_spray, pockleObj, 0.5f);
+                CreateParticle(Particle_sprayTwinkle, pockleObj, 0.5f);
                 SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SingletonMonoBehaviour<SoundManager>.Instance.SE_spray);
                 // Opacity steps down with each tap: touchCount 1 gives 0.8, and touchCount 4 gives
                 // 0.2. The fifth tap takes the else branch.
                 float alpha = (5 - ps.touchCount) / 5f;
-                SingletonSerializedMonoBehaviour<PockleManager>.Instance.SetPockleOpacity(tmpObj, alpha);
+                SingletonSerializedMonoBehaviour<PockleManager>.Instance.SetPockleOpacity(pockleObj, alpha);
                 ps.animator.SetTrigger("Spray");
             }
             // 回数が5以上
             else {
-                CreateParticle(Particle_sprayTwinkle, tmpObj, 1);
-                CreateParticle(Particle_smokePockle, tmpObj, 1);
+                CreateParticle(Particle_sprayTwinkle, pockleObj, 1);
+                CreateParticle(Particle_smokePockle, pockleObj, 1);
                 SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SingletonMonoBehaviour<SoundManager>.Instance.SE_ducks[Random.Range(0, SingletonMonoBehaviour<SoundManager>.Instance.SE_ducks.Length)]);
 
                 // int.Parse throws if the table entry is not numeric, and the touch handling is
@@ -438,10 +438,10 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
                 CreateHeart(heartValue);
                 CreateGoldHeart(goldHeartValue);
 
-                Debug.Log(tmpObj.name + "を削除" + tmpObj.transform.localScale);
+                Debug.Log(pockleObj.name + "を削除" + pockleObj.transform.localScale);
 
                 // ポックルを削除
-                SingletonSerializedMonoBehaviour<PockleManager>.Instance.DeletePockle(tmpObj);
+                SingletonSerializedMonoBehaviour<PockleManager>.Instance.DeletePockle(pockleObj);
 
                 // ブロップブロップブロップ...の演出
                 SingletonMonoBehaviour<MessageManager>.Instance.CloseNarration();
