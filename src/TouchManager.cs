@@ -358,10 +358,10 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
         int pockleNo = pockleObj.GetComponent<PockleScript>().pockleNo;
         // A missing entry counts as zero finds, so the label reads the first and the NEW image
         // shows.
-        int num = SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictFoundCount.GetValueEx(SingletonMonoBehaviour<MessageManager>.Instance.pockleData.nameEn[pockleNo], 0);
-        SingletonMonoBehaviour<GameManager>.Instance.followText.text = SingletonMonoBehaviour<MessageManager>.Instance.pockleData.nameJa[pockleNo] + " (" + (num + 1) + "人目)";
+        int foundCount = SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictFoundCount.GetValueEx(SingletonMonoBehaviour<MessageManager>.Instance.pockleData.nameEn[pockleNo], 0);
+        SingletonMonoBehaviour<GameManager>.Instance.followText.text = SingletonMonoBehaviour<MessageManager>.Instance.pockleData.nameJa[pockleNo] + " (" + (foundCount + 1) + "人目)";
         // 発見した最初のポックルのみ（捕まえたカウントが0の時のみ表示する）
-        SingletonMonoBehaviour<GameManager>.Instance.followText.GetComponent<FollowTextScript>().newImage.SetActive(num == 0);
+        SingletonMonoBehaviour<GameManager>.Instance.followText.GetComponent<FollowTextScript>().newImage.SetActive(foundCount == 0);
 
         SingletonMonoBehaviour<GameManager>.Instance.followText.gameObject.SetActive(true);
 
@@ -412,11 +412,11 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
                 // aborted.
                 int heartValue = int.Parse(SingletonMonoBehaviour<MessageManager>.Instance.pockleData.heart[pockleNo]);
                 int rankValue = 0;
-                string tmpName = ps.pockleName;
+                string pockleName = ps.pockleName;
 
-                if (SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictPockleRank.ContainsKey(tmpName))
+                if (SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictPockleRank.ContainsKey(pockleName))
                 {
-                    rankValue = SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictPockleRank[tmpName];
+                    rankValue = SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictPockleRank[pockleName];
                 }
 
                 // The rank bonus is added before doubling, so the double-coin effect doubles it
