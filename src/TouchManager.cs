@@ -580,47 +580,47 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
         // no bonus. Example: 30h = 5 for the first hour, +5 for the next five hours (capped), +6
         // for the next 18h in 3h blocks (capped), and the last 1h is below the 24h step, giving
         // 16.
-        int tmpValue = 0;
+        int heartValue = 0;
 
         int minAmount = 60;
 
         //　１時間以上
         if (_waitTime >= minAmount * 60)
         {
-            tmpValue += 5;
+            heartValue += 5;
             _waitTime -= minAmount * 60;
 
-            int tmpInt;
+            int unitCount;
             // Whole-hour division truncates toward zero, so partial units never count.
-            int tmpWaitTime = minAmount * 60;
-            if (_waitTime >= tmpWaitTime)
+            int unitTime = minAmount * 60;
+            if (_waitTime >= unitTime)
             {
                 // At most 5 extra hourly units count, so hours 2 to 6 add at most 5.
-                tmpInt = Mathf.Clamp((int)(_waitTime / tmpWaitTime), 0, 5);
-                tmpValue += tmpInt;
+                unitCount = Mathf.Clamp((int)(_waitTime / unitTime), 0, 5);
+                heartValue += unitCount;
                 // Only the consumed whole units are subtracted, so the remainder carries into the
                 // next, coarser tier.
-                _waitTime -= tmpWaitTime * tmpInt;
+                _waitTime -= unitTime * unitCount;
             }
-            tmpWaitTime = minAmount * 60 * 3;
-            if (_waitTime >= tmpWaitTime)
+            unitTime = minAmount * 60 * 3;
+            if (_waitTime >= unitTime)
             {
                 // At most 6 three-hour units count, so this tier covers up to 18 more hours.
-                tmpInt = Mathf.Clamp((int)(_waitTime / tmpWaitTime), 0, 6);
-                tmpValue += tmpInt;
-                _waitTime -= tmpWaitTime * tmpInt;
+                unitCount = Mathf.Clamp((int)(_waitTime / unitTime), 0, 6);
+                heartValue += unitCount;
+                _waitTime -= unitTime * unitCount;
             }
-            tmpWaitTime = minAmount * 60 * 24;
-            if (_waitTime >= tmpWaitTime)
+            unitTime = minAmount * 60 * 24;
+            if (_waitTime >= unitTime)
             {
                 // At most 14 day units count. Beyond about 2 weeks plus 1 day, extra idle time
                 // adds nothing, so the result never exceeds 30.
-                tmpInt = Mathf.Clamp((int)(_waitTime / tmpWaitTime), 0, 14);
-                tmpValue += tmpInt;
-                _waitTime -= tmpWaitTime * tmpInt;
+                unitCount = Mathf.Clamp((int)(_waitTime / unitTime), 0, 14);
+                heartValue += unitCount;
+                _waitTime -= unitTime * unitCount;
             }
         }
-        return tmpValue;
+        return heartValue;
     }
 
     /// <summary>
