@@ -680,13 +680,13 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
         // 最大数を超えた分削除
         if (heartBox.transform.childCount > GameManager.max_heart_value)
         {
-            int tmpInt  = heartBox.transform.childCount - GameManager.max_heart_value;
+            int overCount  = heartBox.transform.childCount - GameManager.max_heart_value;
 
-            float tmpTime = 0f;
-            for (int i = 0; i < tmpInt; i++)
+            float delay = 0f;
+            for (int i = 0; i < overCount; i++)
             {
-                StartCoroutine(heartBox.transform.GetChild(i).GetComponent<HeartScript>().DeleteSelfCoroutine(tmpTime));
-                tmpTime += 0.05f;
+                StartCoroutine(heartBox.transform.GetChild(i).GetComponent<HeartScript>().DeleteSelfCoroutine(delay));
+                delay += 0.05f;
             }
         }
     }
@@ -721,13 +721,13 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
         // 最大数を超えた分削除
         if (goldHeartBox.transform.childCount > GameManager.max_heart_value)
         {
-            int tmpInt = goldHeartBox.transform.childCount - GameManager.max_heart_value;
+            int overCount = goldHeartBox.transform.childCount - GameManager.max_heart_value;
 
-            float tmpTime = 0f;
-            for (int i = 0; i < tmpInt; i++)
+            float delay = 0f;
+            for (int i = 0; i < overCount; i++)
             {
-                StartCoroutine(goldHeartBox.transform.GetChild(i).GetComponent<HeartScript>().DeleteSelfCoroutine(tmpTime));
-                tmpTime += 0.05f;
+                StartCoroutine(goldHeartBox.transform.GetChild(i).GetComponent<HeartScript>().DeleteSelfCoroutine(delay));
+                delay += 0.05f;
             }
         }
     }
@@ -762,13 +762,13 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
         // 最大数を超えた分削除
         if (ticketBox.transform.childCount > GameManager.max_heart_value)
         {
-            int tmpInt = ticketBox.transform.childCount - GameManager.max_heart_value;
+            int overCount = ticketBox.transform.childCount - GameManager.max_heart_value;
 
-            float tmpTime = 0f;
-            for (int i = 0; i < tmpInt; i++)
+            float delay = 0f;
+            for (int i = 0; i < overCount; i++)
             {
-                StartCoroutine(ticketBox.transform.GetChild(i).GetComponent<HeartScript>().DeleteSelfCoroutine(tmpTime));
-                tmpTime += 0.05f;
+                StartCoroutine(ticketBox.transform.GetChild(i).GetComponent<HeartScript>().DeleteSelfCoroutine(delay));
+                delay += 0.05f;
             }
         }
     }
