@@ -750,14 +750,14 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
 
         for (int i = 1; i <= value; i++)
         {
-            GameObject heart = Instantiate(ticketPrefab);
-            heart.transform.SetParent(ticketBox.transform, false);
+            GameObject ticket = Instantiate(ticketPrefab);
+            ticket.transform.SetParent(ticketBox.transform, false);
 
             // 位置をランダムにしていく
             float x = Random.Range(-width / 5f * 4, width / 5f * 4);
             float y = Random.Range(-height / 2, height / 2);
 
-            heart.GetComponent<HeartScript>().pos = new Vector2(x, y);
+            ticket.GetComponent<HeartScript>().pos = new Vector2(x, y);
         }
         // 最大数を超えた分削除
         if (ticketBox.transform.childCount > GameManager.max_heart_value)
