@@ -272,9 +272,9 @@ public class TouchManager : SingletonMonoBehaviour<TouchManager>
                     }
                 } else {
                     // 地面で移動できるように
-                    Vector3 tmpPos = SingletonMonoBehaviour<MoveManager>.Instance.CamParentTrans.position + ray.direction * maxMoveDist;
-                    tmpPos.y = 20;
-                    if (Physics.Raycast(tmpPos, Vector3.down, out hit, 30, groundLayer))
+                    Vector3 rayOrigin = SingletonMonoBehaviour<MoveManager>.Instance.CamParentTrans.position + ray.direction * maxMoveDist;
+                    rayOrigin.y = 20;
+                    if (Physics.Raycast(rayOrigin, Vector3.down, out hit, 30, groundLayer))
                     {
                         // 地面のタグかどうか
                         if (SingletonMonoBehaviour<GameManager>.Instance.CheckGroundTag(hit.collider.gameObject))
