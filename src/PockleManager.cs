@@ -904,14 +904,14 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
             //着地しないぽっくるは固定の位置・角度オブジェクトから生成する
             _pockle.GetComponent<PockleScript>().isMove = !isBalloon;
             _pockle.GetComponent<CharacterController>().enabled = !isBalloon;
-            int whileCount1 = 0;
+            int whileCount = 0;
             GameObject posAngleObj = null;
             do
             {
                 int rand = UnityEngine.Random.Range(0, GameManager.Instance.posAngleFixed.transform.childCount);
                 posAngleObj = GameManager.Instance.posAngleFixed.transform.GetChild(rand).gameObject;
-                whileCount1++;
-                if (whileCount1 > 100)
+                whileCount++;
+                if (whileCount > 100)
                 {
                     Debug.LogError("Whileエラー発生！");
                     break;
@@ -923,7 +923,7 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
         }
         else
         {
-            int whileCount2 = 0;
+            int whileCount = 0;
             // Objects are included in the raycast so that a hit on them blocks the ground beneath.
             // Only hits that pass the ground-tag check are used.
             LayerMask layerMask = TouchManager.Instance.groundLayer | TouchManager.Instance.objectLayer;
@@ -943,15 +943,15 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
                     }
                 }
 
-                whileCount2++;
-                if (whileCount2 > 100)
+                whileCount++;
+                if (whileCount > 100)
                 {
                     Debug.LogError("Whileエラー発生！");
                     break;
                 }
             } while (genPos == Vector3.zero);
 
-            Debug.LogWarning(whileCount2 + "回目でぽっくる生成");
+            Debug.LogWarning(whileCount + "回目でぽっくる生成");
             genAngle = Quaternion.Euler(new Vector3(0, UnityEngine.Random.Range(0f, 360f), 0));
         }
 
