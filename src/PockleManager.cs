@@ -366,47 +366,47 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
             string objName = items[0].ToLower();
 
             //要求数量
-            int val = int.Parse(items[1]);
+            int requiredCount = int.Parse(items[1]);
 
             //lowerとして扱われた値が設置数と合致するか
-            int num = 0;
+            int placedCount = 0;
             switch (objName)
             {
                 // Names outside the four groups are counted by their exact lowercase key only.
                 default:
                     if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj.ContainsKey(objName))
                     {
-                        num += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj[objName].Count;
+                        placedCount += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj[objName].Count;
                     }
                     break;
 
                 // Group names add up every placed colour variant. For example, 1 red and 2 blue
-                // balloons give num = 3.
+                // balloons give placedCount = 3.
                 case "balloon":
                     //赤風船
                     if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj.ContainsKey("balloonred"))
                     {
-                        num += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["balloonred"].Count;
+                        placedCount += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["balloonred"].Count;
                     }
                     //青風船
                     if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj.ContainsKey("balloonblue"))
                     {
-                        num += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["balloonblue"].Count;
+                        placedCount += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["balloonblue"].Count;
                     }
                     //黄風船
                     if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj.ContainsKey("balloonyellow"))
                     {
-                        num += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["balloonyellow"].Count;
+                        placedCount += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["balloonyellow"].Count;
                     }
                     //緑風船
                     if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj.ContainsKey("balloongreen"))
                     {
-                        num += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["balloongreen"].Count;
+                        placedCount += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["balloongreen"].Count;
                     }
                     //ピンク風船
                     if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj.ContainsKey("balloonpink"))
                     {
-                        num += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["balloonpink"].Count;
+                        placedCount += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["balloonpink"].Count;
                     }
                     break;
 
@@ -414,17 +414,17 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
                     //金属ゴミ箱
                     if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj.ContainsKey("trashboxcan"))
                     {
-                        num += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["trashboxcan"].Count;
+                        placedCount += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["trashboxcan"].Count;
                     }
                     //赤プラゴミ箱
                     if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj.ContainsKey("trashboxred"))
                     {
-                        num += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["trashboxred"].Count;
+                        placedCount += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["trashboxred"].Count;
                     }
                     //青プラゴミ箱
                     if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj.ContainsKey("trashboxblue"))
                     {
-                        num += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["trashboxblue"].Count;
+                        placedCount += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["trashboxblue"].Count;
                     }
                     break;
 
@@ -432,17 +432,17 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
                     //赤自動販売機
                     if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj.ContainsKey("vendingred"))
                     {
-                        num += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["vendingred"].Count;
+                        placedCount += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["vendingred"].Count;
                     }
                     //青自動販売機
                     if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj.ContainsKey("vendingblue"))
                     {
-                        num += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["vendingblue"].Count;
+                        placedCount += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["vendingblue"].Count;
                     }
                     //黒自動販売機
                     if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj.ContainsKey("vendingblack"))
                     {
-                        num += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["vendingblack"].Count;
+                        placedCount += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["vendingblack"].Count;
                     }
                     break;
 
@@ -450,28 +450,28 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
                     //緑テント
                     if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj.ContainsKey("tentgreen"))
                     {
-                        num += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["tentgreen"].Count;
+                        placedCount += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["tentgreen"].Count;
                     }
                     //ピンクテント
                     if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj.ContainsKey("tentpink"))
                     {
-                        num += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["tentpink"].Count;
+                        placedCount += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["tentpink"].Count;
                     }
                     //青テント
                     if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj.ContainsKey("tentblue"))
                     {
-                        num += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["tentblue"].Count;
+                        placedCount += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["tentblue"].Count;
                     }
                     //オレンジテント
                     if (SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj.ContainsKey("tentorange"))
                     {
-                        num += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["tentorange"].Count;
+                        placedCount += SingletonSerializedMonoBehaviour<DecorationManager>.Instance.dictPlacedObj["tentorange"].Count;
                     }
                     break;
             }
 
             // Counts above the requirement also pass, so the test is "at least", not "exactly".
-            if (num < val)
+            if (placedCount < requiredCount)
             {
                 find = false;
             }
