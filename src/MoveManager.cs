@@ -98,10 +98,10 @@ public class MoveManager : SingletonMonoBehaviour<MoveManager>
         var rotRestrictX = Quaternion.Euler(Mathf.Clamp(rotX + orbitSpeedX, minRotX, maxRotX), 0, 0);
         
         // Y 軸回転
-        var rotY2 = Quaternion.Euler(0, rotY, 0) * Quaternion.Euler(0, orbitSpeedY, 0);
+        var rotAroundY = Quaternion.Euler(0, rotY, 0) * Quaternion.Euler(0, orbitSpeedY, 0);
 
         // 回転 + Y 軸回転
-        CamParentTrans.rotation = rotY2 * rotRestrictX;
+        CamParentTrans.rotation = rotAroundY * rotRestrictX;
 
         // ズーム
         camDist += Time.deltaTime * zoomSpeed * 0.01f;
