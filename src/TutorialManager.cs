@@ -382,7 +382,7 @@ public class TutorialManager : SingletonMonoBehaviour<TutorialManager>
             SystemManager.Instance.PopBoundAnimationMin(highlightObjs[0]);
             GodInsertPockleBox();//神ポケボトムに格納
             //canvasUIのアルファを0に
-            StartCoroutine((SystemManager.FadeCanvasGrounp(GameManager.Instance.canvasUI.GetComponent<CanvasGroup>(), 0, 0.5f, true)));
+            StartCoroutine(SystemManager.FadeCanvasGrounp(GameManager.Instance.canvasUI.GetComponent<CanvasGroup>(), 0, 0.5f, true));
         }
     }
     /// <summary>
