@@ -1018,7 +1018,7 @@ public class PockleManager : SingletonSerializedMonoBehaviour<PockleManager>
                 godByeByeSequence = DOTween.Sequence();
                 godByeByeSequence.
                     Append(
-                    DOTween.To(() => { return god.GetComponent<GodScript>().verticalValue; }, num => god.GetComponent<GodScript>().verticalValue = num, 1, 1)
+                    DOTween.To(() => god.GetComponent<GodScript>().verticalValue, value => god.GetComponent<GodScript>().verticalValue = value, 1, 1)
                     .SetEase(Ease.InBack)
                     .SetDelay(3)
                     )
