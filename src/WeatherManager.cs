@@ -90,9 +90,7 @@ public class WeatherManager : SingletonMonoBehaviour<WeatherManager>
 			skyNum = weatherData.Length -1;
 		}
 
-		// Indices 8 and 9 are SNOW and SNOW_NIGHT; the literals must track the constants above if
-		// presets are reordered.
-		bool isSnow = skyNum == 8 || skyNum == 9;
+		bool isSnow = skyNum == SNOW || skyNum == SNOW_NIGHT;
 		snow.SetActive(isSnow);
 		sun.SetActive(!isSnow);
 		cloud.SetActive(!isSnow);
@@ -110,9 +108,8 @@ public class WeatherManager : SingletonMonoBehaviour<WeatherManager>
 		grassGroundMat.SetColor("_FresnelColor", weatherData[skyNum].plantFresnelColor);
 		cloud.GetComponent<Renderer>().sharedMaterial.SetColor("_EmisColor", weatherData[skyNum].cloudColor);
 
-		// Indices 5, 6, 7 and 9 are NIGHT, MIDNIGHT, DEEPNIGHT and SNOW_NIGHT. Stars are hidden in
-		// snow even at night, but lights turn on for any night or snow preset.
-		bool isNight = skyNum == 5 || skyNum == 6 || skyNum == 9 || skyNum == 7;
+		// Stars are hidden in snow even at night, but lights turn on for any night or snow preset.
+		bool isNight = skyNum == NIGHT || skyNum == MIDNIGHT || skyNum == SNOW_NIGHT || skyNum == DEEPNIGHT;
 		star.GetComponent<MeshRenderer>().enabled = isNight && !isSnow;
 		if(isNight || isSnow)
 		{
@@ -222,8 +219,8 @@ public class WeatherManager : SingletonMonoBehaviour<WeatherManager>
 			_time = 60 * 12;
 		float weatherRate = 0;
 		float lightRate = 0;
-		int weather_1 = 6;
-		int weather_2 = 6;
+		int weather_1 = MIDNIGHT;
+		int weather_2 = MIDNIGHT;
 		// With _isGradient, two neighbouring presets are blended by the fraction of their time
 		// band; Hour returns float, so the division is not integer. Example: 07:30 is 450,
 		// (450-360)/(540-360) = 0.5, halfway between EARLY_MORNING and MORNING.
@@ -235,56 +232,56 @@ public class WeatherManager : SingletonMonoBehaviour<WeatherManager>
 				weatherRate = _time / Hour(3);
 
 				lightRate = 0;
-				weather_1 = 6;
-				weather_2 = 7;
+				weather_1 = MIDNIGHT;
+				weather_2 = DEEPNIGHT;
 			}
 			else if( _time < Hour(6) )
 			{
 				weatherRate = (_time - Hour(3)) / (Hour(6) - Hour(3));
 
 				lightRate = weatherRate;
-				weather_1 = 7;
-				weather_2 = 0;
+				weather_1 = DEEPNIGHT;
+				weather_2 = EARLY_MORNING;
 			}
 			else if( _time < Hour(9) )
 			{
 				weatherRate = (_time - Hour(6)) / (Hour(9) - Hour(6));
 
 				lightRate = weatherRate;
-				weather_1 = 0;
-				weather_2 = 1;
+				weather_1 = EARLY_MORNING;
+				weather_2 = MORNING;
 			}
 			else if( _time < Hour(11) )
 			{
 				weatherRate = (_time - Hour(9)) / (Hour(11) - Hour(9));
 
 				lightRate = weatherRate;
-				weather_1 = 1;
-				weather_2 = 2;
+				weather_1 = MORNING;
+				weather_2 = NOON;
 			}
 			else if( _time < Hour(15) )
 			{
 				weatherRate = (_time - Hour(11)) / (Hour(15) - Hour(11));
 
 				lightRate = weatherRate;
-				weather_1 = 2;
-				weather_2 = 2;
+				weather_1 = NOON;
+				weather_2 = NOON;
 			}
 			else if( _time < Hour(17) )
 			{
 				weatherRate = (_time - Hour(15)) / (Hour(17) - Hour(15));
 
 				lightRate = weatherRate;
-				weather_1 = 2;
-				weather_2 = 3;
+				weather_1 = NOON;
+				weather_2 = EVENING;
 			}
 			else if( _time < Hour(18) )
 			{
 				weatherRate = (_time - Hour(17)) / (Hour(18) - Hour(17));
 
 				lightRate = weatherRate;
-				weather_1 = 3;
-				weather_2 = 4;
+				weather_1 = EVENING;
+				weather_2 = SUNSET;
 			}
 			else if( _time < Hour(19) )
 			{
@@ -293,16 +290,16 @@ public class WeatherManager : SingletonMonoBehaviour<WeatherManager>
 				// Building colour is already fully the night value from 18:00 while the sky keeps
 				// blending SUNSET to NIGHT.
 				lightRate = 1;
-				weather_1 = 4;
-				weather_2 = 5;
+				weather_1 = SUNSET;
+				weather_2 = NIGHT;
 			}
 			else
 			{
 				weatherRate = (_time - Hour(19)) / (Hour(24) - Hour(19));
 
 				lightRate = weatherRate;
-				weather_1 = 5;
-				weather_2 = 6;
+				weather_1 = NIGHT;
+				weather_2 = MIDNIGHT;
 			}
 		}
 		else
@@ -313,39 +310,39 @@ public class WeatherManager : SingletonMonoBehaviour<WeatherManager>
 			weather_2 = 0;
 			if(_time < Hour(3))
 			{
-				weather_1 = 6;
+				weather_1 = MIDNIGHT;
 			}
 			else if(_time < Hour(6))
 			{
-				weather_1 = 7;
+				weather_1 = DEEPNIGHT;
 			}
 			else if(_time < Hour(7))
 			{
-				weather_1 = 0;
+				weather_1 = EARLY_MORNING;
 			}
 			else if(_time < Hour(9))
 			{
-				weather_1 = 1;
+				weather_1 = MORNING;
 			}
 			else if(_time < Hour(16))
 			{
-				weather_1 = 2;
+				weather_1 = NOON;
 			}
 			else if(_time < Hour(18))
 			{
-				weather_1 = 3;
+				weather_1 = EVENING;
 			}
 			else if(_time < Hour(19))
 			{
-				weather_1 = 4;
+				weather_1 = SUNSET;
 			}
 			else if(_time < Hour(22))
 			{
-				weather_1 = 5;
+				weather_1 = NIGHT;
 			}
 			else
 			{
-				weather_1 = 6;
+				weather_1 = MIDNIGHT;
 			}
 		}
 
