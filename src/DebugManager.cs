@@ -42,8 +42,8 @@ public class DebugManager : SingletonMonoBehaviour<DebugManager> {
     /// <summary> レベルアップ </summary>
     public void LevelUp() {
         // GetInt returns 0 when the key is missing, so the first level-up saves 1.
-        PlayerPrefs.SetInt("LEVEL", PlayerPrefs.GetInt("LEVEL") + 1);
-        SingletonMonoBehaviour<GameManager>.Instance.level = PlayerPrefs.GetInt("LEVEL");
+        PlayerPrefs.SetInt(DataManager.LEVEL, PlayerPrefs.GetInt(DataManager.LEVEL) + 1);
+        SingletonMonoBehaviour<GameManager>.Instance.level = PlayerPrefs.GetInt(DataManager.LEVEL);
         SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SingletonMonoBehaviour<SoundManager>.Instance.SE_levelUp);
     }
 
@@ -237,7 +237,7 @@ public class DebugManager : SingletonMonoBehaviour<DebugManager> {
         // Marks every creature from index 1 up as found in the saved array.
         for (int i = 1; i < SingletonMonoBehaviour<MessageManager>.Instance.pockleData.nameJa.Length; i++) {
             // 見つけた判定(さわれるポケを見つけた)
-            PlayerPrefsEx.ExchangeIntArray("ARRAY_FOUND_COUNT", i, 1);
+            PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_FOUND_COUNT, i, 1);
         }
 
         // 見つけた数を更新
@@ -247,7 +247,7 @@ public class DebugManager : SingletonMonoBehaviour<DebugManager> {
             }
             SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictFoundCount[pair.Key]++;
         }
-        PlayerPrefsEx.SetDictionary("DICT_FOUND_COUNT", SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictFoundCount);
+        PlayerPrefsEx.SetDictionary(DataManager.DICT_FOUND_COUNT, SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictFoundCount);
     }
 
     /// <summary> カメラの稼働状態を変更 </summary>
@@ -265,7 +265,7 @@ public class DebugManager : SingletonMonoBehaviour<DebugManager> {
         // The in-memory value and the saved value are both updated, so the points survive a
         // reload.
         SingletonMonoBehaviour<GameManager>.Instance.heart += _point;
-        PlayerPrefs.SetInt("HEART", SingletonMonoBehaviour<GameManager>.Instance.heart);
+        PlayerPrefs.SetInt(DataManager.HEART, SingletonMonoBehaviour<GameManager>.Instance.heart);
     }
 
     /// <summary> データを全削除 </summary>

@@ -365,7 +365,7 @@ public class DecorationManager : SingletonSerializedMonoBehaviour<DecorationMana
 			placedValueTexts[i].text = placedValue.ToString();
 			// The text is recoloured white only while the total placed count is below the saved
 			// LEVEL value; nothing in this method sets any other colour.
-			if (GetDictPlacedObjValue() < PlayerPrefs.GetInt("LEVEL")) {
+			if (GetDictPlacedObjValue() < PlayerPrefs.GetInt(DataManager.LEVEL)) {
 				placedValueTexts[i].color = Color.white;
 			}
 		}
@@ -521,7 +521,7 @@ public class DecorationManager : SingletonSerializedMonoBehaviour<DecorationMana
 		dictPurchasedValue[_objName.ToLower()]++;
 
 		// PlayerPrefsに保存
-		PlayerPrefsEx.SetDictionary("PURCHASED_DECORATIONS_VALUE", dictPurchasedValue);
+		PlayerPrefsEx.SetDictionary(DataManager.PURCHASED_DECORATIONS_VALUE, dictPurchasedValue);
 	}
 
 	// 輪郭を生成してBuild状態にする
@@ -643,7 +643,7 @@ public class DecorationManager : SingletonSerializedMonoBehaviour<DecorationMana
 
 				// The review check is scheduled only at level 6 and only if it has not been
 				// requested yet.
-				if (GameManager.Instance.level == 6 && PlayerPrefsEx.GetBool ("IS_REQUESTED_REVIEW") == false) {
+				if (GameManager.Instance.level == 6 && PlayerPrefsEx.GetBool (DataManager.IS_REQUESTED_REVIEW) == false) {
 					Invoke (nameof (InvokeCheckReview), 0.5f);
 				}
 
@@ -721,16 +721,16 @@ public class DecorationManager : SingletonSerializedMonoBehaviour<DecorationMana
 		// 配列の要素を「／」区切りで連結して書き込む
 		string arrayStr = string.Join("/", dataArray.ToArray());
 
-		PlayerPrefs.SetString("PLASED_DECORATIONS_INFO", arrayStr);
+		PlayerPrefs.SetString(DataManager.PLASED_DECORATIONS_INFO, arrayStr);
 		DecorationManager.Instance.UpdatePlacedValueText();
 	}
 
 	// ゲーム開始時にPlayerPrefsに設置済み飾りのノートがあったら追加する
 	public void CreateInitialDecorationArray() {
 		// An empty string would split into one empty record, so it is skipped here.
-		if (PlayerPrefs.HasKey("PLASED_DECORATIONS_INFO") && !string.IsNullOrEmpty(PlayerPrefs.GetString("PLASED_DECORATIONS_INFO"))) {
+		if (PlayerPrefs.HasKey(DataManager.PLASED_DECORATIONS_INFO) && !string.IsNullOrEmpty(PlayerPrefs.GetString(DataManager.PLASED_DECORATIONS_INFO))) {
 			// 文字列の区切りを分解して配列に変換
-			var dataArray = PlayerPrefs.GetString("PLASED_DECORATIONS_INFO").Split("/"[0]);
+			var dataArray = PlayerPrefs.GetString(DataManager.PLASED_DECORATIONS_INFO).Split("/"[0]);
 			for (int i = 0; i < dataArray.Length; i++) {
 				var data = dataArray[i].Split(","[0]);
 				string objName = data[0];
@@ -830,9 +830,9 @@ public class DecorationManager : SingletonSerializedMonoBehaviour<DecorationMana
 	public void CleanUpAllDecoration() {
 		// Clearing is allowed only after the tutorial is finished; otherwise the error sound
 		// plays.
-		if (PlayerPrefsEx.GetBool ("IS_FINISHED_TUTORIAL")) {
+		if (PlayerPrefsEx.GetBool (DataManager.IS_FINISHED_TUTORIAL)) {
 			// PlayerPrefsから削除
-			PlayerPrefs.DeleteKey("PLASED_DECORATIONS_INFO");
+			PlayerPrefs.DeleteKey(DataManager.PLASED_DECORATIONS_INFO);
 
 			SoundManager.Instance.PlaySE (SoundManager.Instance.SE_clean);
 

@@ -275,7 +275,7 @@ public class MagicManager : SingletonMonoBehaviour<MagicManager>
         // restart, and to DataManager for the running session; a new purchase resets it instead of
         // adding to it.
         var endTime = SingletonMonoBehaviour<GameManager>.Instance.currentTime + 900L;
-        PlayerPrefsEx.SetLong("TIME_END_BIG_POCKLE", endTime);
+        PlayerPrefsEx.SetLong(DataManager.TIME_END_BIG_POCKLE, endTime);
 
         SingletonMonoBehaviour<DataManager>.Instance.timeEndBigPockle = endTime;
     }
@@ -288,7 +288,7 @@ public class MagicManager : SingletonMonoBehaviour<MagicManager>
 	{
 		// 300 seconds is 5 minutes, stored the same way as the big creature effect.
 		var endTime = SingletonMonoBehaviour<GameManager>.Instance.currentTime + 300L;
-		PlayerPrefsEx.SetLong("TIME_END_DOUBLE_COIN", endTime);
+		PlayerPrefsEx.SetLong(DataManager.TIME_END_DOUBLE_COIN, endTime);
 
 		SingletonMonoBehaviour<DataManager>.Instance.timeEndDoubleCoin = endTime;
 	}

@@ -183,7 +183,7 @@ public class WeatherManager : SingletonMonoBehaviour<WeatherManager>
 	public void GetCurrentTime()
 	{
 		time = DateTime.Now.Hour * 60 + DateTime.Now.Minute;
-		if(PlayerPrefs.GetInt("SKIP_COUNT") % 2 != 0)
+		if(PlayerPrefs.GetInt(DataManager.SKIP_COUNT) % 2 != 0)
 		{
 			time = (time + (60*12)) % 1440;
 		}
@@ -191,7 +191,7 @@ public class WeatherManager : SingletonMonoBehaviour<WeatherManager>
 		if(minute != DateTime.Now.Minute)
 			minute = DateTime.Now.Minute; 
 		// Before the tutorial is finished the clock is pinned to noon whatever the real time.
-		if(!PlayerPrefs.HasKey("IS_FINISHED_TUTORIAL"))
+		if(!PlayerPrefs.HasKey(DataManager.IS_FINISHED_TUTORIAL))
 		{
 			time = (60 * 12);
 		}
@@ -480,7 +480,7 @@ public class WeatherManager : SingletonMonoBehaviour<WeatherManager>
 		// 昼夜
 		SoundManager.Instance.PlayBGM(WeatherManager.Instance.time >= Hour(6) && WeatherManager.Instance.time < Hour(18) ? SoundManager.Instance.BGM_noon : SoundManager.Instance.BGM_night);
 
-		PlayerPrefs.SetInt("SKIP_COUNT", PlayerPrefs.GetInt("SKIP_COUNT") + 1);
+		PlayerPrefs.SetInt(DataManager.SKIP_COUNT, PlayerPrefs.GetInt(DataManager.SKIP_COUNT) + 1);
 		StartCoroutine(SkipTimeCoroutine());
 	}
 
@@ -543,11 +543,11 @@ public class WeatherManager : SingletonMonoBehaviour<WeatherManager>
 
 		// Tops up the creatures waiting to appear to the level maximum, loading one per missing
 		// slot; nothing is added if already full or over.
-		int appearPockleValue = PlayerPrefs.GetInt("REST_POCKLE_VALUE");
+		int appearPockleValue = PlayerPrefs.GetInt(DataManager.REST_POCKLE_VALUE);
 		int createPockleValue = maxPockleValue - appearPockleValue;
 		if(createPockleValue > 0)
 		{
-			PlayerPrefs.SetInt("REST_POCKLE_VALUE", maxPockleValue);
+			PlayerPrefs.SetInt(DataManager.REST_POCKLE_VALUE, maxPockleValue);
 			for(int i = 1; i <= createPockleValue; i++)
 			{
 				SingletonSerializedMonoBehaviour<PockleManager>.Instance.LoadPockle();
@@ -556,7 +556,7 @@ public class WeatherManager : SingletonMonoBehaviour<WeatherManager>
 
 		// Ticks divided by 10^7 give whole seconds; the refill timer restarts from now.
 		GameManager.Instance.currentTime = System.DateTime.UtcNow.Ticks / 10000000;
-		PlayerPrefsEx.SetLong("TIME_FULL_POCKLE", GameManager.Instance.currentTime);
+		PlayerPrefsEx.SetLong(DataManager.TIME_FULL_POCKLE, GameManager.Instance.currentTime);
 		DataManager.Instance.timeFullPockle = GameManager.Instance.currentTime; 
 
 		GameManager.Instance.UpdateRadar();

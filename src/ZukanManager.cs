@@ -346,7 +346,7 @@ public class ZukanManager : SingletonMonoBehaviour<ZukanManager> {
         PockleManager.Instance.dictPockleRank[targetPockle] = Mathf.Clamp(PockleManager.Instance.dictPockleRank[targetPockle], 0, GameManager.rankup_limit);
 
         // The rank is saved right away so it survives a restart.
-        PlayerPrefsEx.SetDictionary("DICT_POCKLE_RANK", PockleManager.Instance.dictPockleRank);
+        PlayerPrefsEx.SetDictionary(DataManager.DICT_POCKLE_RANK, PockleManager.Instance.dictPockleRank);
 
         UpdateDetailContents(detailPockleNum);
 
@@ -500,7 +500,7 @@ public class ZukanManager : SingletonMonoBehaviour<ZukanManager> {
             {
                 PockleManager.Instance.dictReleaseCondition[name] = 1;
             }
-            PlayerPrefsEx.SetDictionary("DICT_RELEASE_CONDITION", PockleManager.Instance.dictReleaseCondition);
+            PlayerPrefsEx.SetDictionary(DataManager.DICT_RELEASE_CONDITION, PockleManager.Instance.dictReleaseCondition);
 
             SingletonMonoBehaviour<ZukanManager>.Instance.UpdateDetailContents(SingletonMonoBehaviour<ZukanManager>.Instance.detailPockleNum);
 

@@ -482,16 +482,16 @@ public class ChallengeManager : SingletonMonoBehaviour<ChallengeManager> {
 
         //次の一日までの時間
         SingletonMonoBehaviour<DataManager>.Instance.timeEndDailyChallenge = dateTime.Ticks / TimeSpan.TicksPerSecond;
-        PlayerPrefsEx.SetLong("TIME_END_DAILY_CHALLENGE", SingletonMonoBehaviour<DataManager>.Instance.timeEndDailyChallenge);
+        PlayerPrefsEx.SetLong(DataManager.TIME_END_DAILY_CHALLENGE, SingletonMonoBehaviour<DataManager>.Instance.timeEndDailyChallenge);
 
         //デイリーチャレンジの移動距離の初期化
         SingletonMonoBehaviour<ChallengeManager>.Instance.moveDist = 0;
 
         //チャレンジ値の初期化
-        PlayerPrefsEx.SetIntArray("ARRAY_CHALLENGE_VALUE", new int[CHALLENGE_LIST_VALUE]);
+        PlayerPrefsEx.SetIntArray(DataManager.ARRAY_CHALLENGE_VALUE, new int[CHALLENGE_LIST_VALUE]);
 
         //チャレンジ状態値(localID)の初期化
-        PlayerPrefsEx.SetIntArray("ARRAY_CHALLENGE_STATE", new int[CHALLENGE_LIST_VALUE]);
+        PlayerPrefsEx.SetIntArray(DataManager.ARRAY_CHALLENGE_STATE, new int[CHALLENGE_LIST_VALUE]);
 
         UpdateChallengeList();
     }
@@ -499,8 +499,8 @@ public class ChallengeManager : SingletonMonoBehaviour<ChallengeManager> {
     public void UpdateChallengeList() {
         bool todaysChallengeCompleted = false;
 
-        int[] challengeValues = PlayerPrefsEx.GetIntArray("ARRAY_CHALLENGE_VALUE");
-        int[] challengeStates = PlayerPrefsEx.GetIntArray("ARRAY_CHALLENGE_STATE");
+        int[] challengeValues = PlayerPrefsEx.GetIntArray(DataManager.ARRAY_CHALLENGE_VALUE);
+        int[] challengeStates = PlayerPrefsEx.GetIntArray(DataManager.ARRAY_CHALLENGE_STATE);
 
         for (int i = 0; i < challengeLists.Length; i++) {
             //初期化
@@ -666,7 +666,7 @@ public class ChallengeManager : SingletonMonoBehaviour<ChallengeManager> {
         GameManager.Instance.challengeTabBudge.SetActive(false);
 
         //状態を2（受け取り済み）に更新
-        PlayerPrefsEx.ExchangeIntArray("ARRAY_CHALLENGE_STATE", _num, 2);
+        PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_STATE, _num, 2);
 
         //対象のリストを取得
         ChallengeUnitScript challengeUnitScp = challengeLists[_num].GetComponent<ChallengeUnitScript>();
@@ -719,11 +719,11 @@ public class ChallengeManager : SingletonMonoBehaviour<ChallengeManager> {
         SingletonMonoBehaviour<MoveManager>.Instance.moveStartPos = SingletonMonoBehaviour<MoveManager>.Instance.CamParentTrans.position;
 
         //移動した距離がゴール距離を超えたら
-        int moveState = PlayerPrefsEx.GetIntArray("ARRAY_CHALLENGE_STATE")[1];
+        int moveState = PlayerPrefsEx.GetIntArray(DataManager.ARRAY_CHALLENGE_STATE)[1];
         // Fires only on the state 0 to 1 change, so the all-challenges counter rises once per
         // challenge.
         if (moveState == 0 && moveDist > moveGoalDist) {
-            PlayerPrefsEx.ExchangeIntArray("ARRAY_CHALLENGE_STATE", 1, 1);
+            PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_STATE, 1, 1);
             AddAndCheckChallengeValue(ChallengeNumber.AllChallenge);
             GameManager.Instance.challengeTabBudge.SetActive(true);
             Debug.Log("メニュータブ通知");
@@ -733,16 +733,16 @@ public class ChallengeManager : SingletonMonoBehaviour<ChallengeManager> {
 
     //チャレンジ値を増やす処理
     public void AddAndCheckChallengeValue(int _challengeNum) {
-        int challengeValue = PlayerPrefsEx.GetIntArray("ARRAY_CHALLENGE_VALUE")[_challengeNum];
+        int challengeValue = PlayerPrefsEx.GetIntArray(DataManager.ARRAY_CHALLENGE_VALUE)[_challengeNum];
         challengeValue++;
-        PlayerPrefsEx.ExchangeIntArray("ARRAY_CHALLENGE_VALUE", _challengeNum, challengeValue);
+        PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_VALUE, _challengeNum, challengeValue);
 
         //チャレンジの値を更新し達成してたら、表示を増やす
-        int magicState = PlayerPrefsEx.GetIntArray("ARRAY_CHALLENGE_STATE")[_challengeNum];
+        int magicState = PlayerPrefsEx.GetIntArray(DataManager.ARRAY_CHALLENGE_STATE)[_challengeNum];
         // Recursion reaches slot 5 at most once per completed challenge. Slot 5's own completion
         // recurses into itself once more, and the state check ends it there.
         if (magicState == 0 && challengeValue >= SingletonMonoBehaviour<ChallengeManager>.Instance.challengeLists[_challengeNum].GetComponent<ChallengeUnitScript>().goalValue) {
-            PlayerPrefsEx.ExchangeIntArray("ARRAY_CHALLENGE_STATE", _challengeNum, 1);
+            PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_STATE, _challengeNum, 1);
             AddAndCheckChallengeValue(ChallengeNumber.AllChallenge);
             Debug.Log("メニュータブ通知");
             GameManager.Instance.challengeTabBudge.SetActive(true);
