@@ -29,8 +29,8 @@ public class DecoObjInfo : MonoBehaviour
     [Button("初期設定", ButtonSizes.Large), GUIColor(1, 0, 0, 1)]
     void InitSetting()
     {
-        gameObject.layer = LayerMask.NameToLayer("Decoration");
-        gameObject.tag = "Decoration";
+        gameObject.layer = LayerMask.NameToLayer(LayerName.Decoration);
+        gameObject.tag = TagName.Decoration;
 
         BoxCollider bc = gameObject.AddComponent<BoxCollider>();
         bc.isTrigger = true;
@@ -87,7 +87,7 @@ public class DecoObjInfo : MonoBehaviour
         // triggers.
         if (DecorationManager.Instance.buildObj == gameObject)
         {
-            if (col.tag == "Obstacle" || col.tag == "Decoration" || col.tag == "Pockle")
+            if (col.tag == TagName.Obstacle || col.tag == TagName.Decoration || col.tag == TagName.Pockle)
             {
                 ishit = true;
                 SetAllMaterial(gameObject, ishit);
@@ -109,7 +109,7 @@ public class DecoObjInfo : MonoBehaviour
         {
             if (DecorationManager.Instance.buildObj == gameObject)
             {
-                if (col.tag == "Obstacle" || col.tag == "Decoration" || col.tag == "Pockle")
+                if (col.tag == TagName.Obstacle || col.tag == TagName.Decoration || col.tag == TagName.Pockle)
                 {
                     ishit = true;
                     SetAllMaterial(gameObject, ishit);
@@ -127,7 +127,7 @@ public class DecoObjInfo : MonoBehaviour
     {
         if (DecorationManager.Instance.buildObj == gameObject)
         {
-            if (col.tag == "Obstacle" || col.tag == "Decoration" || col.tag == "Pockle")
+            if (col.tag == TagName.Obstacle || col.tag == TagName.Decoration || col.tag == TagName.Pockle)
             {
                 // Any single exit clears the hit flag, even if another overlap remains until
                 // OnTriggerStay sets it again.
