@@ -359,7 +359,7 @@ public class MagicManager : SingletonMonoBehaviour<MagicManager>
         SingletonMonoBehaviour<GameManager>.Instance.canvasUI.SetActive(false);
         SingletonSerializedMonoBehaviour<PockleManager>.Instance.god.GetComponent<GodScript>().wandParticle.SetActive(true);
         StartCoroutine(ShineGod());
-        SingletonSerializedMonoBehaviour<PockleManager>.Instance.SetGodAction("Magic");
+        SingletonSerializedMonoBehaviour<PockleManager>.Instance.SetGodAction(GodActionName.Magic);
 
         SingletonMonoBehaviour<SoundManager>.Instance.StopBGM();
         StartCoroutine(SingletonMonoBehaviour<SoundManager>.Instance.DelayPlayStoppableSE(SingletonMonoBehaviour<SoundManager>.Instance.SE_magic, true, 0.4f));
@@ -375,7 +375,7 @@ public class MagicManager : SingletonMonoBehaviour<MagicManager>
         SingletonMonoBehaviour<GameManager>.Instance.canvasUI.SetActive(false);
         SingletonSerializedMonoBehaviour<PockleManager>.Instance.god.GetComponent<GodScript>().wandParticle.SetActive(true);
         StartCoroutine(ShineGod());
-        SingletonSerializedMonoBehaviour<PockleManager>.Instance.SetGodAction("Magic");
+        SingletonSerializedMonoBehaviour<PockleManager>.Instance.SetGodAction(GodActionName.Magic);
 
         SingletonMonoBehaviour<SoundManager>.Instance.StopBGM();
         StartCoroutine(SingletonMonoBehaviour<SoundManager>.Instance.DelayPlayStoppableSE(SingletonMonoBehaviour<SoundManager>.Instance.SE_magic, true, 0.4f));

@@ -474,7 +474,7 @@ public class WeatherManager : SingletonMonoBehaviour<WeatherManager>
 	public void SkipTime()
 	{
 		// 魔法スタート
-		SingletonSerializedMonoBehaviour<PockleManager>.Instance.god.GetComponent<Animator>().SetBool("MagicDance", true);
+		SingletonSerializedMonoBehaviour<PockleManager>.Instance.god.GetComponent<Animator>().SetBool(GodActionName.MagicDance, true);
 		SoundManager.Instance.PlayStoppableSE(SoundManager.Instance.SE_magic, false);
 
 		// 昼夜
@@ -564,7 +564,7 @@ public class WeatherManager : SingletonMonoBehaviour<WeatherManager>
 
 		// 魔法終了　1
 		GameManager.Instance.nextTimeText.text = string.Empty;
-		SingletonSerializedMonoBehaviour<PockleManager>.Instance.god.GetComponent<Animator>().SetBool("MagicDance", false);
+		SingletonSerializedMonoBehaviour<PockleManager>.Instance.god.GetComponent<Animator>().SetBool(GodActionName.MagicDance, false);
 		if(SingletonSerializedMonoBehaviour<PockleManager>.Instance.god.GetComponent<GodScript>().godMode == DataManager.GodMode.Camera)
 		{
 			SingletonSerializedMonoBehaviour<PockleManager>.Instance.SetGodMode(DataManager.GodMode.Return);
