@@ -242,7 +242,7 @@ public class MagicManager : SingletonMonoBehaviour<MagicManager>
                     SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(SingletonMonoBehaviour<SoundManager>.Instance.SE_coin);
                     SingletonMonoBehaviour<GameManager>.Instance.OpenMenu(false);
                     SingletonMonoBehaviour<GameManager>.Instance.CloseAllPopUp();
-                    SingletonMonoBehaviour<ChallengeManager>.Instance.AddAndCheckChallengeValue(2);//まほうつかいチャレンジ
+                    SingletonMonoBehaviour<ChallengeManager>.Instance.AddAndCheckChallengeValue(ChallengeNumber.UseMagic);//まほうつかいチャレンジ
                     SingletonMonoBehaviour<GameManager>.Instance.canvasUI.SetActive(false);
 
 				}

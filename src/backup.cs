@@ -446,7 +446,7 @@ public class ChallengeManager : SingletonMonoBehaviour<ChallengeManager> {
         SingletonMonoBehaviour<ChallengeManager>.Instance.UpdateChallengeList();
 
         //デイリーチャレンジのゴール距離を記録
-        moveGoalDist = challengeLists[1].GetComponent<ChallengeUnitScript>().goalValue;
+        moveGoalDist = challengeLists[ChallengeNumber.MoveDistance].GetComponent<ChallengeUnitScript>().goalValue;
     }
 
     //残り時間を更新する処理
@@ -522,19 +522,19 @@ public class ChallengeManager : SingletonMonoBehaviour<ChallengeManager> {
                 //順次追加していく。
                 //追加リスト
                 switch (i) {
-                    case 0:  //召喚チャレンジ
+                    case ChallengeNumber.FindPockle:  //召喚チャレンジ
                         unitScript.goalValue = 20;
                         theme = "おじぽっくるを " + unitScript.goalValue + "人 見つける";
                         unitScript.challengeRewardType = DataManager.RewardType.Heart;
                         unitScript.challengeRewardValue = 300;
                         break;
-                    case 1: //歩く距離
+                    case ChallengeNumber.MoveDistance: //歩く距離
                         unitScript.goalValue = 5000;
                         theme = "公園内を " + unitScript.goalValue + "m 歩きまわる";
                         unitScript.challengeRewardType = DataManager.RewardType.Ticket;
                         unitScript.challengeRewardValue = 1;
                         break;
-                    case 2: //魔法チャレンジ
+                    case ChallengeNumber.UseMagic: //魔法チャレンジ
                         unitScript.goalValue = 8;
                         theme = "まほうを " + unitScript.goalValue + "回 使用する";
                         unitScript.challengeRewardType = DataManager.RewardType.Ticket;
@@ -542,19 +542,19 @@ public class ChallengeManager : SingletonMonoBehaviour<ChallengeManager> {
 
                         break;
 
-                    case 3: //動画１
+                    case ChallengeNumber.WatchAd: //動画１
                         unitScript.goalValue = 5;
                         theme = "動画広告を " + unitScript.goalValue + "回 見る";
                         unitScript.challengeRewardType = DataManager.RewardType.Ticket;
                         unitScript.challengeRewardValue = 1;
                         break;
-                    case 4: //デイリーチャレンジ４
+                    case ChallengeNumber.GetFood: //デイリーチャレンジ４
                         unitScript.goalValue = 10;
                         theme = "おつまみを " + unitScript.goalValue + "回 ひろう";
                         unitScript.challengeRewardType = DataManager.RewardType.Ticket;
                         unitScript.challengeRewardValue = 1;
                         break;
-                    case 5: //全部のチャレンジを達成するチャレンジ（すべて達成しても完了とならない）
+                    case ChallengeNumber.AllChallenge: //全部のチャレンジを達成するチャレンジ（すべて達成しても完了とならない）
                         unitScript.goalValue = 5;
                         theme = "すべてのデイリーチャレンジを達成する";
                         unitScript.challengeRewardType = DataManager.RewardType.GoldHeart;
@@ -658,7 +658,7 @@ public class ChallengeManager : SingletonMonoBehaviour<ChallengeManager> {
             }
         }
         //全達成チャレンジは常に一番最後
-        challengeLists[5].transform.SetAsLastSibling();
+        challengeLists[ChallengeNumber.AllChallenge].transform.SetAsLastSibling();
 
     }
     //リストの報酬受け取り時に受け取った時の処理
@@ -719,11 +719,11 @@ public class ChallengeManager : SingletonMonoBehaviour<ChallengeManager> {
         SingletonMonoBehaviour<MoveManager>.Instance.moveStartPos = SingletonMonoBehaviour<MoveManager>.Instance.CamParentTrans.position;
 
         //移動した距離がゴール距離を超えたら
-        int moveState = PlayerPrefsEx.GetIntArray(DataManager.ARRAY_CHALLENGE_STATE)[1];
+        int moveState = PlayerPrefsEx.GetIntArray(DataManager.ARRAY_CHALLENGE_STATE)[ChallengeNumber.MoveDistance];
         // Fires only on the state 0 to 1 change, so the all-challenges counter rises once per
         // challenge.
         if (moveState == 0 && moveDist > moveGoalDist) {
-            PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_STATE, 1, 1);
+            PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_STATE, ChallengeNumber.MoveDistance, 1);
             AddAndCheckChallengeValue(ChallengeNumber.AllChallenge);
             GameManager.Instance.challengeTabBudge.SetActive(true);
             Debug.Log("メニュータブ通知");
