@@ -434,13 +434,11 @@ public class ZukanManager : SingletonMonoBehaviour<ZukanManager> {
 
     public void CheckReleaseCondition()
     {
-        // Despite its name, isReady is true while the lock is still running, that is, while the
-        // end time has not yet passed.
-        bool isReady = DataManager.Instance.timeEndReleaseConditionLock >= GameManager.Instance.currentTime;
+        bool isLocked = DataManager.Instance.timeEndReleaseConditionLock >= GameManager.Instance.currentTime;
 
         if (GameManager.Instance.popupReleasePockleCondition.activeSelf) // ポップ開いてる
         {
-            if (isReady) // ロック中
+            if (isLocked) // ロック中
             {
                 long remainTime = DataManager.Instance.timeEndReleaseConditionLock - GameManager.Instance.currentTime;
                 // The +1 rounds the remaining time up, so the display never shows 00:00 while
