@@ -285,13 +285,13 @@ public class DebugManager : SingletonMonoBehaviour<DebugManager> {
     public void CreateActiveBtn() {
         foreach (Transform child in parkModel.transform) {
             // The object's name is used both as the button name and as its label.
-            string height = child.gameObject.name;
+            string objName = child.gameObject.name;
             GameObject obj = Instantiate(activeBtnPrefab, Contentbox.transform);
-            obj.name = height;
+            obj.name = objName;
             // Each iteration captures its own child, so every toggle switches the object it was
             // created for.
             obj.GetComponentInChildren<Toggle>().onValueChanged.AddListener((bool x) => { ChangeActive(child.gameObject); });
-            obj.transform.Find("Toggle/Background/Text").gameObject.GetComponent<Text>().text = height;
+            obj.transform.Find("Toggle/Background/Text").gameObject.GetComponent<Text>().text = objName;
         }
     }
 
