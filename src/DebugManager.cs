@@ -159,7 +159,7 @@ public class DebugManager : SingletonMonoBehaviour<DebugManager> {
         // Expects the format that ImportWeatherData writes: entries separated by "/", and ten
         // comma-separated fields in each entry. Those fields are a name followed by nine RGBA hex
         // colours without "#".
-        string[] _text = weatherDataString.Split(char.Parse("/"));
+        string[] entries = weatherDataString.Split(char.Parse("/"));
 
         // An empty string is rejected, and the array is cleared instead of keeping the previous
         // data; a single entry with no "/" is read.
@@ -169,29 +169,29 @@ public class DebugManager : SingletonMonoBehaviour<DebugManager> {
             return;
         }
 
-        debugWeatherData = new WeatherData[_text.Length];
+        debugWeatherData = new WeatherData[entries.Length];
 
-        for(int i = 0; i < _text.Length; i++) {
+        for(int i = 0; i < entries.Length; i++) {
             // Each entry needs at least ten fields, because indexes 1 to 9 are read without a
             // length check.
-            string[] text = _text[i].Split(char.Parse(","));
-            debugWeatherData[i].name = text[0];
+            string[] fields = entries[i].Split(char.Parse(","));
+            debugWeatherData[i].name = fields[0];
             // The "#" is added back because ToHtmlStringRGBA leaves it out and TryParseHtmlString
             // needs it for hex input.
-            ColorUtility.TryParseHtmlString("#" + text[1], out debugWeatherData[i].ambientColor);
-            ColorUtility.TryParseHtmlString("#" + text[2], out debugWeatherData[i].sunColor);
-            ColorUtility.TryParseHtmlString("#" + text[3], out debugWeatherData[i].topSkyColor);
-            ColorUtility.TryParseHtmlString("#" + text[4], out debugWeatherData[i].horizonSkyColor);
-            ColorUtility.TryParseHtmlString("#" + text[5], out debugWeatherData[i].bottomSkyColor);
-            ColorUtility.TryParseHtmlString("#" + text[6], out debugWeatherData[i].oceanColor);
-            ColorUtility.TryParseHtmlString("#" + text[7], out debugWeatherData[i].buildingColor);
-            ColorUtility.TryParseHtmlString("#" + text[8], out debugWeatherData[i].plantFresnelColor);
-            ColorUtility.TryParseHtmlString("#" + text[9], out debugWeatherData[i].cloudColor);
+            ColorUtility.TryParseHtmlString("#" + fields[1], out debugWeatherData[i].ambientColor);
+            ColorUtility.TryParseHtmlString("#" + fields[2], out debugWeatherData[i].sunColor);
+            ColorUtility.TryParseHtmlString("#" + fields[3], out debugWeatherData[i].topSkyColor);
+            ColorUtility.TryParseHtmlString("#" + fields[4], out debugWeatherData[i].horizonSkyColor);
+            ColorUtility.TryParseHtmlString("#" + fields[5], out debugWeatherData[i].bottomSkyColor);
+            ColorUtility.TryParseHtmlString("#" + fields[6], out debugWeatherData[i].oceanColor);
+            ColorUtility.TryParseHtmlString("#" + fields[7], out debugWeatherData[i].buildingColor);
+            ColorUtility.TryParseHtmlString("#" + fields[8], out debugWeatherData[i].plantFresnelColor);
+            ColorUtility.TryParseHtmlString("#" + fields[9], out debugWeatherData[i].cloudColor);
         }
 
         // The input text is cleared after a successful parse, so running the export again without
         // a new import takes the empty-input path.
-        _text = new string[0];
+        entries = new string[0];
         weatherDataString = string.Empty;
     }
 
