@@ -738,10 +738,10 @@ public class ChallengeManager : SingletonMonoBehaviour<ChallengeManager> {
         PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_VALUE, _challengeNum, challengeValue);
 
         //チャレンジの値を更新し達成してたら、表示を増やす
-        int magicState = PlayerPrefsEx.GetIntArray(DataManager.ARRAY_CHALLENGE_STATE)[_challengeNum];
+        int challengeState = PlayerPrefsEx.GetIntArray(DataManager.ARRAY_CHALLENGE_STATE)[_challengeNum];
         // Recursion reaches slot 5 at most once per completed challenge. Slot 5's own completion
         // recurses into itself once more, and the state check ends it there.
-        if (magicState == 0 && challengeValue >= SingletonMonoBehaviour<ChallengeManager>.Instance.challengeLists[_challengeNum].GetComponent<ChallengeUnitScript>().goalValue) {
+        if (challengeState == 0 && challengeValue >= SingletonMonoBehaviour<ChallengeManager>.Instance.challengeLists[_challengeNum].GetComponent<ChallengeUnitScript>().goalValue) {
             PlayerPrefsEx.ExchangeIntArray(DataManager.ARRAY_CHALLENGE_STATE, _challengeNum, 1);
             AddAndCheckChallengeValue(ChallengeNumber.AllChallenge);
             Debug.Log("メニュータブ通知");
