@@ -142,10 +142,10 @@ public class LevelDisignChecker : SingletonSerializedMonoBehaviour<LevelDisignCh
         // leftover points carry over. levelUpPoint is indexed by the current level, so the table
         // needs an entry for every level reached.
         if (levelPoint >= int.Parse(MessageManager.Instance.levelData.levelUpPoint[level])) {
-            int levelpoint = int.Parse(MessageManager.Instance.levelData.levelUpPoint[level]);
-            levelPoint -= levelpoint;
+            int levelUpPoint = int.Parse(MessageManager.Instance.levelData.levelUpPoint[level]);
+            levelPoint -= levelUpPoint;
             level++;
-            Debug.Log($"{levelpoint}pt使用/<color=red>レベル{level}にアップ</color>");
+            Debug.Log($"{levelUpPoint}pt使用/<color=red>レベル{level}にアップ</color>");
 
             // レベルアップすると金のハート+100
             goldHeart += 100;
