@@ -91,23 +91,23 @@ public class LevelDisignChecker : SingletonSerializedMonoBehaviour<LevelDisignCh
     public void FindPockle() {
         touchCount++;
         levelTouchCount++;
-        int num = 0;
-        bool flag_new = false;
+        int pockleNum = 0;
+        bool isNew = false;
         // Index 0 is skipped in every data table here, so slot 0 is never found. The first
         // undiscovered index whose requirements can be bought wins, and the purchase happens
         // inside that check, so the scan stops at once.
         for (int i = 1; i < MessageManager.Instance.pockleData.nameEn.Length; i++) {
             if (pockleInfo[i].find == 0) {
                 if (CheckRequireObj(i)) {
-                    num = i;
-                    flag_new = true;
+                    pockleNum = i;
+                    isNew = true;
                     break;
                 }
             }
         }
 
         // 新しく見つけられるぽっくるがいない時
-        if (num == 0) {
+        if (pockleNum == 0) {
             List<int> pockleFind = new List<int>();
             for (int i = 1; i < MessageManager.Instance.pockleData.nameEn.Length; i++) {
                 if (pockleInfo[i].find > 0) {
@@ -118,23 +118,23 @@ public class LevelDisignChecker : SingletonSerializedMonoBehaviour<LevelDisignCh
                 Debug.LogError("出現できるぽっくるが存在しません");
                 return;
             }
-            num = pockleFind[UnityEngine.Random.Range(0, pockleFind.Count)];
+            pockleNum = pockleFind[UnityEngine.Random.Range(0, pockleFind.Count)];
         }
         // ハートにぽっくるのレアリティ*10、ランクアップボーナス*10加算
-        int rare = int.Parse(MessageManager.Instance.pockleData.heart[num]) * 10;
-        int bonus = pockleInfo[num].rank * 10;
+        int rare = int.Parse(MessageManager.Instance.pockleData.heart[pockleNum]) * 10;
+        int bonus = pockleInfo[pockleNum].rank * 10;
         int point = rare + bonus;
         levelPoint += point;
         heart += point;
 
-        if (flag_new) {
-            Debug.Log($"<color=green>新種</color>{MessageManager.Instance.pockleData.nameJa[num]}({rare}+{bonus})発見/{levelPoint}pt");
+        if (isNew) {
+            Debug.Log($"<color=green>新種</color>{MessageManager.Instance.pockleData.nameJa[pockleNum]}({rare}+{bonus})発見/{levelPoint}pt");
             // The three log strings each get exactly one entry per find. Blank entries keep them
             // aligned so they can be read side by side as columns.
-            findPockleString += $"{num},";
+            findPockleString += $"{pockleNum},";
         }
         else {
-            Debug.Log($"{MessageManager.Instance.pockleData.nameJa[num]}({rare}+{bonus})/{levelPoint}pt");
+            Debug.Log($"{MessageManager.Instance.pockleData.nameJa[pockleNum]}({rare}+{bonus})/{levelPoint}pt");
             findPockleString += $",";
         }
 
@@ -160,15 +160,15 @@ public class LevelDisignChecker : SingletonSerializedMonoBehaviour<LevelDisignCh
             levelupString += $",";
         }
 
-        pockleInfo[num].find++;
+        pockleInfo[pockleNum].find++;
 
         // Rank is kept at find / rankup_interval, so it rises by at most one per find and stops at
         // rankup_limit. The bonus above uses the rank before this step, so a rank-up first pays
         // out on the next find.
-        if (pockleInfo[num].find / GameManager.rankup_interval > pockleInfo[num].rank && pockleInfo[num].rank < GameManager.rankup_limit) {
-            pockleInfo[num].rank++;
-            Debug.Log(MessageManager.Instance.pockleData.nameJa[num] + "のランクが" + pockleInfo[num].rank + "に上がりました！");
-            rankUpString += $"{num},";
+        if (pockleInfo[pockleNum].find / GameManager.rankup_interval > pockleInfo[pockleNum].rank && pockleInfo[pockleNum].rank < GameManager.rankup_limit) {
+            pockleInfo[pockleNum].rank++;
+            Debug.Log(MessageManager.Instance.pockleData.nameJa[pockleNum] + "のランクが" + pockleInfo[pockleNum].rank + "に上がりました！");
+            rankUpString += $"{pockleNum},";
         } else {
             rankUpString += $",";
         }
