@@ -584,54 +584,54 @@ public class ChallengeManager : SingletonMonoBehaviour<ChallengeManager> {
             }
 
             //challnegeStateに応じて解放状況を決める
-            ChallengeUnitScript ts = challengeLists[i].GetComponent<ChallengeUnitScript>();
+            ChallengeUnitScript challengeUnit = challengeLists[i].GetComponent<ChallengeUnitScript>();
             // A completed challenge shows its full goal whatever value was stored.
-            bool flag_completed = challengeStates[i] >= 1 ? true : false;
-            bool flag_rewarded = challengeStates[i] >= 2 ? true : false;
-            ts.isCompleted = flag_completed;
-            ts.isRewarded = flag_rewarded;
+            bool isCompleted = challengeStates[i] >= 1 ? true : false;
+            bool isRewarded = challengeStates[i] >= 2 ? true : false;
+            challengeUnit.isCompleted = isCompleted;
+            challengeUnit.isRewarded = isRewarded;
 
             #region バー計算
 
             // 達成値
-            goal = ts.goalValue;
+            goal = challengeUnit.goalValue;
             // 達成状態
-            value = flag_completed ? goal : challengeValues[i];
+            value = isCompleted ? goal : challengeValues[i];
 
             //進行バーの色を設定
-            ts.progressBar.GetComponent<Image>().color = flag_completed ? SingletonMonoBehaviour<ChallengeManager>.Instance.challengeCompleteColor : SingletonMonoBehaviour<ChallengeManager>.Instance.challengeProgressColor;
+            challengeUnit.progressBar.GetComponent<Image>().color = isCompleted ? SingletonMonoBehaviour<ChallengeManager>.Instance.challengeCompleteColor : SingletonMonoBehaviour<ChallengeManager>.Instance.challengeProgressColor;
 
             Color getButtonColor = Color.white;
 
             //完了してるか
-            if (flag_rewarded) {
-                ts.rateText.text = " 達成！";
-                ts.buttonText.text = "受け取り済み";
+            if (isRewarded) {
+                challengeUnit.rateText.text = " 達成！";
+                challengeUnit.buttonText.text = "受け取り済み";
                 ColorUtility.TryParseHtmlString("#00000096", out getButtonColor);
             } else {
-                if (flag_completed) {
-                    ts.rateText.text = " 達成！";
-                    ts.buttonText.text = "受け取る";
+                if (isCompleted) {
+                    challengeUnit.rateText.text = " 達成！";
+                    challengeUnit.buttonText.text = "受け取る";
                 } else {
-                    ts.rateText.text = value + " / " + goal;
-                    ts.buttonText.text = "未達成";
+                    challengeUnit.rateText.text = value + " / " + goal;
+                    challengeUnit.buttonText.text = "未達成";
                     ColorUtility.TryParseHtmlString("#00000096", out getButtonColor);
                 }
             }
-            ts.getButton.GetComponent<Image>().color = getButtonColor;
+            challengeUnit.getButton.GetComponent<Image>().color = getButtonColor;
 
             //進行度
             rate = (float)value / goal;
-            ts.rate = rate;
+            challengeUnit.rate = rate;
 
             //进行度を修正
             float x = Mathf.Clamp(rate * 500, 0, 500);
-            ts.progressBar.GetComponent<RectTransform>().sizeDelta = new Vector2(x, 30); //バー表示
+            challengeUnit.progressBar.GetComponent<RectTransform>().sizeDelta = new Vector2(x, 30); //バー表示
 
             #endregion 
 
             //最新の未完了のチャレンジが変更された際にオブジェクトを表示させる。
-            if (flag_completed == true && flag_rewarded == false) {
+            if (isCompleted == true && isRewarded == false) {
                 todaysChallengeCompleted = true;
             }
             // Set every pass with the running flag, so the badge ends up on if any challenge is
