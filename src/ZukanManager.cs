@@ -66,9 +66,6 @@ public class ZukanManager : SingletonMonoBehaviour<ZukanManager> {
 		// Starts at 1 and includes nameNum, so every entry of nameEn except index 0 gets a box.
 		for( int i = 1; i <= nameNum; i++ ){
 
-			// Kept as a separate copy of i for the call below.
-			int tmpNum = i;
-
 			GameObject zukanUnit = Instantiate( zukanUnitPrefab, contentBox.transform );
             boxList.Add(zukanUnit);
 
@@ -78,7 +75,7 @@ public class ZukanManager : SingletonMonoBehaviour<ZukanManager> {
             BoxScript boxScript = zukanUnit.GetComponent<BoxScript>();
             boxScript.pockleNum = i;
 
-            CreateListPockle(tmpNum, zukanUnit);
+            CreateListPockle(i, zukanUnit);
 
             // 名前を表示する
             string name = PockleManager.Instance.dictFoundCount.GetValueEx(MessageManager.Instance.pockleData.nameEn[i], 0) >= 1 ? MessageManager.Instance.pockleData.nameJa[i] : "？？？";
