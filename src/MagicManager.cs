@@ -44,10 +44,9 @@ public class MagicManager : SingletonMonoBehaviour<MagicManager>
     public void ChangeTab(int _num)
     {
         Debug.Log("ChangeTab" + _num);
-        int num = listBoxes.Length;
 
         // Every tab is reset to OffColor first, so exactly one tab keeps OnColor after the loop.
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < listBoxes.Length; i++)
         {
             //Listを出す
             listBoxes[i].SetActive(_num == i);
