@@ -497,7 +497,7 @@ public class WeatherManager : SingletonMonoBehaviour<WeatherManager>
 		GameManager.Instance.restTime = GameManager.Instance.GetRestTime();
 		int maxPockleValue = GameManager.Instance.GetMaxPockleValue( GameManager.Instance.level );
 		// Fraction of the refill meter still left, shrunk to zero over the animation.
-		float fillRate = (float)GameManager.Instance.restTime / (float)(maxPockleValue * GameManager.time_interval);
+		float fillRate = (float)GameManager.Instance.restTime / (maxPockleValue * GameManager.time_interval);
 		int startTime = time;
 		// goalTime can pass 1440; the loop wraps it back into 0-1439 for display.
 		int goalTime = startTime + (60*12);
