@@ -483,19 +483,19 @@ public class DecorationManager : SingletonSerializedMonoBehaviour<DecorationMana
 
 				// 初めて手にいれたら解析に送信
 				if (dictPurchasedValue.ContainsKey(objName.ToLower()) && dictPurchasedValue[objName] == 1) {
-					string str = (DebugManager.Instance.isDebug ? "DEBUG_" : string.Empty) + "グッズ初購入レベル" + " (" + MessageManager.Instance.decorationData.nameJa[selectedItemNum] + ")";
-					var dic = new Dictionary<string, object> {
+					string firstEventName = (DebugManager.Instance.isDebug ? "DEBUG_" : string.Empty) + "グッズ初購入レベル" + " (" + MessageManager.Instance.decorationData.nameJa[selectedItemNum] + ")";
+					var firstEventData = new Dictionary<string, object> {
 						{ "レベル", GameManager.Instance.level }
 					};
-					Analytics.CustomEvent(str, dic);
+					Analytics.CustomEvent(firstEventName, firstEventData);
 				}
 
 				// 購入履歴を送信
-				string str2 = (DebugManager.Instance.isDebug ? "DEBUG_" : string.Empty) + "購入したもの";
-				var dic2 = new Dictionary<string, object> {
+				string eventName = (DebugManager.Instance.isDebug ? "DEBUG_" : string.Empty) + "購入したもの";
+				var eventData = new Dictionary<string, object> {
 					{ "グッズ名", MessageManager.Instance.decorationData.nameJa[selectedItemNum]}
 				};
-				Analytics.CustomEvent(str2, dic2);
+				Analytics.CustomEvent(eventName, eventData);
 			}
 
 		} else {
