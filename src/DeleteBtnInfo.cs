@@ -23,8 +23,8 @@ public class DeleteBtnInfo : MonoBehaviour
         Vector3 movePos = obj.transform.position + dir * (radius / 2f) + dir * 10f;
 
         //カメラの開始点を上空寄りに設置し、オブジェクトの少し上を向かせる
-        Vector3 movePos2 = Vector3.Lerp(new Vector3(0f, 50, 0f), movePos, 0.9f);
-        manager.CamParentTrans.position = movePos2;
+        Vector3 camStartPos = Vector3.Lerp(new Vector3(0f, 50, 0f), movePos, 0.9f);
+        manager.CamParentTrans.position = camStartPos;
         manager.CamParentTrans.LookAt(obj.transform.position + obj.transform.up * 3f);
 
         //移動待機 位置情報を移動後の地点に更新
