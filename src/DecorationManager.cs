@@ -603,9 +603,9 @@ public class DecorationManager : SingletonSerializedMonoBehaviour<DecorationMana
 	/// オブジェクト配置完了
 	/// </summary>
 	public void SetComplete() {
-		Vector3 objTrans = buildObj.transform.position;
+		Vector3 objPos = buildObj.transform.position;
 		GameObject particle = Instantiate (partcleDecorationSmoke);
-		particle.transform.position = objTrans;
+		particle.transform.position = objPos;
 		particle.transform.localEulerAngles = buildObj.transform.localEulerAngles;
 
 		Vector3 particleSize = buildObj.GetComponent<DecoObjInfo> ().particleSize * 0.25f;
