@@ -204,8 +204,8 @@ public class WeatherManager : SingletonMonoBehaviour<WeatherManager>
 	/// </summary>
 	public void UpdateClock(int _time)
 	{
-		string time = _time < 720 ? "AM " : "PM ";
-		GameManager.Instance.timeText.text = time + ( (_time / 60) % 12).ToString("00") + ":" + (_time % 60).ToString("00");
+		string amPm = _time < 720 ? "AM " : "PM ";
+		GameManager.Instance.timeText.text = amPm + ( (_time / 60) % 12).ToString("00") + ":" + (_time % 60).ToString("00");
 	}
 
 	/// <summary>
