@@ -269,11 +269,11 @@ public class DecorationManager : SingletonSerializedMonoBehaviour<DecorationMana
 
 	// アイテムリストのソート
 	public void UpdateList() {
-		int isOrnamentCount = 0;
+		int ornamentCount = 0;
 		// The heart tab's counter starts at 1, so owned items there are sorted from sibling index
 		// 1, leaving index 0 in place.
-		int isPartsCount = 1;
-		int isRareCount = 0;
+		int partsCount = 1;
+		int rareCount = 0;
 
 		for (int i = 1; i < decoBtnList.Count; i++) {
 			DecoBtnInfo decoBtnInfo = decoBtnList[i].GetComponent<DecoBtnInfo>();
@@ -308,18 +308,18 @@ public class DecorationManager : SingletonSerializedMonoBehaviour<DecorationMana
 				// unowned items keep their positions after them.
 				switch (int.Parse(MessageManager.Instance.decorationData.paymentType[i])) {
 					case 0:
-						decoBtnList[i].transform.SetSiblingIndex(isOrnamentCount);
-						isOrnamentCount++;
+						decoBtnList[i].transform.SetSiblingIndex(ornamentCount);
+						ornamentCount++;
 						decoBtnInfo.GetComponent<Image> ().color = normalColor;
 						break;
 					case 1:
-						decoBtnList[i].transform.SetSiblingIndex(isPartsCount);
-						isPartsCount++;
+						decoBtnList[i].transform.SetSiblingIndex(partsCount);
+						partsCount++;
 						decoBtnInfo.GetComponent<Image> ().color = normalColor;
 						break;
 					case 2:
-						decoBtnList[i].transform.SetSiblingIndex(isRareCount);
-						isRareCount++;
+						decoBtnList[i].transform.SetSiblingIndex(rareCount);
+						rareCount++;
 						decoBtnInfo.GetComponent<Image> ().color = goldColor;
 						break;
 				}
