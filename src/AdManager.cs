@@ -69,17 +69,17 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
 
         // Cached strings load first, so offline sessions use the last downloaded weights; the
         // online fetch below may replace them later.
-        if (PlayerPrefs.HasKey("BANNER_AD_RATE"))
+        if (PlayerPrefs.HasKey(DataManager.BANNER_AD_RATE))
         {
-            ConvertDictionary("BANNER_AD_RATE");
+            ConvertDictionary(DataManager.BANNER_AD_RATE);
         }
-        if (PlayerPrefs.HasKey("VIDEO_AD_RATE"))
+        if (PlayerPrefs.HasKey(DataManager.VIDEO_AD_RATE))
         {
-            ConvertDictionary("VIDEO_AD_RATE");
+            ConvertDictionary(DataManager.VIDEO_AD_RATE);
         }
-        if (PlayerPrefs.HasKey("NATIVE_AD_RATE"))
+        if (PlayerPrefs.HasKey(DataManager.NATIVE_AD_RATE))
         {
-            ConvertDictionary("NATIVE_AD_RATE");
+            ConvertDictionary(DataManager.NATIVE_AD_RATE);
         }
 
         //--------------------------------------------------
@@ -91,9 +91,9 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
 
             // The three requests run in parallel, and each one replaces only its own dictionary
             // when it finishes.
-            StartCoroutine(CheckAdNumCoroutine("banner", "BANNER_AD_RATE"));
-            StartCoroutine(CheckAdNumCoroutine("video", "VIDEO_AD_RATE"));
-            StartCoroutine(CheckAdNumCoroutine("native", "NATIVE_AD_RATE"));
+            StartCoroutine(CheckAdNumCoroutine("banner", DataManager.BANNER_AD_RATE));
+            StartCoroutine(CheckAdNumCoroutine("video", DataManager.VIDEO_AD_RATE));
+            StartCoroutine(CheckAdNumCoroutine("native", DataManager.NATIVE_AD_RATE));
         }
     }
 
@@ -142,13 +142,13 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
 
             switch (_key)
             {
-                case ("BANNER_AD_RATE"):
+                case (DataManager.BANNER_AD_RATE):
                     dictBannerAdRate = tempDict;
                     break;
-                case ("VIDEO_AD_RATE"):
+                case (DataManager.VIDEO_AD_RATE):
                     dictVideoAdRate = tempDict;
                     break;
-                case ("NATIVE_AD_RATE"):
+                case (DataManager.NATIVE_AD_RATE):
                     dictNativeAdRate = tempDict;
                     break;
             }
@@ -300,12 +300,12 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
             Debug.Log("ADNWは"+adsName+"に決定");
 
             //---- チュートリアルの最初はUnityAds
-            if (!PlayerPrefsEx.GetBool("IS_FINISHED_UNITYADS_FIRST_VIEW"))
+            if (!PlayerPrefsEx.GetBool(DataManager.IS_FINISHED_UNITYADS_FIRST_VIEW))
             {
                 // The very first video ever always uses UnityAds, whatever the draw was, and the
                 // flag makes this happen once.
                 adsName = "unityads";
-                PlayerPrefsEx.SetBool("IS_FINISHED_UNITYADS_FIRST_VIEW",true);
+                PlayerPrefsEx.SetBool(DataManager.IS_FINISHED_UNITYADS_FIRST_VIEW,true);
             }
 
             // A name outside these three shows no ad and so grants no reward.
@@ -398,7 +398,7 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
                 // Locks the ticket reward for 900 time units after currentTime; the lock time is
                 // saved both in prefs and in DataManager.
                 var endTime = GameManager.Instance.currentTime + 900;
-                PlayerPrefsEx.SetLong("TIME_END_TICKET_LOCK", endTime);
+                PlayerPrefsEx.SetLong(DataManager.TIME_END_TICKET_LOCK, endTime);
                 DataManager.Instance.timeEndTicketLock = endTime;
 
                 break;
@@ -413,7 +413,7 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
                 {
                     SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictReleaseCondition[nameEn] = 1;
                 }
-                PlayerPrefsEx.SetDictionary("DICT_RELEASE_CONDITION", SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictReleaseCondition);
+                PlayerPrefsEx.SetDictionary(DataManager.DICT_RELEASE_CONDITION, SingletonSerializedMonoBehaviour<PockleManager>.Instance.dictReleaseCondition);
 
                 //--- 図鑑の詳細ポキッの状態を更新
                 ZukanManager.Instance.UpdateDetailContents(ZukanManager.Instance.detailPockleNum);
@@ -422,7 +422,7 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
                 GameManager.Instance.PopUpWindow(GameManager.Instance.popupDetailPockle);
 
                 endTime = GameManager.Instance.currentTime + 3600;
-                PlayerPrefsEx.SetLong("TIME_END_RELEASE_CONDITION_LOCK", endTime);
+                PlayerPrefsEx.SetLong(DataManager.TIME_END_RELEASE_CONDITION_LOCK, endTime);
                 DataManager.Instance.timeEndReleaseConditionLock = endTime;
 
                 break;
@@ -453,7 +453,7 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
                 SingletonSerializedMonoBehaviour<DecorationManager>.Instance.CreateDecoration(decoNameEn);
 
                 endTime = GameManager.Instance.currentTime + 3600;
-                PlayerPrefsEx.SetLong("TIME_END_DECO_LOCK", endTime);
+                PlayerPrefsEx.SetLong(DataManager.TIME_END_DECO_LOCK, endTime);
                 DataManager.Instance.timeEndDecoLock = endTime;
 
                 break;
@@ -478,7 +478,7 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
             //--------------------------------------------------------------------
             if (_isPlay)
             {
-                if (PlayerPrefsEx.GetBool("IS_FINISHED_TUTORIAL")
+                if (PlayerPrefsEx.GetBool(DataManager.IS_FINISHED_TUTORIAL)
                     && !PlayerPrefsEx.GetBool("IS_PURCHASED_REMOVE_ADS"))
                 {
                     _Adfuri.MoveNativePos();
@@ -497,7 +497,7 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
     /// </summary>
     public void ShowBanner()
     {
-        if (PlayerPrefsEx.GetBool("IS_FINISHED_TUTORIAL")
+        if (PlayerPrefsEx.GetBool(DataManager.IS_FINISHED_TUTORIAL)
             && !PlayerPrefsEx.GetBool("IS_PURCHASED_REMOVE_ADS")
             && dictBannerAdRate.GetValueEx("admob", 0) > 0)
         {
@@ -507,7 +507,7 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
 
     public void ShowSmartBanner()
     {
-        if (PlayerPrefsEx.GetBool("IS_FINISHED_TUTORIAL")
+        if (PlayerPrefsEx.GetBool(DataManager.IS_FINISHED_TUTORIAL)
             && !PlayerPrefsEx.GetBool("IS_PURCHASED_REMOVE_ADS")
             && dictBannerAdRate.GetValueEx("admob", 0) > 0)
         {
