@@ -190,7 +190,7 @@ public class Adfuri : MonoBehaviour
         //--------------------------------------------------------------------
         //--- 倍率
         int ratio = (int)NativeRectObjectRect.sizeDelta.y;
-        if (!PlayerPrefsEx.GetBool("SETTING_RESOLUTION"))
+        if (!PlayerPrefsEx.GetBool(DataManager.SETTING_RESOLUTION))
         {
             // With SETTING_RESOLUTION off the height is doubled. For example, a frame height of
             // 100 with reference height 1334 on a 1334 px screen gives 200 px.
@@ -233,7 +233,7 @@ public class Adfuri : MonoBehaviour
             var height = NativeRectObjectRect.rect.height;
 
             //--- 小画面の画素数の時は半分にするし
-            if (!PlayerPrefsEx.GetBool("SETTING_RESOLUTION"))
+            if (!PlayerPrefsEx.GetBool(DataManager.SETTING_RESOLUTION))
             {
                 // Halved to match the lower-resolution rendering mode, mirroring the doubling in
                 // SetNativeSize.

@@ -54,9 +54,9 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
     {
         //SEのスライダーを設定
 
-        bgmSlider.value = PlayerPrefs.GetFloat("SETTING_BGM_VOLUME");
+        bgmSlider.value = PlayerPrefs.GetFloat(DataManager.SETTING_BGM_VOLUME);
         // If the keys are missing, GetFloat returns 0, so a fresh install starts muted.
-        seSlider.value = PlayerPrefs.GetFloat("SETTING_SE_VOLUME");
+        seSlider.value = PlayerPrefs.GetFloat(DataManager.SETTING_SE_VOLUME);
     }
 
     // BGM再生
@@ -64,7 +64,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
     {
         // At volume 0 the clip is never assigned, so a later unpause or fade will not start the
         // new track.
-        if (PlayerPrefs.GetFloat("SETTING_BGM_VOLUME") > 0)
+        if (PlayerPrefs.GetFloat(DataManager.SETTING_BGM_VOLUME) > 0)
         {
             audioBGM.clip = _clip;
             audioBGM.Play();
@@ -92,7 +92,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
         else
         {
             // 一時停止から戻るときのみ、0のとき再生しない
-            if (PlayerPrefs.GetFloat("SETTING_BGM_VOLUME") > 0)
+            if (PlayerPrefs.GetFloat(DataManager.SETTING_BGM_VOLUME) > 0)
             {
                 audioBGM.Play();
             }
@@ -102,10 +102,10 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
     // SE 再生
     public void PlaySE(AudioClip _clip)
     {
-        if (PlayerPrefs.GetFloat("SETTING_SE_VOLUME") > 0)
+        if (PlayerPrefs.GetFloat(DataManager.SETTING_SE_VOLUME) > 0)
         {
             // The volume scale is 0 to 1 for slider values 0 to 10.
-            audioSE.PlayOneShot(_clip, PlayerPrefs.GetFloat("SETTING_SE_VOLUME") * 0.1f);
+            audioSE.PlayOneShot(_clip, PlayerPrefs.GetFloat(DataManager.SETTING_SE_VOLUME) * 0.1f);
         }
     }
 
@@ -120,7 +120,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
     public void PlayStoppableSE(AudioClip _clip, bool _play)
     {
         // At SE volume 0 nothing starts, but a looping SE that started before muting still stops.
-        if (PlayerPrefs.GetFloat("SETTING_SE_VOLUME") > 0 || !_play)
+        if (PlayerPrefs.GetFloat(DataManager.SETTING_SE_VOLUME) > 0 || !_play)
         {
 
             if (_play)
@@ -146,7 +146,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
     // スライダーを使ってBGM音量を変更する
     public void ChangeVolumeBGM(Slider _slider)
     {
-        PlayerPrefs.SetFloat("SETTING_BGM_VOLUME", _slider.value);
+        PlayerPrefs.SetFloat(DataManager.SETTING_BGM_VOLUME, _slider.value);
         SoundManager.Instance.audioBGM.volume = _slider.value * 0.1f;
         // The cast is applied before multiplying: a value of 7.6 shows "70%".
         bgmVolumeText.text = (int)_slider.value * 10 + "%";
@@ -155,7 +155,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
     // スライダーを使ってSE音量を変更する
     public void ChangeVolumeSE(Slider _slider)
     {
-        PlayerPrefs.SetFloat("SETTING_SE_VOLUME", _slider.value);
+        PlayerPrefs.SetFloat(DataManager.SETTING_SE_VOLUME, _slider.value);
         seVolumeText.text = (int)_slider.value * 10 + "%";
         // Plays a sample sound at the new volume; SE_ducks needs at least 4 entries.
         SoundManager.Instance.PlaySE(SoundManager.Instance.SE_ducks[3]);
@@ -177,7 +177,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
                 PlayBGM(_nextClip);
                 // After the switch, volume comes back from the saved setting rather than from the
                 // level before the fade.
-                audioBGM.volume = PlayerPrefs.GetFloat("SETTING_BGM_VOLUME") * 0.1f;
+                audioBGM.volume = PlayerPrefs.GetFloat(DataManager.SETTING_BGM_VOLUME) * 0.1f;
                 yield break;
             }
             yield return null;

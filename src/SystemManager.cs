@@ -218,7 +218,7 @@ public class SystemManager : SingletonMonoBehaviour<SystemManager>
         // English.
         string languageText = en;
 
-        switch (PlayerPrefs.GetInt("LANGUAGE"))
+        switch (PlayerPrefs.GetInt(DataManager.LANGUAGE))
         {
             case 1:
                 languageText = jp;

@@ -49,9 +49,9 @@ public class WebImageTexture : SingletonMonoBehaviour<WebImageTexture>
 
         // Advances a saved rotation so each launch shows the next banner; with no saved key it
         // starts from 0 and shows 1.
-        if (PlayerPrefs.HasKey("TITLE_NEWS_NO"))
+        if (PlayerPrefs.HasKey(DataManager.TITLE_NEWS_NO))
         {
-            no = PlayerPrefs.GetInt("TITLE_NEWS_NO");
+            no = PlayerPrefs.GetInt(DataManager.TITLE_NEWS_NO);
         }
         no += 1;
         // Wraps past the count: with value 3 a saved 3 becomes 1, and so does a saved 5 after the
@@ -62,7 +62,7 @@ public class WebImageTexture : SingletonMonoBehaviour<WebImageTexture>
         }
 
         // Saved before the download, so a failed download still moves the rotation on.
-        PlayerPrefs.SetInt("TITLE_NEWS_NO", no);
+        PlayerPrefs.SetInt(DataManager.TITLE_NEWS_NO, no);
 
 
         using (www_png = new WWW(MivanixServerPath + "TitleBtn/img" + no + ".png"))

@@ -40,7 +40,7 @@ public class WebViewManager : SingletonMonoBehaviour<WebViewManager>
 			webView = webViewObject.AddComponent<UniWebView>();
 			// Frame leaves a top strip of 120 for the title bar, doubled along with the size when
 			// the resolution setting is off.
-			if(PlayerPrefsEx.GetBool("SETTING_RESOLUTION"))
+			if(PlayerPrefsEx.GetBool(DataManager.SETTING_RESOLUTION))
 			{
 				webView.Frame = new Rect(0, 120, Screen.width, Screen.height - 120);
 			}
