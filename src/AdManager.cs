@@ -289,10 +289,10 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
         else
         {
             // A network missing from the video config, or a config not yet loaded, weighs 0.
-            var admobRate = SingletonSerializedMonoBehaviour<AdManager>.Instance.dictVideoAdRate.GetValueEx("admob", 0);
-            var unityAdsRate = SingletonSerializedMonoBehaviour<AdManager>.Instance.dictVideoAdRate.GetValueEx("unityads", 0);
-            var adfuriRate = SingletonSerializedMonoBehaviour<AdManager>.Instance.dictVideoAdRate.GetValueEx("adfuri", 0);
-            string[] videoAddType = { "unityads", "admob", "adfuri" };
+            var admobRate = SingletonSerializedMonoBehaviour<AdManager>.Instance.dictVideoAdRate.GetValueEx(AdName.admob, 0);
+            var unityAdsRate = SingletonSerializedMonoBehaviour<AdManager>.Instance.dictVideoAdRate.GetValueEx(AdName.unityads, 0);
+            var adfuriRate = SingletonSerializedMonoBehaviour<AdManager>.Instance.dictVideoAdRate.GetValueEx(AdName.adfuri, 0);
+            string[] videoAddType = { AdName.unityads, AdName.admob, AdName.adfuri };
             // The weights line up by index with videoAddType, so both arrays must keep the same
             // order.
             int[] videoAddRate = { unityAdsRate, admobRate, adfuriRate };
@@ -304,20 +304,20 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
             {
                 // The very first video ever always uses UnityAds, whatever the draw was, and the
                 // flag makes this happen once.
-                adsName = "unityads";
+                adsName = AdName.unityads;
                 PlayerPrefsEx.SetBool(DataManager.IS_FINISHED_UNITYADS_FIRST_VIEW,true);
             }
 
             // A name outside these three shows no ad and so grants no reward.
             switch (adsName)
             {
-                case ("unityads"):
+                case (AdName.unityads):
                     _UnityAds.ShowVideo();
                     break;
-                case ("admob"):
+                case (AdName.admob):
                     _Admob.ShowVideo();
                     break;
-                case ("adfuri"):
+                case (AdName.adfuri):
                     _Adfuri.ShowVideo();
                     break;
             }
@@ -499,7 +499,7 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
     {
         if (PlayerPrefsEx.GetBool(DataManager.IS_FINISHED_TUTORIAL)
             && !PlayerPrefsEx.GetBool("IS_PURCHASED_REMOVE_ADS")
-            && dictBannerAdRate.GetValueEx("admob", 0) > 0)
+            && dictBannerAdRate.GetValueEx(AdName.admob, 0) > 0)
         {
             _Admob.ShowBanner();
         }
@@ -509,7 +509,7 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
     {
         if (PlayerPrefsEx.GetBool(DataManager.IS_FINISHED_TUTORIAL)
             && !PlayerPrefsEx.GetBool("IS_PURCHASED_REMOVE_ADS")
-            && dictBannerAdRate.GetValueEx("admob", 0) > 0)
+            && dictBannerAdRate.GetValueEx(AdName.admob, 0) > 0)
         {
             _Admob.ShowSmartBanner();
         }

@@ -37,7 +37,7 @@ public class Adfuri : MonoBehaviour
     public void AdfuriInit()
     {
         //--- ネイティブ広告
-        if (AdManager.Instance.dictNativeAdRate.GetValueEx("adfuri", 0) > 0)
+        if (AdManager.Instance.dictNativeAdRate.GetValueEx(AdName.adfuri, 0) > 0)
         {
             // A config with no "adfuri" entry, or none loaded yet, weighs 0 here and in the video
             // config below.
@@ -55,7 +55,7 @@ public class Adfuri : MonoBehaviour
         {
             // Reward video is set up only on a LAN (Wi-Fi) connection; on mobile data
             // rewardUtility stays null and ShowVideo falls back to UnityAds.
-            if (AdManager.Instance.dictVideoAdRate.GetValueEx("adfuri", 0) > 0)
+            if (AdManager.Instance.dictVideoAdRate.GetValueEx(AdName.adfuri, 0) > 0)
             {
                 // Called from here only when the video weight is above zero, so a weight of 0
                 // keeps the prefab inactive.
