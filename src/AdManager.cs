@@ -268,7 +268,7 @@ public class AdManager : SingletonSerializedMonoBehaviour<AdManager>
     public void WatchVideoAd(DataManager.RewardType _adRewardType)
     {
         //--- チャレンジ関係
-        ChallengeManager.Instance.AddAndCheckChallengeValue(3);
+        ChallengeManager.Instance.AddAndCheckChallengeValue(ChallengeNumber.WatchAd);
 
         adRewardType = _adRewardType;
         // The failure flags are cleared on every request, so fallback state from the previous view
