@@ -229,15 +229,15 @@ public static class PlayerPrefsEx
         string[] strArray = PlayerPrefs.GetString(key).Split(SPLIT[0]);
 
         //入れ物用意
-        int[] floatArray = new int[strArray.Length];
+        int[] intArray = new int[strArray.Length];
 
         //一つ一つint型に変換して元の配列に戻す
         for (int i = 0; i < strArray.Length; i++)
         {
-            floatArray[i] = int.Parse(strArray[i]);
+            intArray[i] = int.Parse(strArray[i]);
         }
 
-        return floatArray;
+        return intArray;
 
     }
     /// <summary>
