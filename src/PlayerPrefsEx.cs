@@ -139,9 +139,9 @@ public static class PlayerPrefsEx
 			return;
 		}
 
-		// The literal comma matches SPLIT, which the readers split on; changing one without the
-		// other breaks reading back. Numbers are written with "." in every locale.
-		string strValue = string.Join(",", System.Array.ConvertAll(floatArray,(v) => v.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+		// Joined with SPLIT, the separator the readers split on. Numbers are written with "." in
+		// every locale.
+		string strValue = string.Join(SPLIT, System.Array.ConvertAll(floatArray,(v) => v.ToString(System.Globalization.CultureInfo.InvariantCulture)));
 
 		PlayerPrefs.SetString(key, strValue);
 	}
@@ -188,7 +188,7 @@ public static class PlayerPrefsEx
             return;
         }
 
-        string strValue = string.Join(",", System.Array.ConvertAll(intArray, (v) => v.ToString()));
+        string strValue = string.Join(SPLIT, System.Array.ConvertAll(intArray, (v) => v.ToString()));
 
         PlayerPrefs.SetString(key, strValue);
     }
@@ -207,7 +207,7 @@ public static class PlayerPrefsEx
             string[] strArray = PlayerPrefs.GetString(key).Split(SPLIT[0]);
             // Only one slot is replaced; the other entries are rejoined as they were stored.
             strArray[arrayNo] = value.ToString();
-            string strValue = string.Join(",", strArray);
+            string strValue = string.Join(SPLIT, strArray);
             PlayerPrefs.SetString(key, strValue);
         }
     }
@@ -254,7 +254,7 @@ public static class PlayerPrefsEx
             return;
         }
 
-        string strValue = string.Join(",", System.Array.ConvertAll(longArray, (v) => v.ToString()));
+        string strValue = string.Join(SPLIT, System.Array.ConvertAll(longArray, (v) => v.ToString()));
 
         PlayerPrefs.SetString(key, strValue);
     }
@@ -272,7 +272,7 @@ public static class PlayerPrefsEx
         {
             string[] strArray = PlayerPrefs.GetString(key).Split(SPLIT[0]);
             strArray[arrayNo] = value.ToString();
-            string strValue = string.Join(",", strArray);
+            string strValue = string.Join(SPLIT, strArray);
             PlayerPrefs.SetString(key, strValue);
         }
     }
@@ -356,7 +356,7 @@ public static class PlayerPrefsEx
             Debug.Log("配列になってません");
             return;
         }
-        string strvalue = string.Join(",", _stringList.ToArray());
+        string strvalue = string.Join(SPLIT, _stringList.ToArray());
         PlayerPrefs.SetString(key, strvalue);
     }
 
@@ -364,7 +364,7 @@ public static class PlayerPrefsEx
     {
         if (PlayerPrefs.HasKey(key))    
         {
-            System.Collections.Generic.List<string> strlist = new System.Collections.Generic.List<string>(PlayerPrefs.GetString(key).Split(","[0]));
+            System.Collections.Generic.List<string> strlist = new System.Collections.Generic.List<string>(PlayerPrefs.GetString(key).Split(SPLIT[0]));
             return strlist;
         }
         else
