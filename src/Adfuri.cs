@@ -197,7 +197,7 @@ public class Adfuri : MonoBehaviour
             ratio *= 2;
         }
         // Integer truncation of sizeDelta.y drops any fraction before scaling.
-        float adHeight = (float)Screen.height * ((float)ratio / (float)GameManager.Instance.canvasAd.GetComponent<CanvasScaler>().referenceResolution.y);
+        float adHeight = (float)Screen.height * ((float)ratio / GameManager.Instance.canvasAd.GetComponent<CanvasScaler>().referenceResolution.y);
         float baseHeight = NativeRectObjectRect.sizeDelta.y;
         float baseWidth = NativeRectObjectRect.sizeDelta.x;
         // Width follows height by the same factor. For example, a 300x100 frame scaled to 200 high

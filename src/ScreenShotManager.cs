@@ -113,7 +113,7 @@ public class ScreenShotManager : SingletonMonoBehaviour<ScreenShotManager>
         yield return new WaitForEndOfFrame();
 
         ScreenShotImagePath = filePath + fileName;
-        var screenShotTexture = new Texture2D((int)Screen.width, (int)Screen.height, TextureFormat.RGB24, false);
+        var screenShotTexture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
         screenShotTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         screenShotTexture.Apply();
 
@@ -130,7 +130,7 @@ public class ScreenShotManager : SingletonMonoBehaviour<ScreenShotManager>
         // The preview is reloaded from the saved file, so it shows exactly the image that Share
         // will send.
         var bytes = File.ReadAllBytes(ScreenShotImagePath);
-        var texture = new Texture2D((int)Screen.width, (int)Screen.height, TextureFormat.RGB24, false);
+        var texture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
         texture.LoadImage(bytes);
 
         Image image = ScreenShotImage.GetComponent<Image>();

@@ -32,7 +32,7 @@ public class SpotLightMask : MonoBehaviour
 
         _value = SingletonMonoBehaviour<GameManager>.Instance.UICamera.WorldToViewportPoint(spotLightPosObj.transform.position);
 
-        float ratio = (float)Screen.width / (float)Screen.height;
+        float ratio = (float)Screen.width / Screen.height;
 
         // Scales x by aspect so the hole is round with y spanning 0 to 1; at 1920x1080 a centered
         // 0.5 becomes about 0.89.
