@@ -134,7 +134,7 @@ public class ScreenShotManager : SingletonMonoBehaviour<ScreenShotManager>
         texture.LoadImage(bytes);
 
         Image image = ScreenShotImage.GetComponent<Image>();
-        Image image2 = ScreenShotFrame.GetComponent<Image>();
+        Image frameImage = ScreenShotFrame.GetComponent<Image>();
 
         // 写ルサイズに合わせた画像の生成
         float Rratio = (float)Screen.width / Screen.height;
@@ -145,7 +145,7 @@ public class ScreenShotManager : SingletonMonoBehaviour<ScreenShotManager>
 
         image.GetComponent<RectTransform>().sizeDelta = new Vector2(width, height);
         // The frame is 10 px larger in each direction, leaving a 5 px border around the picture.
-        image2.GetComponent<RectTransform>().sizeDelta = new Vector2(width + 10, height + 10);
+        frameImage.GetComponent<RectTransform>().sizeDelta = new Vector2(width + 10, height + 10);
 
         Sprite sprite = Sprite.Create(texture, new Rect(0, 0, Screen.width, Screen.height), Vector2.zero);
         // The previous preview's sprite and texture are released before this one replaces them.
