@@ -22,10 +22,10 @@ public class ShadowMoving : MonoBehaviour {
 				// on startPos.
 				xValue[i] = Mathf.PerlinNoise(rand[i], Time.time / 3f) - 0.5f;
 				zValue[i] = Mathf.PerlinNoise(Time.time / 3f, rand[i]) - 0.5f;
-				Vector3 val = startPos[i];
-				val.x += xValue[i];
-				val.z += zValue[i];
-				shadows[i].transform.position = val;
+				Vector3 pos = startPos[i];
+				pos.x += xValue[i];
+				pos.z += zValue[i];
+				shadows[i].transform.position = pos;
 			}
 		}
 	}
