@@ -21,12 +21,12 @@ public class MyMatInfo : MonoBehaviour
         if (_isHit)
         {
             // Every slot gets the same exception material, while the original slot count is kept.
-            Material[] temp = new Material[myMaterials.Length];
-            for (int i = 0; i < temp.Length; i++)
+            Material[] hitMaterials = new Material[myMaterials.Length];
+            for (int i = 0; i < hitMaterials.Length; i++)
             {
-                temp[i] = DecorationManager.Instance.exceptionMat;
+                hitMaterials[i] = DecorationManager.Instance.exceptionMat;
             }
-            myRenderer.sharedMaterials = temp;
+            myRenderer.sharedMaterials = hitMaterials;
         }
         else
         {
