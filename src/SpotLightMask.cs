@@ -28,20 +28,20 @@ public class SpotLightMask : MonoBehaviour
 
 	public void SetHoleMask () {
 
-        Vector2 _value = Vector2.zero;
+        Vector2 holePos = Vector2.zero;
 
-        _value = SingletonMonoBehaviour<GameManager>.Instance.UICamera.WorldToViewportPoint(spotLightPosObj.transform.position);
+        holePos = SingletonMonoBehaviour<GameManager>.Instance.UICamera.WorldToViewportPoint(spotLightPosObj.transform.position);
 
         float ratio = (float)Screen.width / Screen.height;
 
         // Scales x by aspect so the hole is round with y spanning 0 to 1; at 1920x1080 a centered
         // 0.5 becomes about 0.89.
-        _value.x *= ratio;
+        holePos.x *= ratio;
 
         Image image = SingletonMonoBehaviour<TutorialManager>.Instance.spotLightWall.GetComponent<Image>();
 
-        image.material.SetFloat("_HoleX", _value.x);
-        image.material.SetFloat("_HoleY", _value.y);
+        image.material.SetFloat("_HoleX", holePos.x);
+        image.material.SetFloat("_HoleY", holePos.y);
         // Radius is in the same units as the hole position.
         image.material.SetFloat("_Radius", 1.5f * 0.1f);
 
