@@ -39,9 +39,7 @@ public static class ColorHSV{
 		// Scales to the 0 to 1 range that the float overload requires, so 255 becomes 1.0.
 		float sValue = (float)s/255;
 		float vValue = (float)v/255;
-		Color color = FromHsv(hValue, sValue, vValue);
-
-		return color;
+		return FromHsv(hValue, sValue, vValue);
 	}
 
 	/// <summary>
