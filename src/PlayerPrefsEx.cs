@@ -337,8 +337,7 @@ public static class PlayerPrefsEx
         {
             // Splits on "|" to match SetStringArray; an element that itself holds "|" comes back
             // as two elements.
-            string[] strArray = PlayerPrefs.GetString(key).Split("|"[0]);
-            return strArray;
+            return PlayerPrefs.GetString(key).Split("|"[0]);
         }
         else
         {
@@ -364,8 +363,7 @@ public static class PlayerPrefsEx
     {
         if (PlayerPrefs.HasKey(key))    
         {
-            System.Collections.Generic.List<string> strlist = new System.Collections.Generic.List<string>(PlayerPrefs.GetString(key).Split(SPLIT[0]));
-            return strlist;
+            return new System.Collections.Generic.List<string>(PlayerPrefs.GetString(key).Split(SPLIT[0]));
         }
         else
         {
